@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Loads a scene by name, showing the loading screen until the new scene replaces it.
+/// </summary>
+public static class Loader {
+
+	public static void Load(string sceneName) {
+		Debug.Log("Loader.Load(" + sceneName + ")");
+		GameObject loading = new GameObject("LoadingUI", typeof(RectTransform));
+		GameObject label = new GameObject("Loading_Label", typeof(RectTransform));
+		label.transform.SetParent(loading.transform, false);
+		label.AddComponent<Text>();
+		loading.AddComponent<LoadingUI>();
+		Application.LoadLevel(sceneName);
+	}
+}

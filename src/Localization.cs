@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+/// <summary>
+/// Texts shown to the player, read per language from Data/Localization_<Language>.txt beside the game
+/// (one Key=Text a line, # comments, \n for a line break). Missing texts fall back to English, then to
+/// the key's name, so GetString never returns null.
+/// </summary>
+public static class Localization {
+
+	// Member names are saved by Options (PlayerPrefs "Language" and the cloud string) and read back with Enum.Parse.
+	public enum Language {
+		English,
+	}
+
+	public enum Key {
+		Loading, Menu_Continue, Menu_NewGame, Menu_LoadGame, Menu_Options, Menu_Quit,
+		Developer, CheckOutSteamDiscussions, ThankYouForSupport,
+		Menu, Resume, Save, MainMenu, ControllerDisconnected, GameSaved, QuitToMainMenu,
+		Building_Trebuchet, Building_Safehouse, Building_Mine, CannotBuild, TooCloseToOtherBuilding, NotEnoughGold,
+		NewGameSettings, All, BrowseWorkshop, OnlyDefaults, None, Back, HereYouCanCustomize, Customize, UseDefaults,
+		Use, Friendly, Enemy, MaxUses, ToggleUse, ActivateMenu, ToggleTeam, Increase, Decrease,
+		Weapon, Secondary, Helmet, Armor, Yes, No, Infinite,
+		EnemiesReinforcedWith, FriendliesReinforcedWith, KnightJoinedEnemies, KnightJoinedFriendlies,
+		KnightIntro_1, KnightIntro_2, KnightIntro_3, KnightIntro_4, KnightIntro_5, KnightIntro_6,
+		KnownCombos, Combo_Spike, Combo_Whirlwind, Combo_Healing, Combo_Inspire, Combo_Shield, Combo_Flurry,
+		Combo_Earthshatter, Combo_Refresh, Combo_Bolt, Combo_SuperSelf, Combo_SuperSlash,
+		Perfect, Correct, Wrong, Timeout,
+	}
+
+	// Relabel callbacks, run after every ChangeLanguage. Subscribers never unsubscribe.
+	public static MyUtils.DelVoid onChangeLanguage;
+
+	private static Language language;
+	private static Dictionary<Key, string> english;
+	private static Dictionary<Key, string> texts;
+
+	public static void Init() {
+		english = Load(Language.English);
+		texts = english;
+		language = Language.English;
+	}
+
+	public static string GetString(Key key) {
+		if (texts == null) Init();
+		string text;
+		if (texts.TryGetValue(key, out text)) return text;
+		return key.ToString();
+	}
+
+	// Texts with {0}, {1}... placeholders, filled with args.
+	public static string GetString(Key key, params object[] args) {
+		return string.Format(GetString(key), args);
+	}
+
+	public static void ChangeLanguage(Language newLanguage) {
+		if (english == null) Init();
+		if (newLanguage == Language.English) {
+			texts = english;
+		} else {
+			texts = new Dictionary<Key, string>(english);
+			foreach (KeyValuePair<Key, string> pair in Load(newLanguage)) texts[pair.Key] = pair.Value;
+		}
+		language = newLanguage;
+		Debug.Log("Localization.ChangeLanguage: " + language);
+
+		if (onChangeLanguage == null) return;
+		foreach (MyUtils.DelVoid handler in onChangeLanguage.GetInvocationList()) {
+			// Handlers of windows destroyed by a scene load are dropped instead of run.
+			if (IsDestroyed(handler.Target)) {
+				onChangeLanguage -= handler;
+				continue;
+			}
+			handler();
+		}
+	}
+
+	// True for a destroyed engine object, or a closure that captured one.
+	private static bool IsDestroyed(object target) {
+		if (target is UnityEngine.Object o) return o == null;
+		if (target == null || !target.GetType().IsDefined(typeof(CompilerGeneratedAttribute), false)) return false;
+		foreach (FieldInfo field in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
+			if (field.GetValue(target) is UnityEngine.Object captured && captured == null) return true;
+		}
+		return false;
+	}
+
+	private static Dictionary<Key, string> Load(Language lang) {
+		Dictionary<Key, string> dic = new Dictionary<Key, string>();
+		string path = Path.Combine(AppContext.BaseDirectory, "Data", "Localization_" + lang + ".txt");
+		if (!File.Exists(path)) {
+			Debug.LogWarning("Localization: missing " + path);
+			return dic;
+		}
+		foreach (string line in File.ReadAllLines(path)) {
+			if (line.Trim().Length == 0 || line.TrimStart().StartsWith("#")) continue;
+			int split = line.IndexOf('=');
+			string name = (split < 0) ? line.Trim() : line.Substring(0, split).Trim();
+			if (split < 0 || !Enum.IsDefined(typeof(Key), name)) {
+				Debug.LogWarning("Localization: unknown key in " + lang + ": " + line);
+				continue;
+			}
+			dic[(Key)Enum.Parse(typeof(Key), name)] = line.Substring(split + 1).Replace("\\n", "\n");
+		}
+		return dic;
+	}
+}

@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Small helpers shared by the game's scripts.
+/// </summary>
+public static class MyUtils {
+
+	public delegate void DelVoid();
+
+	/// <summary>
+	/// Pops the object up a little when it is selected.
+	/// </summary>
+	public static void LeanTweenBubble(GameObject gameObject) {
+		LeanTween.cancel(gameObject);
+		LeanTween.scale(gameObject, new Vector3(1.1f, 1.1f, 1f), .1f).setEase(LeanTweenType.easeOutBack).setIgnoreTimeScale(true);
+	}
+
+	/// <summary>
+	/// Brings the object back to its normal scale when it is deselected.
+	/// </summary>
+	public static void LeanTweenOut(GameObject gameObject) {
+		LeanTween.cancel(gameObject);
+		LeanTween.scale(gameObject, Vector3.one, .1f).setEase(LeanTweenType.easeOutQuad).setIgnoreTimeScale(true);
+	}
+
+	/// <summary>
+	/// Appends value when arr has no element at index yet, so arr[index] can be read.
+	/// </summary>
+	public static void StringArrPushIfIndex(int index, ref string[] arr, string value) {
+		if (arr.Length <= index) {
+			Array.Resize(ref arr, arr.Length + 1);
+			arr[arr.Length - 1] = value;
+		}
+	}
+
+	public static T GetEnumFromString<T>(string str) {
+		return (T)Enum.Parse(typeof(T), str);
+	}
+
+	public static Color GetColor255(float r, float g, float b, float a) {
+		return new Color(r / 255f, g / 255f, b / 255f, a / 255f);
+	}
+
+	/// <summary>
+	/// Multiplies r, g and b of every colour by the tint, keeping alpha.
+	/// </summary>
+	public static void TintColorArray(Color[] colorArr, Color tint) {
+		for (int i = 0; i < colorArr.Length; i++) {
+			colorArr[i] = new Color(colorArr[i].r * tint.r, colorArr[i].g * tint.g, colorArr[i].b * tint.b, colorArr[i].a);
+		}
+	}
+
+	/// <summary>
+	/// Draws overlay over baseArr, in place, by the overlay's alpha.
+	/// </summary>
+	public static void MergeColorArrays(Color[] baseArr, Color[] overlay) {
+		for (int i = 0; i < baseArr.Length; i++) {
+			Color top = overlay[i];
+			float alpha = top.a + baseArr[i].a * (1f - top.a);
+			if (alpha <= 0f) continue;
+			Color merged = (top * top.a + baseArr[i] * baseArr[i].a * (1f - top.a)) * (1f / alpha);
+			merged.a = alpha;
+			baseArr[i] = merged;
+		}
+	}
+
+	public static string Save_Array<T>(T[] arr, Func<T, string> saveFunc, string separator) {
+		string[] saveArr = new string[arr.Length];
+		for (int i = 0; i < arr.Length; i++) saveArr[i] = saveFunc(arr[i]);
+		return string.Join(separator, saveArr);
+	}
+
+	/// <summary>
+	/// An empty string gives an empty array; entries that load as null are left out.
+	/// </summary>
+	public static T[] Load_Array<T>(string save, Func<string, T> loadFunc, string separator) {
+		List<T> list = new List<T>();
+		if (save == string.Empty) return list.ToArray();
+		foreach (string single in SplitString(save, separator)) {
+			T loaded = loadFunc(single);
+			if (loaded != null) list.Add(loaded);
+		}
+		return list.ToArray();
+	}
+
+	public static string[] SplitString(string str, string separator) {
+		return str.Split(new string[] { separator }, StringSplitOptions.None);
+	}
+}

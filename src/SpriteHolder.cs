@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Holds the game's art, set in the inspector, and hands out the button prompt sprites.
+/// </summary>
+public class SpriteHolder : MonoBehaviour {
+
+	public static SpriteHolder instance;
+
+	// Hero sprite sheets, cut in 256x256 cells by GameSettings.
+	public Texture2D heroTexture_Weapons;
+	public Texture2D heroTexture_WeaponsEnemy;
+	public Texture2D heroTexture_Body;
+	public Texture2D heroTexture_BodyEnemy;
+	public Texture2D heroTexture_Helmet;
+	// Hands, feet, heads and eyes, cut in 128x128 cells.
+	public Texture2D heroTexture_HandsFoot;
+	public Texture2D heroTexture_Head;
+	public Texture2D heroTexture_Eyes;
+
+	public Sprite keyboardEmptyKey;
+
+	private static Dictionary<string, Sprite> spriteDic = new Dictionary<string, Sprite>();
+
+	private void Awake() {
+		instance = this;
+	}
+
+	public static Sprite GetSprite(InputHandler.GamepadType gamepadType, InputHandler.ButtonAction buttonAction) {
+		return GetNamedSprite(gamepadType + "_" + buttonAction);
+	}
+
+	public static Sprite GetSprite(KeyCode keyCode) {
+		return GetNamedSprite("Key_" + keyCode);
+	}
+
+	public static Sprite GetSpriteBlue(KeyCode keyCode) {
+		return GetNamedSprite("Key_" + keyCode + "_Blue");
+	}
+
+	public static Sprite GetSpriteYellow(KeyCode keyCode) {
+		return GetNamedSprite("Key_" + keyCode + "_Yellow");
+	}
+
+	public static Sprite GetSpriteRed(KeyCode keyCode) {
+		return GetNamedSprite("Key_" + keyCode + "_Red");
+	}
+
+	public static Sprite GetSpriteGreen(KeyCode keyCode) {
+		return GetNamedSprite("Key_" + keyCode + "_Green");
+	}
+
+	/// <summary>
+	/// The prompt art is missing here: each prompt is a blank key cap named after what it shows.
+	/// </summary>
+	private static Sprite GetNamedSprite(string name) {
+		Sprite sprite;
+		if (!spriteDic.TryGetValue(name, out sprite)) {
+			sprite = Sprite.Create(Texture2D.Blank(name, 32, 32), new Rect(0, 0, 32, 32), new Vector2(.5f, .5f));
+			spriteDic[name] = sprite;
+		}
+		return sprite;
+	}
+}

@@ -1,0 +1,40 @@
+using UnityEngine;
+
+/// <summary>
+/// The first window of the main menu: its entries open the Play, Options and Credits windows.
+/// </summary>
+public class Window_Main : MonoBehaviour, IMainMenuWindow {
+
+	CursorMenu cursorMenu;
+
+	private void Awake() {
+		cursorMenu = new CursorMenu();
+		cursorMenu.AddCursorAction(0, 2, 1, -1, -1, SetBackgroundVisibility("Play", false), SetBackgroundVisibility("Play", true), delegate { MainMenuHandler.ActiveWindow_Static(MainMenuHandler.WindowType.Play); });
+		cursorMenu.AddCursorAction(1, 0, 2, -1, -1, SetBackgroundVisibility("Options", false), SetBackgroundVisibility("Options", true), delegate { MainMenuHandler.ActiveWindow_Static(MainMenuHandler.WindowType.Options); });
+		cursorMenu.AddCursorAction(2, 1, 0, -1, -1, SetBackgroundVisibility("Credits", false), SetBackgroundVisibility("Credits", true), delegate { MainMenuHandler.ActiveWindow_Static(MainMenuHandler.WindowType.Credits); });
+		cursorMenu.SetupDirections();
+		cursorMenu.SelectFirstAction();
+	}
+
+	private void Update() {
+		cursorMenu.Update();
+	}
+
+	private MyUtils.DelVoid SetBackgroundVisibility(string transformName, bool visibility) {
+		return delegate {
+			if (visibility)
+				MyUtils.LeanTweenBubble(transform.Find(transformName).gameObject);
+			else
+				MyUtils.LeanTweenOut(transform.Find(transformName).gameObject);
+			transform.Find(transformName).Find("Background").gameObject.SetActive(visibility);
+		};
+	}
+
+	public void Show() {
+		gameObject.SetActive(true);
+	}
+
+	public void Hide() {
+		gameObject.SetActive(false);
+	}
+}

@@ -1,0 +1,301 @@
+// Stand-in for the Unity engine (not rebuilt): objects, components and their messages, run headless
+// by EngineHost. Only the members the game's scripts call.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine {
+
+	public class Object {
+		internal bool destroyed;
+		public string name;
+
+		public static bool operator ==(Object a, Object b) {
+			bool aNull = ReferenceEquals(a, null) || a.destroyed;
+			bool bNull = ReferenceEquals(b, null) || b.destroyed;
+			if (aNull || bNull) return aNull && bNull;
+			return ReferenceEquals(a, b);
+		}
+		public static bool operator !=(Object a, Object b) { return !(a == b); }
+		public static implicit operator bool(Object o) { return o != null; }
+		public override bool Equals(object other) { return other is Object o ? this == o : other == null && destroyed; }
+		public override int GetHashCode() { return base.GetHashCode(); }
+		public override string ToString() { return name + " (" + GetType().Name + ")"; }
+
+		public static void Destroy(Object obj) { if (!ReferenceEquals(obj, null)) EngineHost.QueueDestroy(obj); }
+		public static void Destroy(Object obj, float t) { Destroy(obj); }
+		public static void DestroyImmediate(Object obj) { if (!ReferenceEquals(obj, null)) EngineHost.DestroyNow(obj); }
+		public static void DontDestroyOnLoad(Object obj) {
+			GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
+			if (go != null) go.transform.root.gameObject.keep = true;
+		}
+
+		public static Object Instantiate(Object original) {
+			if (original is GameObject go) return EngineHost.Clone(go, null);
+			if (original is Component c) return EngineHost.CloneComponentOwner(c, null);
+			throw new ArgumentException("Cannot instantiate " + original);
+		}
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
+			Object clone = Instantiate(original);
+			Transform t = clone is GameObject g ? g.transform : ((Component)clone).transform;
+			t.position = position;
+			t.rotation = rotation;
+			return clone;
+		}
+		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
+		public static T Instantiate<T>(T original, Transform parent) where T : Object {
+			T clone = Instantiate(original);
+			Transform t = clone is GameObject g ? g.transform : (clone as Component).transform;
+			t.SetParent(parent, false);
+			return clone;
+		}
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
+	}
+
+	public class GameObject : Object {
+		internal readonly List<Component> components = new List<Component>();
+		internal bool activeSelfValue = true;
+		internal bool keep;
+		public int layer;
+		public string tag = "Untagged";
+
+		public GameObject() : this("New Game Object") { }
+		public GameObject(string name, params Type[] components) {
+			this.name = name;
+			Transform t = Array.IndexOf(components, typeof(RectTransform)) >= 0 ? new RectTransform() : new Transform();
+			t.gameObject = this;
+			this.components.Add(t);
+			EngineHost.AddRoot(this);
+			foreach (Type type in components) {
+				if (type != typeof(RectTransform) && type != typeof(Transform)) AddComponent(type);
+			}
+		}
+
+		public Transform transform { get { return (Transform)components[0]; } }
+		public GameObject gameObject { get { return this; } }
+		public bool activeSelf { get { return activeSelfValue; } }
+		public bool activeInHierarchy {
+			get {
+				for (Transform t = transform; t != null; t = t.parent) {
+					if (!t.gameObject.activeSelfValue) return false;
+				}
+				return !destroyed;
+			}
+		}
+
+		public void SetActive(bool value) {
+			if (activeSelfValue == value) return;
+			bool wasActive = activeInHierarchy;
+			activeSelfValue = value;
+			if (!wasActive && activeInHierarchy) EngineHost.OnActivated(this);
+			else if (wasActive && !activeInHierarchy) EngineHost.OnDeactivated(this);
+		}
+
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+		public Component AddComponent(Type type) {
+			Component c = (Component)Activator.CreateInstance(type, true);
+			c.gameObject = this;
+			c.name = name;
+			components.Add(c);
+			if (activeInHierarchy) EngineHost.Awaken(c);
+			return c;
+		}
+
+		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+		public Component GetComponent(Type type) {
+			foreach (Component c in components) {
+				if (!c.destroyed && type.IsInstanceOfType(c)) return c;
+			}
+			return null;
+		}
+		public T[] GetComponents<T>() {
+			List<T> list = new List<T>();
+			foreach (Component c in components) {
+				if (!c.destroyed && c is T t) list.Add(t);
+			}
+			return list.ToArray();
+		}
+		public T GetComponentInChildren<T>() { return transform.GetComponentInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return transform.GetComponentsInChildren<T>(includeInactive); }
+
+		public static GameObject Find(string name) {
+			foreach (GameObject root in EngineHost.Roots()) {
+				GameObject found = FindActive(root.transform, name);
+				if (found != null) return found;
+			}
+			return null;
+		}
+		private static GameObject FindActive(Transform t, string name) {
+			if (!t.gameObject.activeSelfValue) return null;
+			if (t.name == name) return t.gameObject;
+			foreach (Transform child in t.children) {
+				GameObject found = FindActive(child, name);
+				if (found != null) return found;
+			}
+			return null;
+		}
+	}
+
+	public class Component : Object {
+		public GameObject gameObject { get; internal set; }
+		public Transform transform { get { return gameObject.transform; } }
+		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
+		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
+		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
+		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
+		public T GetComponentInChildren<T>() { return transform.FindInChildren<T>(transform, false); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) {
+			List<T> list = new List<T>();
+			transform.CollectInChildren(list, includeInactive);
+			return list.ToArray();
+		}
+		public T GetComponentInParent<T>() {
+			for (Transform t = transform; t != null; t = t.parent) {
+				T found = t.gameObject.GetComponent<T>();
+				if (found != null) return found;
+			}
+			return default(T);
+		}
+	}
+
+	public class Behaviour : Component {
+		private bool enabledValue = true;
+		public bool enabled {
+			get { return enabledValue; }
+			set {
+				if (enabledValue == value) return;
+				enabledValue = value;
+				if (gameObject.activeInHierarchy && this is MonoBehaviour mb) EngineHost.Send(mb, value ? "OnEnable" : "OnDisable");
+			}
+		}
+		public bool isActiveAndEnabled { get { return enabled && gameObject.activeInHierarchy; } }
+	}
+
+	public class MonoBehaviour : Behaviour {
+		internal bool awoken;
+		internal bool started;
+		private readonly List<KeyValuePair<float, string>> invokes = new List<KeyValuePair<float, string>>();
+
+		public void Invoke(string methodName, float time) {
+			invokes.Add(new KeyValuePair<float, string>(Time.time + time, methodName));
+		}
+		public void CancelInvoke() { invokes.Clear(); }
+		public bool IsInvoking(string methodName) { return invokes.Exists(i => i.Value == methodName); }
+
+		internal void RunInvokes() {
+			for (int i = 0; i < invokes.Count; i++) {
+				if (invokes[i].Key <= Time.time) {
+					string method = invokes[i].Value;
+					invokes.RemoveAt(i);
+					i--;
+					EngineHost.Send(this, method);
+				}
+			}
+		}
+
+		public static void print(object message) { Debug.Log(message); }
+	}
+
+	public class Transform : Component, IEnumerable {
+		internal Transform parentValue;
+		internal readonly List<Transform> children = new List<Transform>();
+		public Vector3 localPosition;
+		public Vector3 localScale = Vector3.one;
+		public Quaternion localRotation = Quaternion.identity;
+
+		public Transform parent {
+			get { return parentValue; }
+			set { SetParent(value, true); }
+		}
+		public void SetParent(Transform newParent) { SetParent(newParent, true); }
+		public void SetParent(Transform newParent, bool worldPositionStays) {
+			Vector3 world = position;
+			if (parentValue != null) parentValue.children.Remove(this);
+			else EngineHost.RemoveRoot(gameObject);
+			parentValue = newParent;
+			if (newParent != null) newParent.children.Add(this);
+			else EngineHost.AddRoot(gameObject);
+			if (worldPositionStays) position = world;
+		}
+
+		public Transform root { get { Transform t = this; while (t.parentValue != null) t = t.parentValue; return t; } }
+		public int childCount { get { return children.Count; } }
+		public Transform GetChild(int index) { return children[index]; }
+		public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
+		public int GetSiblingIndex() { return parentValue == null ? 0 : parentValue.children.IndexOf(this); }
+		public void SetAsLastSibling() { if (parentValue != null) { parentValue.children.Remove(this); parentValue.children.Add(this); } }
+		public void SetAsFirstSibling() { if (parentValue != null) { parentValue.children.Remove(this); parentValue.children.Insert(0, this); } }
+
+		/// <summary>A child by name, inactive ones included; a path "a/b" goes down level by level.</summary>
+		public Transform Find(string path) {
+			Transform t = this;
+			foreach (string part in path.Split('/')) {
+				Transform next = null;
+				foreach (Transform child in t.children) {
+					if (!child.destroyed && child.name == part) { next = child; break; }
+				}
+				if (next == null) return null;
+				t = next;
+			}
+			return t;
+		}
+		public Transform FindChild(string name) { return Find(name); }
+		public bool IsChildOf(Transform other) {
+			for (Transform t = this; t != null; t = t.parentValue) if (t == other) return true;
+			return false;
+		}
+
+		public new string name { get { return gameObject.name; } set { gameObject.name = value; } }
+
+		public Vector3 position {
+			get {
+				if (parentValue == null) return localPosition;
+				return parentValue.position + parentValue.rotation * Vector3.Scale(parentValue.lossyScale, localPosition);
+			}
+			set {
+				if (parentValue == null) { localPosition = value; return; }
+				Vector3 local = Quaternion.Inverse(parentValue.rotation) * (value - parentValue.position);
+				Vector3 s = parentValue.lossyScale;
+				localPosition = new Vector3(s.x == 0 ? 0 : local.x / s.x, s.y == 0 ? 0 : local.y / s.y, s.z == 0 ? 0 : local.z / s.z);
+			}
+		}
+		public Vector3 lossyScale { get { return parentValue == null ? localScale : Vector3.Scale(parentValue.lossyScale, localScale); } }
+		public Quaternion rotation {
+			get { return parentValue == null ? localRotation : parentValue.rotation * localRotation; }
+			set { localRotation = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value; }
+		}
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+		public Vector3 right { get { return rotation * Vector3.right; } }
+		public Vector3 up { get { return rotation * Vector3.up; } }
+		public void Translate(Vector3 v) { position += v; }
+		public void Rotate(Vector3 euler) { localRotation = localRotation * Quaternion.Euler(euler); }
+		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
+
+		internal T FindInChildren<T>(Transform t, bool includeInactive) {
+			if (!includeInactive && !t.gameObject.activeInHierarchy) return default(T);
+			T found = t.gameObject.GetComponent<T>();
+			if (found != null) return found;
+			foreach (Transform child in t.children) {
+				found = FindInChildren<T>(child, includeInactive);
+				if (found != null) return found;
+			}
+			return default(T);
+		}
+		internal void CollectInChildren<T>(List<T> list, bool includeInactive) {
+			if (!includeInactive && !gameObject.activeInHierarchy) return;
+			list.AddRange(gameObject.GetComponents<T>());
+			foreach (Transform child in children) child.CollectInChildren(list, includeInactive);
+		}
+	}
+
+	public class RectTransform : Transform {
+		public Vector2 anchoredPosition;
+		public Vector2 sizeDelta = new Vector2(100, 100);
+		public Vector2 pivot = new Vector2(.5f, .5f);
+		public Vector2 anchorMin = new Vector2(.5f, .5f);
+		public Vector2 anchorMax = new Vector2(.5f, .5f);
+		public Rect rect { get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); } }
+	}
+}
