@@ -21,6 +21,7 @@ public class MainMenuHandler : MonoBehaviour {
 	private void Awake() {
 		instance = this;
 		alreadyInit = true;
+		transform.Find("Window_Options").GetComponent<Window_Options>().SetBackFunc(() => ActiveWindow(WindowType.Main));
 		ActiveWindow(WindowType.Main);
 	}
 

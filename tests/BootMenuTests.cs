@@ -25,9 +25,9 @@ public class BootMenuTests {
 		Assert.Contains("Window_Play/Continue/Text [Text] CONTINUE (color 0.6,0.6,0.6,1)", screens[0]);
 		Assert.Contains("Window_Play/NewGame/Text [Text] NEW GAME\n", screens[0]);
 		Assert.Contains("Window_Play/LoadGame/Text [Text] LOAD GAME\n", screens[0]);
-		Assert.Equal(new[] { "NewGame" }, Lit(screens[0]));
-		Assert.Equal(new[] { "Workshop" }, Lit(screens[1]));
-		Assert.Equal(new[] { "LoadGame" }, Lit(screens[2]));
+		Assert.Equal(new[] { "NewGame" }, GameRun.Lit(screens[0]));
+		Assert.Equal(new[] { "Workshop" }, GameRun.Lit(screens[1]));
+		Assert.Equal(new[] { "LoadGame" }, GameRun.Lit(screens[2]));
 		Assert.Contains("Window_Main/Play/Text", screens[3]);
 		Assert.DoesNotContain("Window_Play", screens[3]);
 	}
@@ -54,18 +54,7 @@ public class BootMenuTests {
 		Assert.Contains("FirstTime=i:1", File.ReadAllText(prefs));
 		File.AppendAllText(prefs, "K_Move_Down=s:S\n");
 		List<string> screens = GameRun.Screens(GameRun.Run("frames 5\npress DownArrow\nscreen\npress S\nscreen\n", gameData));
-		Assert.Equal(new[] { "Play" }, Lit(screens[0]));
-		Assert.Equal(new[] { "Options" }, Lit(screens[1]));
-	}
-
-	/// <summary>The entries whose Background shows.</summary>
-	private static string[] Lit(string screen) {
-		List<string> lit = new List<string>();
-		foreach (string line in screen.Split('\n')) {
-			if (!line.EndsWith("/Background [Image]")) continue;
-			string path = line.Substring(0, line.Length - "/Background [Image]".Length);
-			lit.Add(path.Substring(path.LastIndexOf('/') + 1));
-		}
-		return lit.ToArray();
+		Assert.Equal(new[] { "Play" }, GameRun.Lit(screens[0]));
+		Assert.Equal(new[] { "Options" }, GameRun.Lit(screens[1]));
 	}
 }

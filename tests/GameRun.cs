@@ -25,6 +25,8 @@ public static class GameRun {
 			UseShellExecute = false,
 		};
 		info.Environment["GAME_DATA"] = gameData;
+		// Nothing listens there: a set Twitch channel is refused at once instead of reaching Twitch.
+		info.Environment["TWITCH_IRC"] = "127.0.0.1:9";
 		using (Process process = Process.Start(info)) {
 			process.StandardInput.Write(script);
 			process.StandardInput.Close();
@@ -34,6 +36,27 @@ public static class GameRun {
 			Assert.True(process.ExitCode == 0, "exit code " + process.ExitCode + ": " + error);
 			return output;
 		}
+	}
+
+	/// <summary>The value a screen shows on an options row.</summary>
+	public static string Value(string screen, string row) {
+		string prefix = "Window_Options/" + row + "/Value [Text] ";
+		foreach (string line in screen.Split('\n')) {
+			int at = line.IndexOf(prefix);
+			if (at >= 0) return line.Substring(at + prefix.Length);
+		}
+		return null;
+	}
+
+	/// <summary>The entries whose Background shows.</summary>
+	public static string[] Lit(string screen) {
+		List<string> lit = new List<string>();
+		foreach (string line in screen.Split('\n')) {
+			if (!line.EndsWith("/Background [Image]")) continue;
+			string path = line.Substring(0, line.Length - "/Background [Image]".Length);
+			lit.Add(path.Substring(path.LastIndexOf('/') + 1));
+		}
+		return lit.ToArray();
 	}
 
 	/// <summary>Each `screen` print: the lines after its "screen:" header that name a UI Text or Image.</summary>

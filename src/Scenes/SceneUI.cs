@@ -28,4 +28,17 @@ public static class SceneUI {
 		Panel(entry.transform, "Background", false).AddComponent<Image>();
 		return entry;
 	}
+
+	/// <summary>
+	/// The options window, with the inactive row template it makes its rows from.
+	/// </summary>
+	public static Window_Options OptionsWindow(Transform parent) {
+		GameObject window = Panel(parent, "Window_Options", false);
+		GameObject row = Entry(window.transform, "Row");
+		Label(row.transform, "Value");
+		row.SetActive(false);
+		Window_Options options = window.AddComponent<Window_Options>();
+		options.pfOptionRow = row.transform;
+		return options;
+	}
 }

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The MainMenu scene: MainMenuHandler with its Main, Play and Credits windows.
+/// The MainMenu scene: MainMenuHandler with its Main, Play, Options and Credits windows.
 /// </summary>
 public static class Scene_MainMenu {
 
@@ -23,6 +23,8 @@ public static class Scene_MainMenu {
 		SceneUI.Entry(play.transform, "LoadGame");
 		SceneUI.Entry(play.transform, "Workshop", "WORKSHOP");
 		play.AddComponent<Window_Play>();
+
+		SceneUI.OptionsWindow(root);
 
 		GameObject credits = SceneUI.Panel(root, "Window_Credits", false);
 		SceneUI.Label(credits.transform, "Label_Developer");
