@@ -2,8 +2,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Keyboard and pad cursor over a menu's entries. Each entry names its up, down, left and right
-/// neighbours by index, -1 for none; the cursor moves with the menu directions and Menu_Select runs
-/// the entry's click.
+/// neighbours by index, -1 for none; the cursor moves with the menu directions, Menu_Select runs
+/// the entry's click and Menu_Action_1/2 its two actions.
 /// </summary>
 public class CursorMenu {
 
@@ -14,17 +14,28 @@ public class CursorMenu {
 		public MyUtils.DelVoid onDeselect;
 		public MyUtils.DelVoid onSelect;
 		public MyUtils.DelVoid onClick;
+		public MyUtils.DelVoid onAction1;
+		public MyUtils.DelVoid onAction2;
 	}
 
 	private List<Single> singleList = new List<Single>();
 	private Single selected;
 
-	public Single AddCursorAction(int index, int upIndex, int downIndex, int leftIndex, int rightIndex, MyUtils.DelVoid onDeselect, MyUtils.DelVoid onSelect, MyUtils.DelVoid onClick) {
+	public Single AddCursorAction(int index, int upIndex, int downIndex, int leftIndex, int rightIndex, MyUtils.DelVoid onDeselect, MyUtils.DelVoid onSelect, MyUtils.DelVoid onClick, MyUtils.DelVoid onAction1 = null) {
 		Single single = new Single {
 			index = index, upIndex = upIndex, downIndex = downIndex, leftIndex = leftIndex, rightIndex = rightIndex,
-			onDeselect = onDeselect, onSelect = onSelect, onClick = onClick
+			onDeselect = onDeselect, onSelect = onSelect, onClick = onClick, onAction1 = onAction1
 		};
 		singleList.Add(single);
+		return single;
+	}
+
+	/// <summary>
+	/// The next index and no neighbours; the caller links the returned entry before SetupDirections.
+	/// </summary>
+	public Single AddCursorAction(MyUtils.DelVoid onDeselect, MyUtils.DelVoid onSelect, MyUtils.DelVoid onClick, MyUtils.DelVoid onAction1, MyUtils.DelVoid onAction2) {
+		Single single = AddCursorAction(singleList.Count, -1, -1, -1, -1, onDeselect, onSelect, onClick, onAction1);
+		single.onAction2 = onAction2;
 		return single;
 	}
 
@@ -58,6 +69,17 @@ public class CursorMenu {
 		if (selected != null && selected.onSelect != null) selected.onSelect();
 	}
 
+	/// <summary>
+	/// Deselects the current entry but remembers it for SelectPreviouslySelectedIndex.
+	/// </summary>
+	public void TriggerDeselectFunc() {
+		if (selected != null && selected.onDeselect != null) selected.onDeselect();
+	}
+
+	public void SelectPreviouslySelectedIndex() {
+		if (selected != null && selected.onSelect != null) selected.onSelect();
+	}
+
 	private void Select(Single single) {
 		if (single == null) return;
 		if (selected != null && selected.onDeselect != null) selected.onDeselect();
@@ -77,6 +99,10 @@ public class CursorMenu {
 			Select(selected.right);
 		} else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Select)) {
 			if (selected.onClick != null) selected.onClick();
+		} else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Action_1)) {
+			if (selected.onAction1 != null) selected.onAction1();
+		} else if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Action_2)) {
+			if (selected.onAction2 != null) selected.onAction2();
 		}
 	}
 }

@@ -34,6 +34,10 @@ public static class GameState {
 		return skinColorArr[index];
 	}
 
+	public static bool IsGameMode_NewGamePlus() {
+		return gameMode == GameMode.NewGamePlus;
+	}
+
 	public static int GetMaxSkinColorCount() {
 		return skinColorArr.Length;
 	}

@@ -35,6 +35,12 @@ public static class MyUtils {
 		}
 	}
 
+	public static void DestroyChildren(Transform parent) {
+		foreach (Transform child in parent) {
+			UnityEngine.Object.Destroy(child.gameObject);
+		}
+	}
+
 	public static T GetEnumFromString<T>(string str) {
 		return (T)Enum.Parse(typeof(T), str);
 	}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -59,12 +60,12 @@ public static class GameRun {
 		return lit.ToArray();
 	}
 
-	/// <summary>Each `screen` print: the lines after its "screen:" header that name a UI Text or Image.</summary>
+	/// <summary>Each `screen` print: the lines after its "screen:" header that name a UI Text or image.</summary>
 	public static List<string> Screens(string output) {
 		List<string> screens = new List<string>();
 		string current = null;
 		foreach (string line in output.Replace("\r", "").Split('\n')) {
-			bool ui = current != null && (line.Contains(" [Text]") || line.Contains(" [Image]"));
+			bool ui = current != null && Regex.IsMatch(line, @"^[^ ]+ \[(Text|Image|RawImage)\]");
 			if (ui) current += line + "\n";
 			else if (current != null) { screens.Add(current); current = null; }
 			if (line == "screen:") current = string.Empty;

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The MainMenu scene: MainMenuHandler with its Main, Play, Options and Credits windows.
+/// The MainMenu scene: MainMenuHandler with its Main, Play, GameMode, Options and Credits windows.
 /// </summary>
 public static class Scene_MainMenu {
 
@@ -23,6 +23,11 @@ public static class Scene_MainMenu {
 		SceneUI.Entry(play.transform, "LoadGame");
 		SceneUI.Entry(play.transform, "Workshop", "WORKSHOP");
 		play.AddComponent<Window_Play>();
+
+		GameObject gameMode = SceneUI.Panel(root, "Window_GameMode", false);
+		SceneUI.Entry(gameMode.transform, "Campaign", "CAMPAIGN");
+		SceneUI.Entry(gameMode.transform, "NewGamePlus", "NEW GAME+");
+		gameMode.AddComponent<Window_GameMode>();
 
 		SceneUI.OptionsWindow(root);
 

@@ -30,4 +30,9 @@ namespace UnityEngine.UI {
 		public float fillAmount = 1f;
 		internal override string Describe() { return "[Image]" + (sprite == null ? string.Empty : " " + sprite.name) + ColorSuffix(); }
 	}
+
+	public class RawImage : Graphic {
+		public Texture texture;
+		internal override string Describe() { return "[RawImage]" + ColorSuffix(); }
+	}
 }

@@ -54,6 +54,18 @@ namespace UnityEngine {
 
 		internal static void RequestLoad(string name) { pendingLevel = name; }
 
+		/// <summary>
+		/// Makes a built hierarchy a prefab: kept across loads and asleep; Instantiate gives an
+		/// active copy, as instantiating a prefab asset does.
+		/// </summary>
+		public static T Prefab<T>(T obj) where T : Component {
+			GameObject go = obj.gameObject;
+			go.keep = true;
+			go.isPrefab = true;
+			go.activeSelfValue = false;
+			return obj;
+		}
+
 		public static void KeyDown(KeyCode key) {
 			keysHeld.Add(key);
 			keysDown.Add(key);
@@ -244,7 +256,7 @@ namespace UnityEngine {
 
 		private static GameObject CloneTree(GameObject src, Transform parent, Dictionary<Object, Object> map) {
 			GameObject go = new GameObject(src.name, src.transform is RectTransform ? new[] { typeof(RectTransform) } : Type.EmptyTypes);
-			go.activeSelfValue = src.activeSelfValue;
+			go.activeSelfValue = src.activeSelfValue || src.isPrefab;
 			go.layer = src.layer;
 			go.tag = src.tag;
 			map[src] = go;

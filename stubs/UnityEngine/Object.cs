@@ -57,6 +57,7 @@ namespace UnityEngine {
 		internal readonly List<Component> components = new List<Component>();
 		internal bool activeSelfValue = true;
 		internal bool keep;
+		internal bool isPrefab;
 		public int layer;
 		public string tag = "Untagged";
 
