@@ -11,6 +11,7 @@ public static class Program {
 		EngineHost.RegisterScene("ControllerRecommended", Scene_ControllerRecommended.Build);
 		EngineHost.RegisterScene("MainMenu", Scene_MainMenu.Build);
 		EngineHost.RegisterScene("NewGameSettings", Scene_NewGameSettings.Build);
+		EngineHost.RegisterScene("Overmap", Scene_Overmap.Build);
 		// Script execution order: the creator's Update drives input and timers before the scenes' scripts.
 		EngineHost.SetExecutionOrder(typeof(Dont_Destroy_Creator), -100);
 		EngineHost.LoadSceneNow("ControllerRecommended");

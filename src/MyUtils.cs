@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -8,6 +9,7 @@ using UnityEngine;
 public static class MyUtils {
 
 	public delegate void DelVoid();
+	public delegate Vector3 DelVector3();
 
 	/// <summary>
 	/// Pops the object up a little when it is selected.
@@ -54,7 +56,7 @@ public static class MyUtils {
 	/// </summary>
 	public static void TintColorArray(Color[] colorArr, Color tint) {
 		for (int i = 0; i < colorArr.Length; i++) {
-			colorArr[i] = new Color(colorArr[i].r * tint.r, colorArr[i].g * tint.g, colorArr[i].b * tint.b, colorArr[i].a);
+			colorArr[i] = TintColor(colorArr[i], tint);
 		}
 	}
 
@@ -89,6 +91,51 @@ public static class MyUtils {
 			if (loaded != null) list.Add(loaded);
 		}
 		return list.ToArray();
+	}
+
+	/// <summary>
+	/// An empty string gives an empty list.
+	/// </summary>
+	public static List<T> Load_List<T>(string save, Func<string, T> loadFunc, string separator) {
+		return new List<T>(Load_Array(save, loadFunc, separator));
+	}
+
+	public static string Save_List<T>(List<T> list, Func<T, string> saveFunc, string separator) {
+		return Save_Array(list.ToArray(), saveFunc, separator);
+	}
+
+	/// <summary>
+	/// The element at the saved index, or the default for -1.
+	/// </summary>
+	public static T Load_Index<T>(List<T> list, string save) {
+		int index = int.Parse(save);
+		return index < 0 ? default(T) : list[index];
+	}
+
+	public static int Save_Index<T>(List<T> list, T element) {
+		return list.IndexOf(element);
+	}
+
+	public static string Save_Float(float value) {
+		return value.ToString(CultureInfo.InvariantCulture);
+	}
+
+	public static float Load_Float(string save) {
+		return float.Parse(save, CultureInfo.InvariantCulture);
+	}
+
+	/// <summary>
+	/// True when r, g and b each differ by at most tolerance, on the 0-255 scale.
+	/// </summary>
+	public static bool IsColorSimilar255(Color color, Color compare, int tolerance) {
+		return Mathf.Abs(color.r - compare.r) * 255f <= tolerance && Mathf.Abs(color.g - compare.g) * 255f <= tolerance && Mathf.Abs(color.b - compare.b) * 255f <= tolerance;
+	}
+
+	/// <summary>
+	/// Multiplies r, g and b by the tint, keeping alpha.
+	/// </summary>
+	public static Color TintColor(Color color, Color tint) {
+		return new Color(color.r * tint.r, color.g * tint.g, color.b * tint.b, color.a);
 	}
 
 	public static string[] SplitString(string str, string separator) {

@@ -21,6 +21,21 @@ public class SpriteHolder : MonoBehaviour {
 
 	public Sprite keyboardEmptyKey;
 
+	// Overmaps: the map prefabs with their Nodes, the walls, the region colour areas and border lines,
+	// one MapRegionInfo a region, and the roam areas file.
+	public Transform t_pfOvermap_Map;
+	public Transform t_pfOvermap_Map_Large;
+	public Transform t_pfOvermap_Map_Walls;
+	public Transform t_pfOvermap_Map_Large_Walls;
+	public Texture2D tex_RegionsColorAreas;
+	public Texture2D tex_RegionsColorAreas_Large;
+	public Texture2D tex_Regions_Lines;
+	public Texture2D tex_Regions_Lines_Large;
+	public MapRegionInfo[] map_Alpha_MapRegionInfoArr;
+	public MapRegionInfo[] map_Large_MapRegionInfoArr;
+	public TextAsset mapAreas_Map_Alpha;
+	public TextAsset mapAreas_Map_Large;
+
 	private static Dictionary<string, Sprite> spriteDic = new Dictionary<string, Sprite>();
 
 	private void Awake() {

@@ -1,0 +1,138 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using myNameSpace;
+
+/// <summary>
+/// Lists every node and unit in reach when there is more than one; choosing one does what pressing
+/// beside that target alone does (OvermapHandler.PlayerButtonPress_Instance). It is opened with the
+/// controls on, so it turns them off itself; Back closes it and turns them on again.
+/// </summary>
+public class Window_MultipleActions : MonoBehaviour {
+
+	private static Window_MultipleActions instance;
+
+	// Inactive entry template, copied once per target under "Entries".
+	public Transform pfEntry;
+
+	private CursorMenu cursorMenu;
+
+	private void Awake() {
+		instance = this;
+		gameObject.SetActive(false);
+	}
+
+	public static void Show(List<OvermapNode> overmapNodeList, List<IOvermapBattleable> overmapBattleableList) {
+		instance.Show_Instance(overmapNodeList, overmapBattleableList);
+	}
+
+	private void Show_Instance(List<OvermapNode> overmapNodeList, List<IOvermapBattleable> overmapBattleableList) {
+		OvermapControls.isEnabled = false;
+		Transform entries = transform.Find("Entries");
+		MyUtils.DestroyChildren(entries);
+
+		List<string> labelList = new List<string>();
+		List<MyUtils.DelVoid> clickList = new List<MyUtils.DelVoid>();
+		foreach (OvermapNode overmapNode in overmapNodeList) {
+			labelList.Add(("" + overmapNode.type).ToUpper() + (overmapNode.IsEnemy() ? " (ENEMY)" : "") + ": " + overmapNode.GetArmy().soldierAmount + " soldiers");
+			clickList.Add(() => Click_Node(overmapNode));
+		}
+		foreach (IOvermapBattleable overmapBattleable in overmapBattleableList) {
+			labelList.Add(GetName(overmapBattleable).ToUpper() + (overmapBattleable.IsEnemy() ? " (ENEMY)" : "") + ": " + overmapBattleable.GetArmy().soldierAmount + " soldiers");
+			clickList.Add(() => Click_Battleable(overmapBattleable));
+		}
+
+		cursorMenu = new CursorMenu();
+		int count = labelList.Count;
+		for (int i = 0; i < count; i++) {
+			Transform entry = Instantiate(pfEntry, entries);
+			entry.name = "Entry_" + i;
+			entry.gameObject.SetActive(true);
+			entry.Find("Text").GetComponent<Text>().text = labelList[i];
+			GameObject background = entry.Find("Background").gameObject;
+			cursorMenu.AddCursorAction(i, (i + count - 1) % count, (i + 1) % count, -1, -1, () => background.SetActive(false), () => background.SetActive(true), clickList[i]);
+		}
+		cursorMenu.SetupDirections();
+		cursorMenu.SelectFirstAction();
+		gameObject.SetActive(true);
+	}
+
+	/// <summary>
+	/// A readable name for a unit on the overmap.
+	/// </summary>
+	public static string GetName(IOvermapBattleable overmapBattleable) {
+		if (overmapBattleable is Overmap_Hero) return "Knight " + (overmapBattleable as Overmap_Hero).GetName();
+		if (overmapBattleable is Overmap_Building) return Overmap_Building.GetName((overmapBattleable as Overmap_Building).type);
+		if (overmapBattleable is Overmap_Convoy) return "Convoy";
+		if (overmapBattleable is Overmap_Roamer) return "Roamers";
+		return "Garrison";
+	}
+
+	private void Update() {
+		cursorMenu.Update();
+		if (InputHandler.GetButtonDown(InputHandler.ButtonAction.Menu_Back)) {
+			gameObject.SetActive(false);
+			OvermapControls.isEnabled = true;
+		}
+	}
+
+	/// <summary>
+	/// As OvermapHandler does for one node alone: a friendly node is visited, an enemy node attacked,
+	/// joining the battle already fought there.
+	/// </summary>
+	private void Click_Node(OvermapNode overmapNode) {
+		gameObject.SetActive(false);
+		if (!overmapNode.IsEnemy()) {
+			Sound_Manager.PlaySound(Sound.Open_Map);
+			Window_NodeInfo.Show(overmapNode);
+			return;
+		}
+		Overmap_Battle overmapBattle = Overmap_Battle.GetBattleWithNode(overmapNode);
+		List<Army> attackerArmyList;
+		List<Army> defenderArmyList;
+		OvermapNode battleLocationOvermapNode;
+		if (overmapBattle != null) {
+			attackerArmyList = overmapBattle.GetFriendlyArmies();
+			attackerArmyList.Add(GameState.playerInfo.army);
+			defenderArmyList = overmapBattle.GetEnemyArmies();
+			battleLocationOvermapNode = overmapBattle.battleLocationOvermapNode;
+		} else {
+			attackerArmyList = new List<Army>() { GameState.playerInfo.army };
+			defenderArmyList = new List<Army>() { overmapNode.GetArmy() };
+			battleLocationOvermapNode = overmapNode;
+		}
+		OvermapWindow_Battle.Show(battleLocationOvermapNode, attackerArmyList, defenderArmyList, overmapNode.region, false);
+	}
+
+	/// <summary>
+	/// As OvermapHandler does for one unit alone: the player's own building shows its info, any other
+	/// unit is fought on a node generated where it stands, or in the battle it is already in.
+	/// </summary>
+	private void Click_Battleable(IOvermapBattleable battleableOvermapUnit) {
+		gameObject.SetActive(false);
+		if (battleableOvermapUnit is Overmap_Building && !battleableOvermapUnit.IsEnemy()) {
+			Window_BuildingInfo.Show(battleableOvermapUnit as Overmap_Building);
+			return;
+		}
+		Overmap_Battle overmapBattle = Overmap_Battle.GetBattleWithUnit(battleableOvermapUnit);
+		List<Army> attackerArmyList;
+		List<Army> defenderArmyList;
+		OvermapNode battleLocationOvermapNode;
+		if (overmapBattle != null) {
+			attackerArmyList = overmapBattle.GetFriendlyArmies();
+			attackerArmyList.Add(GameState.playerInfo.army);
+			defenderArmyList = overmapBattle.GetEnemyArmies();
+			battleLocationOvermapNode = overmapBattle.battleLocationOvermapNode;
+		} else {
+			attackerArmyList = new List<Army>() { GameState.playerInfo.army };
+			defenderArmyList = new List<Army>() { battleableOvermapUnit.GetArmy() };
+			if (battleableOvermapUnit is Overmap_Roamer || battleableOvermapUnit is Overmap_Hero || battleableOvermapUnit is Overmap_Building) {
+				battleLocationOvermapNode = Overmap.GenerateWildernessNode((IOvermapUnit)battleableOvermapUnit);
+			} else {
+				battleLocationOvermapNode = Overmap.GenerateConvoyNode((IOvermapUnit)battleableOvermapUnit);
+			}
+		}
+		Region battleLocationOvermapNodeRegion = Region.GetRegionWithPosition(battleableOvermapUnit.GetPosition());
+		OvermapWindow_Battle.Show(battleLocationOvermapNode, attackerArmyList, defenderArmyList, battleLocationOvermapNodeRegion, false);
+	}
+}
