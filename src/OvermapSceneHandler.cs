@@ -33,15 +33,23 @@ public class OvermapSceneHandler : MonoBehaviour {
 			newGame = false;
 			Overmap.Init(gameMode);
 			Overmap.SpawnInitialHeroes(Overmap.map);
-			Debug.Log("New campaign: " + Overmap.regionList.Count + " regions, " + Overmap.nodeList.Count + " nodes, hideout at " + Overmap.overmapNodePlayerHideout.position
-				+ ", the player's knight at " + Overmap.overmapPlayer.position + ", " + Overmap.roamerList.Count + " roamers, " + (Overmap.heroList.Count - 1) + " knights");
-		} else if (!load) {
+			LogCampaign("New campaign");
+		} else if (load) {
+			load = false;
+			SaveLoad.Load(Save_Load_Handler.continueSave);
+			LogCampaign("Loaded campaign");
+		} else {
 			// Back from a battle.
 			Overmap.LoadedOvermap();
 		}
 		OvermapBuilder.Build_Walls(Overmap.map);
 		activeBuilding = null;
 		OvermapControls.isEnabled = true;
+	}
+
+	private void LogCampaign(string what) {
+		Debug.Log(what + ": " + Overmap.regionList.Count + " regions, " + Overmap.nodeList.Count + " nodes, hideout at " + Overmap.overmapNodePlayerHideout.position
+			+ ", the player's knight at " + Overmap.overmapPlayer.position + ", " + Overmap.roamerList.Count + " roamers, " + (Overmap.heroList.Count - 1) + " knights");
 	}
 
 	private void Update() {

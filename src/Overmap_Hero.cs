@@ -33,6 +33,7 @@ public class Overmap_Hero : IOvermapBattleable, IOvermapUnit {
 		this.position = position;
 		this.army = army;
 		this.skeleton = skeleton;
+		maxSoldierAmount = army.soldierAmount;
 		isPlayer = true;
 		isEnemy = false;
 	}

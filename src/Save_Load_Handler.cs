@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
@@ -22,17 +23,29 @@ public static class Save_Load_Handler {
 	/// Reads the most recent save, for the Overmap scene to load.
 	/// </summary>
 	public static void Continue() {
-		string file = GetMostRecentSave();
-		Debug.Log("Continue: " + file);
+		Load(GetMostRecentSave());
+	}
+
+	/// <summary>
+	/// Reads a save, for the Overmap scene to load.
+	/// </summary>
+	public static void Load(string file) {
+		Debug.Log("Load: " + file);
 		continueSave = File.ReadAllText(file);
 	}
 
+	/// <summary>
+	/// The save files, the most recent first.
+	/// </summary>
+	public static List<FileInfo> GetSaveList() {
+		List<FileInfo> saveList = new List<FileInfo>(new DirectoryInfo(SAVE_LOC).GetFiles("*.sav"));
+		saveList.Sort((a, b) => b.LastWriteTime.CompareTo(a.LastWriteTime));
+		return saveList;
+	}
+
 	private static string GetMostRecentSave() {
-		FileInfo mostRecent = null;
-		foreach (FileInfo fileInfo in new DirectoryInfo(SAVE_LOC).GetFiles("*.sav")) {
-			if (mostRecent == null || fileInfo.LastWriteTime > mostRecent.LastWriteTime) mostRecent = fileInfo;
-		}
-		return mostRecent == null ? null : mostRecent.FullName;
+		List<FileInfo> saveList = GetSaveList();
+		return saveList.Count == 0 ? null : saveList[0].FullName;
 	}
 
 	/// <summary>

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The MainMenu scene: MainMenuHandler with its Main, Play, GameMode, Options and Credits windows.
+/// The MainMenu scene: MainMenuHandler with its Main, Play, GameMode, LoadGame, Options and Credits windows.
 /// </summary>
 public static class Scene_MainMenu {
 
@@ -28,6 +28,12 @@ public static class Scene_MainMenu {
 		SceneUI.Entry(gameMode.transform, "Campaign", "CAMPAIGN");
 		SceneUI.Entry(gameMode.transform, "NewGamePlus", "NEW GAME+");
 		gameMode.AddComponent<Window_GameMode>();
+
+		GameObject loadGame = SceneUI.Panel(root, "Window_LoadGame", false);
+		SceneUI.Panel(loadGame.transform, "Entries");
+		GameObject entry = SceneUI.Entry(loadGame.transform, "EntryTemplate");
+		entry.SetActive(false);
+		loadGame.AddComponent<Window_LoadGame>().pfEntry = entry.transform;
 
 		SceneUI.OptionsWindow(root);
 

@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using System.IO;
+using Xunit;
+
+/// <summary>
+/// The overmap's buildings, its menu, and saving a campaign that Continue and Load Game bring back.
+/// </summary>
+public class CampaignTests {
+
+	private const string NewCampaign = "frames 5\npress Space\npress Space\nframes 2\npress Space\nframes 3\n";
+	// Beside the hideout, a mine: 1000 gold less 150.
+	private const string MineByTheHideout = NewCampaign + "hold DownArrow 20\npress Delete\npress RightArrow\npress Space\nframes 1\n";
+
+	[Fact]
+	public void BuildingsCostGoldAreRefusedTooCloseOrTooPoorAndTheMineWorks() {
+		string script = MineByTheHideout + "press Delete\npress RightArrow\npress Space\nframes 1\nscreen\npress Z\n"
+			+ "press Delete\npress UpArrow\npress Space\nframes 1\npress Delete\npress LeftArrow\npress Space\nframes 1\n"
+			+ "hold LeftArrow 400\npress Delete\npress UpArrow\npress Space\nframes 1\npress Delete\npress RightArrow\npress Space\nframes 1\nscreen\npress Z\n"
+			+ "press Backspace\nframes 1\nscreen\npress Z\nhold F 700\npress Backspace\nframes 1\nscreen\n";
+		List<string> screens = GameRun.Screens(GameRun.Run(script, GameRun.NewDataFolder()));
+		Assert.Contains("Window_OvermapBuilding/Warning [Text] CANNOT BUILD\\nTOO CLOSE TO ANOTHER MINE", screens[0]);
+		Assert.Contains("Window_OvermapBuilding/Warning [Text] NOT ENOUGH GOLD", screens[1]);
+		// 1000 - 150 - 300 - 200 - 300, and the mine's 10 gold every 5 s of overmap time.
+		Assert.Contains("Window_PlayerUpgrades_2/Gold [Text] Gold: 60", screens[2]);
+		Assert.Contains("Window_PlayerUpgrades_2/Gold [Text] Gold: 150", screens[3]);
+	}
+
+	[Fact]
+	public void TheMenuSavesAsksBeforeQuittingAndOpensTheOptions() {
+		string gameData = GameRun.NewDataFolder();
+		string script = NewCampaign + "press Escape\npress DownArrow\npress Space\nframes 1\nscreen\npress Z\n"
+			+ "press Escape\npress UpArrow\npress Space\nframes 1\nscreen\npress Space\npress Backspace\nframes 1\nscreen\npress Z\n"
+			+ "press Escape\npress DownArrow\npress DownArrow\npress Space\npress LeftArrow\npress Z\nframes 1\nscreen\npress Z\n"
+			+ "press Escape\npress UpArrow\npress Space\npress UpArrow\npress Space\nframes 2\nscreen\n";
+		List<string> screens = GameRun.Screens(GameRun.Run(script, gameData));
+		Assert.Contains("Window_InfoDialog/Text [Text] Game saved...", screens[0]);
+		Assert.Single(Directory.GetFiles(Path.Combine(gameData, "Saves"), "*.sav"));
+		Assert.Contains("Window_QuestionDialog/No/Background [Image]", screens[1]);
+		Assert.Contains("Window_PlayerUpgrades_2", screens[2]);
+		Assert.Contains("Window_OvermapMenu/Label_Menu [Text] MENU", screens[3]);
+		Assert.Contains("MasterVolume=i:4", File.ReadAllText(Path.Combine(gameData, "PlayerPrefs.txt")));
+		Assert.Contains("MainMenu/Window_Main/Play/Text", screens[4]);
+	}
+
+	[Fact]
+	public void ContinueAndLoadGameBringBackTheSavedCampaign() {
+		string gameData = GameRun.NewDataFolder();
+		GameRun.Run(MineByTheHideout + "press Escape\npress DownArrow\npress Space\nframes 1\npress Z\n", gameData);
+
+		string output = GameRun.Run("frames 5\npress Space\nscreen\npress Space\nframes 3\npress Space\nframes 1\nscreen\npress Z\npress Backspace\nframes 1\nscreen\n", gameData);
+		List<string> screens = GameRun.Screens(output);
+		Assert.Contains("Window_Play/Continue/Text [Text] CONTINUE\n", screens[0]);
+		Assert.Contains("Window_Play/Continue/Background [Image]", screens[0]);
+		Assert.Contains("Loaded campaign: 33 regions, 100 nodes, hideout at (744.5, 32.8), the player's knight at (744.5, 48.5), 99 roamers, 20 knights", output);
+		Assert.Contains("Window_MultipleActions/Entries/Entry_1/Text [Text] MINE: 10 soldiers", screens[1]);
+		Assert.Contains("Window_PlayerUpgrades_2/Gold [Text] Gold: 850", screens[2]);
+
+		output = GameRun.Run("frames 5\npress Space\npress DownArrow\npress DownArrow\npress Space\nframes 1\nscreen\npress Space\nframes 3\n", gameData);
+		Assert.Matches("Window_LoadGame/Entries/Entry_0/Text \\[Text\\] Campaign_\\d{8}_\\d{6}\n", GameRun.Screens(output)[0]);
+		Assert.Contains("Loaded campaign: 33 regions, 100 nodes", output);
+	}
+}
