@@ -8,4 +8,11 @@ public class Army {
 	public Army(int soldierAmount) {
 		this.soldierAmount = soldierAmount;
 	}
+
+	/// <summary>
+	/// The survivors of a battle go back into the army.
+	/// </summary>
+	public void ReplenishSoldierAmount(int aliveAmount) {
+		soldierAmount += aliveAmount;
+	}
 }

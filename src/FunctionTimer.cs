@@ -20,7 +20,7 @@ public class FunctionTimer {
 
 	private static void Update_Static() {
 		foreach (FunctionTimer functionTimer in timerList.ToArray()) {
-			functionTimer.timer -= Time.deltaTime;
+			functionTimer.timer -= functionTimer.useUnscaledDeltaTime ? Time.unscaledDeltaTime : Time.deltaTime;
 			if (functionTimer.timer <= 0f) {
 				timerList.Remove(functionTimer);
 				functionTimer.action();
@@ -29,9 +29,25 @@ public class FunctionTimer {
 	}
 
 	public static FunctionTimer NewTimer(MyUtils.DelVoid action, float timer) {
-		FunctionTimer functionTimer = new FunctionTimer(action, timer);
+		return NewTimer(action, timer, string.Empty, false, false);
+	}
+
+	public static FunctionTimer NewTimer(MyUtils.DelVoid action, float timer, bool useUnscaledDeltaTime) {
+		return NewTimer(action, timer, string.Empty, useUnscaledDeltaTime, false);
+	}
+
+	/// <summary>
+	/// A named timer; with stopAllWithSameName the pending timers of that name are dropped first.
+	/// </summary>
+	public static FunctionTimer NewTimer(MyUtils.DelVoid action, float timer, string name, bool useUnscaledDeltaTime, bool stopAllWithSameName) {
+		if (stopAllWithSameName) StopAllTimer(name);
+		FunctionTimer functionTimer = new FunctionTimer(action, timer) { name = name, useUnscaledDeltaTime = useUnscaledDeltaTime };
 		timerList.Add(functionTimer);
 		return functionTimer;
+	}
+
+	public static void StopAllTimer(string name) {
+		timerList.RemoveAll(functionTimer => functionTimer.name == name);
 	}
 
 	/// <summary>
@@ -43,6 +59,8 @@ public class FunctionTimer {
 
 	private MyUtils.DelVoid action;
 	private float timer;
+	private string name;
+	private bool useUnscaledDeltaTime;
 
 	private FunctionTimer(MyUtils.DelVoid action, float timer) {
 		this.action = action;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -41,6 +42,26 @@ public static class GameState {
 		public Army GetArmy() {
 			return army;
 		}
+		public int experience;
+
+		/// <summary>
+		/// The battle camera's default zoom (GameHandler eases to it; Hero_Intro zooms to 50).
+		/// </summary>
+		public float GetCameraOrthographicSize() {
+			return 100f;
+		}
+
+		/// <summary>
+		/// Battle experience (MapResults.CalculatePlayerExperience); 100 + 50 per level reaches the next level.
+		/// </summary>
+		public void AddExperience(int xp) {
+			experience += xp;
+			while (experience >= 100 + 50 * level) {
+				experience -= 100 + 50 * level;
+				level++;
+				Debug.Log("Player Level Up: " + level);
+			}
+		}
 	}
 
 	/// <summary>
@@ -79,6 +100,7 @@ public static class GameState {
 			"" + playerInfo.level,
 			MyUtils.Save_Float(overmapUpgrades.speed),
 			saveName,
+			"" + playerInfo.experience,
 		};
 		return string.Join("#GAMESTATE#", save);
 	}
@@ -98,6 +120,7 @@ public static class GameState {
 		overmapUpgrades = new OvermapUpgrades();
 		overmapUpgrades.speed = MyUtils.Load_Float(content[4]);
 		saveName = content[5];
+		playerInfo.experience = int.Parse(content[6]);
 		SaveLoad.LinkReferences += () => {
 			playerInfo.overmapHero = Overmap.overmapPlayer;
 			playerInfo.army = Overmap.overmapPlayer.GetArmy();
@@ -148,6 +171,144 @@ public static class GameState {
 
 	public static int GetMaxSkinColorCount() {
 		return skinColorArr.Length;
+	}
+
+	/// <summary>
+	/// One of the player's squads in battle: the button that commands it and its units' icon colour.
+	/// </summary>
+	public class SquadInfo {
+		public Player.GamepadButton gamepadButton;
+		public Color squadColor;
+
+		public SquadInfo(Player.GamepadButton gamepadButton, Color squadColor) {
+			this.gamepadButton = gamepadButton;
+			this.squadColor = squadColor;
+		}
+	}
+
+	// The player's squads, one per command button; GameHandler.Awake makes a Squad of each.
+	public static List<SquadInfo> playerSquadList = new List<SquadInfo>() {
+		new SquadInfo(Player.GamepadButton.X, MyUtils.GetColor255(0, 149, 255, 255)),
+		new SquadInfo(Player.GamepadButton.Y, MyUtils.GetColor255(255, 200, 0, 255)),
+	};
+
+	/// <summary>
+	/// GameHandler.Start: the battle is set up. GameHandler.Awake turns autosave on just before (the
+	/// menus turn it off while a campaign is started or loaded), so the campaign is saved as it stood
+	/// when the battle began.
+	/// </summary>
+	public static void GameScene_Loaded() {
+		if (autosave) SaveLoad.Save(null);
+	}
+
+	/// <summary>
+	/// The player's combos, known by the player's level.
+	/// </summary>
+	public static ComboInfo comboInfo = new ComboInfo();
+
+	/// <summary>
+	/// The combo table: each combo's four buttons, its cost in specials bars, the player level it is
+	/// known from and its effect values (read as float[] by the combo that runs).
+	/// </summary>
+	public class ComboInfo {
+
+		/// <summary>
+		/// Layouts: Spike [0] reach. Whirlwind [0] radius, [1] hits. Healing [0] health.
+		/// Inspire [0] radius, [1] knights' health. Shield: none. Flurry [0] reach, [1] hits, [2] cone
+		/// angle. Earthshatter [0] radius, [1] push. Refresh [0] dash recharge multiplier, [1] duration.
+		/// Bolt [0] travel distance, [1] size, [2] target cap, [3] building damage. SuperSelf [0] duration.
+		/// SuperSlash [0] radius, [1] most targets.
+		/// </summary>
+		public object GetEffect(Player.Combo combo) {
+			switch (combo) {
+			default:
+			case Player.Combo.Spike: return new float[] { 25f };
+			case Player.Combo.Whirlwind: return new float[] { 30f, 1f };
+			case Player.Combo.Healing: return new float[] { 40f };
+			case Player.Combo.Inspire: return new float[] { 80f, 30f };
+			case Player.Combo.Shield: return new float[] { };
+			case Player.Combo.Flurry: return new float[] { 40f, 3f, 120f };
+			case Player.Combo.Earthshatter: return new float[] { 50f, 20f };
+			case Player.Combo.Refresh: return new float[] { 4f, 8f };
+			case Player.Combo.Bolt: return new float[] { 300f, 1.5f, 10f, 30f };
+			case Player.Combo.SuperSelf: return new float[] { 6f };
+			case Player.Combo.SuperSlash: return new float[] { 150f, 20f };
+			}
+		}
+
+		/// <summary>
+		/// In Player.Combo order; Spike (all Y, the tutorial's) is known from the start.
+		/// </summary>
+		public System.Collections.Generic.IEnumerable<Player.Combo> GetKnownCombos() {
+			System.Collections.Generic.List<Player.Combo> list = new System.Collections.Generic.List<Player.Combo>();
+			foreach (Player.Combo combo in System.Enum.GetValues(typeof(Player.Combo))) {
+				if (GetLevelRequired(combo) <= playerInfo.level) list.Add(combo);
+			}
+			return list;
+		}
+
+		private static int GetLevelRequired(Player.Combo combo) {
+			switch (combo) {
+			default:
+			case Player.Combo.Spike: return 0;
+			case Player.Combo.Whirlwind: return 1;
+			case Player.Combo.Healing: return 2;
+			case Player.Combo.Shield: return 3;
+			case Player.Combo.Flurry: return 4;
+			case Player.Combo.Bolt: return 5;
+			case Player.Combo.Inspire: return 6;
+			case Player.Combo.Earthshatter: return 7;
+			case Player.Combo.Refresh: return 8;
+			case Player.Combo.SuperSelf: return 10;
+			case Player.Combo.SuperSlash: return 12;
+			}
+		}
+
+		public static string GetComboText(Player.Combo combo) {
+			return Localization.GetString(MyUtils.GetEnumFromString<Localization.Key>("Combo_" + combo));
+		}
+
+		public static int GetComboBarCost(Player.Combo combo) {
+			switch (combo) {
+			default:
+			case Player.Combo.Spike:
+			case Player.Combo.Whirlwind:
+			case Player.Combo.Refresh:
+				return 1;
+			case Player.Combo.Healing:
+			case Player.Combo.Inspire:
+			case Player.Combo.Shield:
+			case Player.Combo.Flurry:
+			case Player.Combo.Bolt:
+				return 2;
+			case Player.Combo.Earthshatter:
+			case Player.Combo.SuperSelf:
+				return 3;
+			case Player.Combo.SuperSlash:
+				return 4;
+			}
+		}
+
+		/// <summary>
+		/// Always four buttons (the combo window matches exactly four).
+		/// </summary>
+		public static Player.GamepadButton[] GetComboButtons(Player.Combo combo) {
+			Player.GamepadButton X = Player.GamepadButton.X, Y = Player.GamepadButton.Y, A = Player.GamepadButton.A, B = Player.GamepadButton.B;
+			switch (combo) {
+			default:
+			case Player.Combo.Spike: return new Player.GamepadButton[] { Y, Y, Y, Y };
+			case Player.Combo.Whirlwind: return new Player.GamepadButton[] { X, Y, X, Y };
+			case Player.Combo.Healing: return new Player.GamepadButton[] { A, B, A, B };
+			case Player.Combo.Inspire: return new Player.GamepadButton[] { A, A, B, B };
+			case Player.Combo.Shield: return new Player.GamepadButton[] { B, B, B, B };
+			case Player.Combo.Flurry: return new Player.GamepadButton[] { X, X, Y, Y };
+			case Player.Combo.Earthshatter: return new Player.GamepadButton[] { Y, Y, X, X };
+			case Player.Combo.Refresh: return new Player.GamepadButton[] { A, A, A, A };
+			case Player.Combo.Bolt: return new Player.GamepadButton[] { Y, X, X, Y };
+			case Player.Combo.SuperSelf: return new Player.GamepadButton[] { X, Y, A, B };
+			case Player.Combo.SuperSlash: return new Player.GamepadButton[] { B, A, Y, X };
+			}
+		}
 	}
 
 	#region Skeleton

@@ -22,8 +22,56 @@ public static class GameState_Stats {
 	}
 
 	private static Dictionary<Type, int> statsDic;
+	// Battles won and lost in each environment.
+	private static Dictionary<OvermapNode.Environment, int> environmentWonDic;
+	private static Dictionary<OvermapNode.Environment, int> environmentLostDic;
+	// Kills of the running battle, for the leaderboard.
+	private static int battleKills;
 
 	public static void Init() {
 		statsDic = new Dictionary<Type, int>();
+		environmentWonDic = new Dictionary<OvermapNode.Environment, int>();
+		environmentLostDic = new Dictionary<OvermapNode.Environment, int>();
+		battleKills = 0;
+	}
+
+	/// <summary>
+	/// Kills, wins, losses and regions taken also go to the Steam stats.
+	/// </summary>
+	public static void AddStats(Type type) {
+		int amount;
+		statsDic.TryGetValue(type, out amount);
+		statsDic[type] = amount + 1;
+		switch (type) {
+		case Type.Manual_Kill:
+		case Type.ComboKills:
+			battleKills++;
+			Steamworks_Stats.TriggerStats(Steamworks_Stats.Stat.UnitKilled);
+			break;
+		case Type.BattleWon:
+			Steamworks_Stats.TriggerStats(Steamworks_Stats.Stat.BattleWon);
+			break;
+		case Type.BattleLost:
+			Steamworks_Stats.TriggerStats(Steamworks_Stats.Stat.BattleLost);
+			break;
+		case Type.RegionTaken:
+			Steamworks_Stats.TriggerStats(Steamworks_Stats.Stat.RegionTaken);
+			break;
+		}
+	}
+
+	public static void AddStatsEnvironment(OvermapNode.Environment environment, bool won) {
+		Dictionary<OvermapNode.Environment, int> dic = won ? environmentWonDic : environmentLostDic;
+		int amount;
+		dic.TryGetValue(environment, out amount);
+		dic[environment] = amount + 1;
+	}
+
+	/// <summary>
+	/// The battle's kills go to the leaderboard; the next battle counts from zero.
+	/// </summary>
+	public static void BattleOver() {
+		Steamworks_Stats.UploadLeaderboardScores(Steamworks_Stats.Leaderboard.MostKillsSingleBattle, battleKills);
+		battleKills = 0;
 	}
 }

@@ -17,6 +17,7 @@ public class Hero_ActionInfo {
 		Earthshatter,
 		ThrowTraps,
 		Passive_RiposteWrongButton,
+		Dash,
 	}
 
 	public Type type;
@@ -73,6 +74,7 @@ public class Hero_ActionInfo {
 		default:
 			// Passive skills are always on.
 			return 0f;
+		case Type.Dash: return 4f;
 		case Type.FovAttack: return 6f;
 		case Type.ThrowTraps: return 12f;
 		case Type.Mortars: return 15f;
@@ -102,6 +104,24 @@ public class Hero_ActionInfo {
 
 	public void ActionSpawned(Hero_Action action) {
 		nextUseTime = Time.time + cooldown;
+	}
+
+	/// <summary>
+	/// Localization keys Skill_<Type> and Skill_<Type>_Desc.
+	/// </summary>
+	public static string GetName(Type type) {
+		return Localization.GetString(MyUtils.GetEnumFromString<Localization.Key>("Skill_" + type));
+	}
+
+	public static string GetDescription(Type type) {
+		return Localization.GetString(MyUtils.GetEnumFromString<Localization.Key>("Skill_" + type + "_Desc"));
+	}
+
+	/// <summary>
+	/// Dash is not listed among a knight's skills in battle.
+	/// </summary>
+	public static bool ShowTypeInGameSceneHeroWindow(Type type) {
+		return type != Type.Dash;
 	}
 
 	public static string Save_Static(Hero_ActionInfo single) {

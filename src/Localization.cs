@@ -30,6 +30,11 @@ public static class Localization {
 		KnownCombos, Combo_Spike, Combo_Whirlwind, Combo_Healing, Combo_Inspire, Combo_Shield, Combo_Flurry,
 		Combo_Earthshatter, Combo_Refresh, Combo_Bolt, Combo_SuperSelf, Combo_SuperSlash,
 		Perfect, Correct, Wrong, Timeout,
+		Skill_FovAttack, Skill_FovAttack_Desc, Skill_Inspire, Skill_Inspire_Desc, Skill_Healing, Skill_Healing_Desc,
+		Skill_Passive_Regeneration, Skill_Passive_Regeneration_Desc, Skill_Passive_ArrowDeflect, Skill_Passive_ArrowDeflect_Desc,
+		Skill_Mortars, Skill_Mortars_Desc, Skill_Passive_UnitRandomHealthButtons, Skill_Passive_UnitRandomHealthButtons_Desc,
+		Skill_Earthshatter, Skill_Earthshatter_Desc, Skill_ThrowTraps, Skill_ThrowTraps_Desc,
+		Skill_Passive_RiposteWrongButton, Skill_Passive_RiposteWrongButton_Desc, Skill_Dash, Skill_Dash_Desc,
 	}
 
 	// Relabel callbacks, run after every ChangeLanguage. Subscribers never unsubscribe.

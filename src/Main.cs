@@ -12,6 +12,7 @@ public static class Program {
 		EngineHost.RegisterScene("MainMenu", Scene_MainMenu.Build);
 		EngineHost.RegisterScene("NewGameSettings", Scene_NewGameSettings.Build);
 		EngineHost.RegisterScene("Overmap", Scene_Overmap.Build);
+		EngineHost.RegisterScene("GameScene", Scene_GameScene.Build);
 		// Script execution order: the creator's Update drives input and timers before the scenes' scripts.
 		EngineHost.SetExecutionOrder(typeof(Dont_Destroy_Creator), -100);
 		EngineHost.LoadSceneNow("ControllerRecommended");

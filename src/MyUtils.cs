@@ -138,6 +138,22 @@ public static class MyUtils {
 		return new Color(color.r * tint.r, color.g * tint.g, color.b * tint.b, color.a);
 	}
 
+	public static Vector3 GetRandomDir() {
+		return new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f)).normalized;
+	}
+
+	/// <summary>
+	/// The vector's direction in degrees, 0 to 360, counter-clockwise from +x.
+	/// </summary>
+	public static float GetAngleFromVector(Vector3 dir) {
+		float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
+		return angle < 0 ? angle + 360 : angle;
+	}
+
+	public static Vector3 ApplyRotationToVector(Vector3 vec, float angle) {
+		return Quaternion.Euler(0, 0, angle) * vec;
+	}
+
 	public static string[] SplitString(string str, string separator) {
 		return str.Split(new string[] { separator }, StringSplitOptions.None);
 	}

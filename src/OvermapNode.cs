@@ -13,13 +13,18 @@ public class OvermapNode : IOvermapBattleable {
 
 	public enum Type { Hideout, Castle, Village, Outpost, Wilderness, Convoy }
 
-	public enum NodeMap { Wilderness_1, Convoy_1 }
+	/// <summary>
+	/// The battle map of a node; Wilderness_1 is the small wilderness map.
+	/// </summary>
+	public enum NodeMap { Wilderness_1, Convoy_1, Wilderness_Small, Wilderness_Medium, Wilderness_Large, Village_1, Outpost_1, Castle_1 }
 
 	public enum Environment { Grass, Desert, Volcano }
 
 	private const float REGROW_TIME = 10f;
 	private const float SEND_TIME = 60f;
 	private const int ROAMER_MAX = 3;
+	// Soldiers of one side on the battlefield at once.
+	private const int UNITS_MAX_AT_ONCE = 30;
 
 	public Vector2 position;
 	public Type type;
@@ -37,6 +42,19 @@ public class OvermapNode : IOvermapBattleable {
 	// A castle's roamers; each roamer adds itself.
 	public List<Overmap_Roamer> roamerList;
 
+	// The battle map, filled by SetupNodeMap from the map prefab's MapInfo markers.
+	public NodeMap nodeMap;
+	public Transform mapPrefab;
+	public Vector2 mapAreasMin;
+	public Vector2 mapAreasMax;
+	public Vector3 playerStartPosition_Attack;
+	public Vector3 playerStartPosition_Defend;
+	public List<CapturePoint.Info> capturePointInfoList;
+	public Headquarters.Info hqInfoAttacker;
+	public Headquarters.Info hqInfoDefender;
+	// Knights stationed at the node; they fight for its owner.
+	public List<Hero_Info> nodeHeroList;
+
 	private int goldAmount;
 	private bool isDead;
 	// Set for nodes of the map (and the hideout); battle nodes generated around units stay false.
@@ -47,6 +65,7 @@ public class OvermapNode : IOvermapBattleable {
 	public OvermapNode() {
 		heroRecruitInfoList = new List<Hero_Recruit_Info>();
 		roamerList = new List<Overmap_Roamer>();
+		nodeHeroList = new List<Hero_Info>();
 	}
 
 	public void SetOvermapNodeInfo(OvermapNode_Info overmapNodeInfo) {
@@ -61,9 +80,45 @@ public class OvermapNode : IOvermapBattleable {
 	}
 
 	/// <summary>
-	/// The battle map is chosen in GameScene, which comes in with GameHandler.cs.
+	/// Reads the battle map's data from the MapInfo markers of its prefab: AreaMin and AreaMax (the map's
+	/// corners), PlayerStart_Attack and PlayerStart_Defend, HQ_Attacker and HQ_Defender, and the capture
+	/// points, one child each of CapturePoints_Attacker and CapturePoints_Defender (the side holding it at
+	/// the start). A capture point's own children name the points that must fall before it can be taken.
 	/// </summary>
 	public void SetupNodeMap(NodeMap nodeMap) {
+		this.nodeMap = nodeMap;
+		mapPrefab = GetMapPrefab(nodeMap);
+		Transform mapInfo = mapPrefab.Find("MapInfo");
+		mapAreasMin = mapInfo.Find("AreaMin").position;
+		mapAreasMax = mapInfo.Find("AreaMax").position;
+		playerStartPosition_Attack = mapInfo.Find("PlayerStart_Attack").position;
+		playerStartPosition_Defend = mapInfo.Find("PlayerStart_Defend").position;
+		hqInfoAttacker = new Headquarters.Info(mapInfo.Find("HQ_Attacker").position);
+		hqInfoDefender = new Headquarters.Info(mapInfo.Find("HQ_Defender").position);
+		capturePointInfoList = new List<CapturePoint.Info>();
+		foreach (bool attackerOwned in new bool[] { true, false }) {
+			foreach (Transform marker in mapInfo.Find(attackerOwned ? "CapturePoints_Attacker" : "CapturePoints_Defender")) {
+				List<string> linkList = new List<string>();
+				foreach (Transform link in marker) {
+					linkList.Add(link.name);
+				}
+				capturePointInfoList.Add(new CapturePoint.Info(marker.name, marker.position, attackerOwned, linkList));
+			}
+		}
+	}
+
+	private static Transform GetMapPrefab(NodeMap nodeMap) {
+		switch (nodeMap) {
+		default:
+		case NodeMap.Wilderness_1:
+		case NodeMap.Wilderness_Small: return SpriteHolder.instance.t_pfMap_Wilderness_Small;
+		case NodeMap.Wilderness_Medium: return SpriteHolder.instance.t_pfMap_Wilderness_Medium;
+		case NodeMap.Wilderness_Large: return SpriteHolder.instance.t_pfMap_Wilderness_Large;
+		case NodeMap.Convoy_1: return SpriteHolder.instance.t_pfMap_Convoy;
+		case NodeMap.Village_1: return SpriteHolder.instance.t_pfMap_Village;
+		case NodeMap.Outpost_1: return SpriteHolder.instance.t_pfMap_Outpost;
+		case NodeMap.Castle_1: return SpriteHolder.instance.t_pfMap_Castle;
+		}
 	}
 
 	/// <summary>
@@ -217,6 +272,101 @@ public class OvermapNode : IOvermapBattleable {
 		return Overmap_Battle.GetBattleWithNode(this) == null;
 	}
 
+	/*
+	 * Battle
+	 * */
+	/// <summary>
+	/// The player attacks a node of the enemy and defends one of its own side.
+	/// </summary>
+	public bool IsAttacking() {
+		return IsEnemy();
+	}
+
+	public bool IsDefending() {
+		return !IsAttacking();
+	}
+
+	/// <summary>
+	/// The role of one side: the node's owner defends.
+	/// </summary>
+	public bool IsAttacking(bool isEnemy) {
+		return isEnemy != IsEnemy();
+	}
+
+	public bool IsDefending(bool isEnemy) {
+		return isEnemy == IsEnemy();
+	}
+
+	/// <summary>
+	/// The tutorial battle has no squads.
+	/// </summary>
+	public bool CanUsePlayerSquads() {
+		return !GameState_Tutorial.active;
+	}
+
+	public int GetUnitsMaxAtOnce(int totalSoldiers) {
+		return Mathf.Min(totalSoldiers, UNITS_MAX_AT_ONCE);
+	}
+
+	/// <summary>
+	/// The levels spawned units of the type cycle through, from index 1; index 0 is the cursor. Enemy
+	/// types go by the node's difficulty, friendly ones by the player's level (one step every 5 levels).
+	/// </summary>
+	public int[] GetUnitTypeSpawnLevelArr(Unit.Type unitType) {
+		bool isEnemyType = unitType == Unit.Type.Minion || unitType == Unit.Type.Shielder || unitType == Unit.Type.Arrow;
+		int baseLevel = isEnemyType ? difficulty : GameState.playerInfo.level / 5;
+		return new int[] { 1, GetSpawnLevel(baseLevel - 1), GetSpawnLevel(baseLevel), GetSpawnLevel(baseLevel), GetSpawnLevel(baseLevel + 1) };
+	}
+
+	// Units have levels 0 to 2.
+	private static int GetSpawnLevel(int level) {
+		return Mathf.Clamp(level, 0, 2);
+	}
+
+	public int GetAndRemoveGoldAmount() {
+		int amount = goldAmount;
+		goldAmount = 0;
+		return amount;
+	}
+
+	/// <summary>
+	/// The owner lost the battle in GameScene: a castle goes to the winners, another map node is destroyed.
+	/// Nodes generated for a battle are dropped when the overmap loads again.
+	/// </summary>
+	public void NodeRaided() {
+		if (!isMapNode) return;
+		Raided(!IsEnemy(), 0);
+	}
+
+	/// <summary>
+	/// The owner's roamers on their way here turn back.
+	/// </summary>
+	public void CancelIncomingReinforcements() {
+		CancelIncomingReinforcements(IsEnemy());
+	}
+
+	public void CancelAllIncomingReinforcements() {
+		CancelIncomingReinforcements(true);
+		CancelIncomingReinforcements(false);
+	}
+
+	private void CancelIncomingReinforcements(bool isEnemy) {
+		foreach (Overmap_Roamer overmapRoamer in Overmap.roamerList) {
+			if (overmapRoamer.GetReinforceNode() == this && overmapRoamer.IsEnemy() == isEnemy) {
+				Debug.Log("Reinforcements cancelled: " + overmapRoamer.GetArmy().soldierAmount);
+				overmapRoamer.CancelReinforceNode();
+			}
+		}
+	}
+
+	/// <summary>
+	/// The player calls for help: the nearest friendly roamer comes to this battle.
+	/// </summary>
+	public void EnablePlayerReinforcements() {
+		Overmap_Roamer overmapRoamer = Overmap.RequestRoamerReinforcements(this, false);
+		Debug.Log("Player reinforcements: " + (overmapRoamer == null ? "none in range" : overmapRoamer.GetArmy().soldierAmount + " on their way"));
+	}
+
 	public static string Save_Static(OvermapNode overmapNode) {
 		string[] save = {
 			MyUtils.Save_Float(overmapNode.position.x),
@@ -234,6 +384,7 @@ public class OvermapNode : IOvermapBattleable {
 			"" + overmapNode.difficulty,
 			"" + MyUtils.Save_Index(Overmap.regionList, overmapNode.region),
 			MyUtils.Save_List(overmapNode.heroRecruitInfoList, Hero_Recruit_Info.Save_Static, "#OVERMAPNODERECRUIT#"),
+			"" + overmapNode.nodeMap,
 		};
 		return string.Join("#OVERMAPNODE#", save);
 	}
@@ -260,6 +411,7 @@ public class OvermapNode : IOvermapBattleable {
 		overmapNode.region = MyUtils.Load_Index(Overmap.regionList, content[13]);
 		overmapNode.heroRecruitInfoList = MyUtils.Load_List(content[14], Hero_Recruit_Info.Load, "#OVERMAPNODERECRUIT#");
 		overmapNode.environment = Region.GetRegionEnvironment(overmapNode.position);
+		overmapNode.SetupNodeMap(MyUtils.GetEnumFromString<NodeMap>(content[15]));
 		return overmapNode;
 	}
 }

@@ -135,4 +135,25 @@ public class Overmap_Building : IOvermapBattleable, IOvermapUnit {
 		building.army.soldierAmount = int.Parse(content[4]);
 		return building;
 	}
+
+	/// <summary>
+	/// The nearest living building of the type whose range reaches position, or null.
+	/// </summary>
+	public static Overmap_Building GetBuildingWithRange(Vector3 position, Type type) {
+		Overmap_Building closest = null;
+		foreach (Overmap_Building building in Overmap.buildingList) {
+			if (building.type != type || building.IsDead()) continue;
+			float distance = Vector3.Distance(building.position, position);
+			if (distance >= GetRange(type)) continue;
+			if (closest == null || distance < Vector3.Distance(closest.position, position)) closest = building;
+		}
+		return closest;
+	}
+
+	/// <summary>
+	/// Buildings are built at once; a building is up until its garrison is gone.
+	/// </summary>
+	public bool IsBuilt() {
+		return !IsDead();
+	}
 }

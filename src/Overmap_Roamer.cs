@@ -132,4 +132,16 @@ public class Overmap_Roamer : IOvermapBattleable, IOvermapUnit {
 		};
 		return overmapRoamer;
 	}
+
+	public OvermapNode GetReinforceNode() {
+		return reinforceNode;
+	}
+
+	/// <summary>
+	/// The node it was going to help is lost: back to its patrol.
+	/// </summary>
+	public void CancelReinforceNode() {
+		reinforceNode = null;
+		path = null;
+	}
 }

@@ -21,6 +21,22 @@ public class SpriteHolder : MonoBehaviour {
 
 	public Sprite keyboardEmptyKey;
 
+	// Battle art and prefabs.
+	public Material m_EnemyMinionSpriteSheet;
+	public Transform t_pfEnemy_Minion_DeadBody;
+	public Transform t_pfBuilding_Tent;
+	public Transform t_pfBuilding_Tower;
+	public Transform t_pfBuilding_Flag;
+	public Transform t_pfCombo_Bolt;
+	public Transform t_pfObject_Bolt;
+	public Transform t_pfEffect_Text;
+	public Sprite s_ShieldRed;
+	public Sprite s_ShieldBlue;
+	public Sprite s_Circle;
+	public Sprite s_Tree_1_Grass, s_Tree_2_Grass, s_Tree_3_Grass;
+	public Sprite s_Tree_1_Desert, s_Tree_2_Desert, s_Tree_3_Desert;
+	public Sprite s_Tree_1_Volcano, s_Tree_2_Volcano, s_Tree_3_Volcano;
+
 	// Overmaps: the map prefabs with their Nodes, the walls, the region colour areas and border lines,
 	// one MapRegionInfo a region, and the roam areas file.
 	public Transform t_pfOvermap_Map;
@@ -36,6 +52,16 @@ public class SpriteHolder : MonoBehaviour {
 	public TextAsset mapAreas_Map_Alpha;
 	public TextAsset mapAreas_Map_Large;
 
+	// Battle maps: built when SpriteHolder is made (boot scene), because SetupNodeMap reads them while
+	// the overmap is built or loaded, before any GameScene exists.
+	public Transform t_pfMap_Wilderness_Small;   // NodeMap.Wilderness_1 and Wilderness_Small
+	public Transform t_pfMap_Wilderness_Medium;
+	public Transform t_pfMap_Wilderness_Large;
+	public Transform t_pfMap_Convoy;             // NodeMap.Convoy_1
+	public Transform t_pfMap_Village;            // NodeMap.Village_1
+	public Transform t_pfMap_Outpost;            // NodeMap.Outpost_1
+	public Transform t_pfMap_Castle;             // NodeMap.Castle_1
+
 	private static Dictionary<string, Sprite> spriteDic = new Dictionary<string, Sprite>();
 
 	private void Awake() {
@@ -44,6 +70,10 @@ public class SpriteHolder : MonoBehaviour {
 
 	public static Sprite GetSprite(InputHandler.GamepadType gamepadType, InputHandler.ButtonAction buttonAction) {
 		return GetNamedSprite(gamepadType + "_" + buttonAction);
+	}
+
+	public static Sprite GetSprite(Hero_ActionInfo.Type type) {
+		return GetNamedSprite("HeroAction_" + type);
 	}
 
 	public static Sprite GetSprite(KeyCode keyCode) {

@@ -20,6 +20,7 @@ public class Scene_ControllerRecommended : MonoBehaviour {
 			holder.heroTexture_Head = Texture2D.Blank("heroTexture_Head", 1024, 384);
 			holder.heroTexture_Eyes = Texture2D.Blank("heroTexture_Eyes", 1024, 384);
 			holder.keyboardEmptyKey = Sprite.Create(Texture2D.Blank("keyboardEmptyKey", 32, 32), new Rect(0, 0, 32, 32), new Vector2(.5f, .5f));
+			Scene_GameScene.BuildSpriteHolderContent(holder);
 			Object.DontDestroyOnLoad(spriteHolder);
 		}
 		new GameObject("Dont_Destroy_Creator").AddComponent<Dont_Destroy_Creator>();

@@ -142,8 +142,17 @@ public static class Scene_Overmap {
 		marker.transform.SetParent(nodes, false);
 		marker.transform.position = position;
 		marker.AddComponent<OvermapNode_InfoHolder>().overmapNodeInfo = new OvermapNode_Info {
-			type = type, isEnemy = isEnemy, armySoldierAmountMin = soldiersMin, armySoldierAmountMax = soldiersMax, goldAmountMin = 50, goldAmountMax = 200,
+			type = type, nodeMap = NodeMap(type), isEnemy = isEnemy, armySoldierAmountMin = soldiersMin, armySoldierAmountMax = soldiersMax, goldAmountMin = 50, goldAmountMax = 200,
 		};
+	}
+
+	private static OvermapNode.NodeMap NodeMap(OvermapNode.Type type) {
+		switch (type) {
+		case OvermapNode.Type.Village: return OvermapNode.NodeMap.Village_1;
+		case OvermapNode.Type.Outpost: return OvermapNode.NodeMap.Outpost_1;
+		case OvermapNode.Type.Castle: return OvermapNode.NodeMap.Castle_1;
+		default: return OvermapNode.NodeMap.Wilderness_1;
+		}
 	}
 
 	private static void AddWall(Transform walls, Vector2 position, Vector2 size) {

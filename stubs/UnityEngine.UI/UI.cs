@@ -22,6 +22,7 @@ namespace UnityEngine.UI {
 	public class Text : Graphic {
 		public string text = string.Empty;
 		public int fontSize = 14;
+		public Font font = new Font();
 		internal override string Describe() { return "[Text] " + text.Replace("\n", "\\n") + ColorSuffix(); }
 	}
 

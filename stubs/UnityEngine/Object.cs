@@ -95,6 +95,21 @@ namespace UnityEngine {
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type) {
+			// A RectTransform takes the place of the plain Transform, as in Unity.
+			if (type == typeof(RectTransform) && !(transform is RectTransform)) {
+				RectTransform rect = new RectTransform();
+				Transform old = transform;
+				rect.gameObject = this;
+				rect.parentValue = old.parentValue;
+				rect.localPosition = old.localPosition;
+				rect.localRotation = old.localRotation;
+				rect.localScale = old.localScale;
+				rect.children.AddRange(old.children);
+				foreach (Transform child in rect.children) child.parentValue = rect;
+				if (old.parentValue != null) old.parentValue.children[old.parentValue.children.IndexOf(old)] = rect;
+				components[0] = rect;
+				return rect;
+			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.gameObject = this;
 			c.name = name;
@@ -271,6 +286,11 @@ namespace UnityEngine {
 		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
 		public void Translate(Vector3 v) { position += v; }
+		public Vector3 InverseTransformPoint(Vector3 point) {
+			Vector3 local = Quaternion.Inverse(rotation) * (point - position);
+			Vector3 s = lossyScale;
+			return new Vector3(s.x == 0 ? 0 : local.x / s.x, s.y == 0 ? 0 : local.y / s.y, s.z == 0 ? 0 : local.z / s.z);
+		}
 		public void Rotate(Vector3 euler) { localRotation = localRotation * Quaternion.Euler(euler); }
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 
@@ -297,6 +317,8 @@ namespace UnityEngine {
 		public Vector2 pivot = new Vector2(.5f, .5f);
 		public Vector2 anchorMin = new Vector2(.5f, .5f);
 		public Vector2 anchorMax = new Vector2(.5f, .5f);
+		public Vector2 offsetMin;
+		public Vector2 offsetMax;
 		public Rect rect { get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); } }
 	}
 }

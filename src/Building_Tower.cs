@@ -1,0 +1,5 @@
+/// <summary>
+/// A watchtower of an outpost or castle.
+/// </summary>
+public class Building_Tower : Building {
+}

@@ -1,0 +1,21 @@
+/// <summary>
+/// The tutorial of the first village attack. No node of this build starts it, so Init leaves it off.
+/// </summary>
+public static class GameState_TutorialVillage {
+
+	private static bool active;
+
+	public static void Init() {
+		active = false;
+	}
+
+	public static bool IsActive() {
+		return active;
+	}
+
+	/// <summary>
+	/// Steps the running tutorial; there is none to run.
+	/// </summary>
+	public static void Update() {
+	}
+}
