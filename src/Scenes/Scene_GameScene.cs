@@ -80,6 +80,9 @@ public static class Scene_GameScene {
 		holder.s_Tree_1_Volcano = Blank("s_Tree_1_Volcano");
 		holder.s_Tree_2_Volcano = Blank("s_Tree_2_Volcano");
 		holder.s_Tree_3_Volcano = Blank("s_Tree_3_Volcano");
+		// Missing art: two blank frames of the debris a destroyed building throws.
+		Resources.Register("DebrisSmall/0", Blank("DebrisSmall_0"));
+		Resources.Register("DebrisSmall/1", Blank("DebrisSmall_1"));
 		holder.m_EnemyMinionSpriteSheet = new Material { name = "m_EnemyMinionSpriteSheet", mainTexture = Texture2D.Blank("EnemyMinionSpriteSheet", 256, 256) };
 
 		GameObject deadBody = Inactive("Enemy_Minion_DeadBody");
