@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using Xunit;
+
+/// <summary>
+/// Battles entered from the overmap: an enemy village up and to the left of the start, and a roamer
+/// of 10 soldiers waiting at a roam point up and to the right.
+/// </summary>
+public class BattleTests {
+
+	private const string NewCampaign = "frames 5\npress Space\npress Space\nframes 2\npress Space\nframes 3\n";
+	// Attack, wait for the scene, close the controls tutorial.
+	private const string Attack = "press Space\nframes 1\npress Space\nframes 60\npress Space\n";
+	private const string AttackVillage = NewCampaign + "hold UpArrow 60\nhold LeftArrow 70\n" + Attack;
+	private const string AttackRoamer = NewCampaign + "hold RightArrow 150\nhold UpArrow 120\nhold F 30\n" + Attack;
+
+	[Fact]
+	public void AVillageBattleIsBuiltAndItsHeadquartersSpawnTheArmies() {
+		string output = GameRun.Run(AttackVillage + "screen\nframes 1200\nscreen\n", GameRun.NewDataFolder());
+		Assert.Contains("Loading OvermapNode: Village, Village_1, True, (714.0, 84.0)", output);
+		List<string> screens = GameRun.Screens(output);
+		Assert.Contains("Window_Info/Reinforcements_Friendly [Text] REINFORCEMENTS: 30", screens[0]);
+		Assert.Contains("Window_Info/Reinforcements_Enemy [Text] ENEMY REINFORCEMENTS: 29", screens[0]);
+		Assert.Contains("Window_Info/Reinforcements_Friendly [Text] REINFORCEMENTS: 0", screens[1]);
+		Assert.Contains("Window_Info/Reinforcements_Enemy [Text] ENEMY REINFORCEMENTS: 0", screens[1]);
+	}
+
+	[Fact]
+	public void AWonWildernessBattleShowsItsResultsAndTheSurvivorsGoBack() {
+		string output = GameRun.Run(AttackRoamer + "frames 3000\nscreen\npress Space\nframes 5\npress Backspace\nframes 1\nscreen\n", GameRun.NewDataFolder());
+		List<string> screens = GameRun.Screens(output);
+		Assert.Contains("Loading OvermapNode: Wilderness, Wilderness_1, True", output);
+		Assert.Contains("Window_MapResults/Title [Text] VICTORY", screens[0]);
+		Assert.Contains("Window_MapResults/Experience [Text] EXPERIENCE: 100", screens[0]);
+		Assert.Contains("Window_MapResults/Survivors [Text] SURVIVORS: 29 FRIENDLIES, 0 ENEMIES", screens[0]);
+		Assert.Contains("Window_PlayerUpgrades_2/Soldiers [Text] Soldiers: 29", screens[1]);
+	}
+
+	[Fact]
+	public void StartOpensTheGameMenuAndTheLastEnemiesGetArrows() {
+		string script = AttackRoamer + "frames 60\npress Escape\nframes 1\nscreen\npress Escape\nframes 1\nscreen\nframes 750\nscreen\n";
+		List<string> screens = GameRun.Screens(GameRun.Run(script, GameRun.NewDataFolder()));
+		Assert.Contains("Window_GameMenu/Resume/Background [Image]", screens[0]);
+		Assert.Contains("Window_GameMenu/Retreat/Text [Text] RETREAT", screens[0]);
+		Assert.DoesNotContain("Window_GameMenu", screens[1]);
+		Assert.Contains("Window_ObjectiveArrow/ObjectiveArrow(Clone) [Image]", screens[2]);
+	}
+}
