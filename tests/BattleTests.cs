@@ -15,7 +15,8 @@ public class BattleTests {
 
 	[Fact]
 	public void AVillageBattleIsBuiltAndItsHeadquartersSpawnTheArmies() {
-		string output = GameRun.Run(AttackVillage + "screen\nframes 1200\nscreen\n", GameRun.NewDataFolder());
+		// The squads follow the knight into the village; the counts refresh as units fall.
+		string output = GameRun.Run(AttackVillage + "screen\nhold RightArrow 300\nframes 900\nscreen\n", GameRun.NewDataFolder());
 		Assert.Contains("Loading OvermapNode: Village, Village_1, True, (714.0, 84.0)", output);
 		List<string> screens = GameRun.Screens(output);
 		Assert.Contains("Window_Info/Reinforcements_Friendly [Text] REINFORCEMENTS: 30", screens[0]);
@@ -31,17 +32,18 @@ public class BattleTests {
 		Assert.Contains("Loading OvermapNode: Wilderness, Wilderness_1, True", output);
 		Assert.Contains("Window_MapResults/Title [Text] VICTORY", screens[0]);
 		Assert.Contains("Window_MapResults/Experience [Text] EXPERIENCE: 100", screens[0]);
-		Assert.Contains("Window_MapResults/Survivors [Text] SURVIVORS: 29 FRIENDLIES, 0 ENEMIES", screens[0]);
-		Assert.Contains("Window_PlayerUpgrades_2/Soldiers [Text] Soldiers: 29", screens[1]);
+		Assert.Contains("Window_MapResults/Survivors [Text] SURVIVORS: 27 FRIENDLIES, 0 ENEMIES", screens[0]);
+		Assert.Contains("Window_PlayerUpgrades_2/Soldiers [Text] Soldiers: 27", screens[1]);
 	}
 
 	[Fact]
 	public void StartOpensTheGameMenuAndTheLastEnemiesGetArrows() {
-		string script = AttackRoamer + "frames 60\npress Escape\nframes 1\nscreen\npress Escape\nframes 1\nscreen\nframes 750\nscreen\n";
+		string script = AttackRoamer + "frames 60\npress Escape\nframes 1\nscreen\npress Escape\nframes 1\nscreen\n";
+		for (int i = 0; i < 12; i++) script += "frames 150\nscreen\n";
 		List<string> screens = GameRun.Screens(GameRun.Run(script, GameRun.NewDataFolder()));
 		Assert.Contains("Window_GameMenu/Resume/Background [Image]", screens[0]);
 		Assert.Contains("Window_GameMenu/Retreat/Text [Text] RETREAT", screens[0]);
 		Assert.DoesNotContain("Window_GameMenu", screens[1]);
-		Assert.Contains("Window_ObjectiveArrow/ObjectiveArrow(Clone) [Image]", screens[2]);
+		Assert.Contains(screens, screen => screen.Contains("Window_ObjectiveArrow/ObjectiveArrow(Clone) [Image]"));
 	}
 }

@@ -30,6 +30,8 @@ public static class Scene_GameScene {
 
 		AstarPath astarPath = new GameObject("AstarPath").AddComponent<AstarPath>();
 		astarPath.astarData.gridGraph.collision.mask = GameHandler.layerMaskObstacles;
+		// GameHandler.BuildMap sizes the grid in nodes 20 world units apart.
+		astarPath.astarData.gridGraph.nodeSize = 20f;
 
 		GameObject player = Inactive("PlayerInstance");
 		Body(player.transform);
@@ -112,14 +114,14 @@ public static class Scene_GameScene {
 		if (pfGameHandlerFields != null) return pfGameHandlerFields;
 		GameObject holder = Inactive("GameHandlerPrefabs");
 		GameHandler fields = holder.AddComponent<GameHandler>();
-		fields.m_pfHero = UnitPrefab("Hero", typeof(Hero), typeof(UnitAnimation_Hero));
-		fields.m_pfEnemy_Minion = UnitPrefab("Enemy_Minion", typeof(Enemy_Minion), typeof(UnitAnimation_Minion));
-		fields.m_pfEnemy_Arrow = UnitPrefab("Enemy_Arrow", typeof(Enemy_Arrow), typeof(UnitAnimation_Arrow));
-		fields.m_pfEnemy_Shielder = UnitPrefab("Enemy_Shielder", typeof(Enemy_Shielder), typeof(UnitAnimation_Shielder));
-		fields.m_pfEnemy_Stunner = UnitPrefab("Enemy_Stunner", typeof(Enemy_Stunner), typeof(UnitAnimation_Stunner));
-		fields.m_pfEnemy_Cart = UnitPrefab("Enemy_Cart", typeof(Enemy_Cart), typeof(UnitAnimation_Cart));
-		fields.m_pfFriendly_Minion = UnitPrefab("Friendly_Minion", typeof(Friendly_Minion), typeof(UnitAnimation_FMinion));
-		fields.m_pfFriendly_Shielder = UnitPrefab("Friendly_Shielder", typeof(Friendly_Shielder), typeof(UnitAnimation_FShielder));
+		fields.m_pfHero = UnitPrefab("Hero", typeof(Hero), typeof(UnitAnimation_Hero), Unit.Type.Minion);
+		fields.m_pfEnemy_Minion = UnitPrefab("Enemy_Minion", typeof(Enemy_Minion), typeof(UnitAnimation_Minion), Unit.Type.Minion);
+		fields.m_pfEnemy_Arrow = UnitPrefab("Enemy_Arrow", typeof(Enemy_Arrow), typeof(UnitAnimation_Arrow), Unit.Type.Arrow);
+		fields.m_pfEnemy_Shielder = UnitPrefab("Enemy_Shielder", typeof(Enemy_Shielder), typeof(UnitAnimation_Shielder), Unit.Type.Shielder);
+		fields.m_pfEnemy_Stunner = UnitPrefab("Enemy_Stunner", typeof(Enemy_Stunner), typeof(UnitAnimation_Stunner), Unit.Type.Minion);
+		fields.m_pfEnemy_Cart = UnitPrefab("Enemy_Cart", typeof(Enemy_Cart), typeof(UnitAnimation_Cart), Unit.Type.Minion);
+		fields.m_pfFriendly_Minion = UnitPrefab("Friendly_Minion", typeof(Friendly_Minion), typeof(UnitAnimation_FMinion), Unit.Type.FMinion);
+		fields.m_pfFriendly_Shielder = UnitPrefab("Friendly_Shielder", typeof(Friendly_Shielder), typeof(UnitAnimation_FShielder), Unit.Type.FShielder);
 		fields.m_pfObject_Arrow = ObjectPrefab<Object_Arrow>("Object_Arrow");
 		fields.m_pfObject_Trap = SpritePrefab("Object_Trap");
 		fields.m_pfObject_TurretProjectile = ObjectPrefab<Object_TurretProjectile>("Object_TurretProjectile");
@@ -176,9 +178,10 @@ public static class Scene_GameScene {
 	}
 
 	/// <summary>
-	/// A unit: its script and animation on the root, its body, and the markers it shows.
+	/// A unit: its script and animation on the root, its body, and the markers it shows. The type is
+	/// the unit's inspector value, which spawning counts by.
 	/// </summary>
-	private static Transform UnitPrefab(string name, Type unit, Type animation) {
+	private static Transform UnitPrefab(string name, Type unit, Type animation, Unit.Type unitType) {
 		GameObject go = Inactive(name);
 		Body(go.transform);
 		Marker(go.transform, "Attacking", false);
@@ -187,7 +190,8 @@ public static class Scene_GameScene {
 		Marker(go.transform, "SpecialAttack", false);
 		Marker(go.transform, "SquadIcon");
 		go.AddComponent(animation);
-		go.AddComponent(unit);
+		Component component = go.AddComponent(unit);
+		if (component is Unit) ((Unit)component).type = unitType;
 		return EngineHost.Prefab(go.transform);
 	}
 
