@@ -21,6 +21,8 @@ public class MainMenuHandler : MonoBehaviour {
 	private void Awake() {
 		instance = this;
 		alreadyInit = true;
+		// Steam is up once boot has run: the options and saves kept in its cloud are read back once.
+		if (SteamManager.Initialized && !Steamworks_Cloud.isInit) Steamworks_Cloud.Init();
 		transform.Find("Window_Options").GetComponent<Window_Options>().SetBackFunc(() => ActiveWindow(WindowType.Main));
 		ActiveWindow(WindowType.Main);
 	}

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// Writes the running campaign to a save file and reads it back: the version, GameState,
+/// Writes the running campaign to a save file, and to the Steam cloud, and reads it back: the version, GameState,
 /// GameSettings and the overmap. References between loaded objects are linked once everything is
 /// loaded, through LinkReferences.
 /// </summary>
@@ -23,7 +23,9 @@ public static class SaveLoad {
 			GameSettings.Save(),
 			Overmap.Save(),
 		};
-		File.WriteAllText(Save_Load_Handler.SAVE_LOC + saveName + ".sav", string.Join("#SAVELOAD#", save));
+		string text = string.Join("#SAVELOAD#", save);
+		File.WriteAllText(Save_Load_Handler.SAVE_LOC + saveName + ".sav", text);
+		Steamworks_Cloud.Save_ByteArr(saveName + ".sav", System.Text.Encoding.ASCII.GetBytes(text));
 		Debug.Log("Saved: " + saveName);
 	}
 

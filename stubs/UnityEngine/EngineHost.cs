@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's player loop (not rebuilt): runs the scripts headless. Scenes are
-// built by code registered under their names; a frame is 1/60 s; Awake, Start, Update, LateUpdate and
-// OnDestroy are found by reflection; Destroy and scene loads take effect at the end of the frame.
+// built by code registered under their names; a frame is 1/60 s; Awake, Start, Update, LateUpdate,
+// OnPostRender (beside a camera) and OnDestroy are found by reflection; Destroy and scene loads take
+// effect at the end of the frame.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -94,6 +95,10 @@ namespace UnityEngine {
 				if (mb.started && Runs(mb)) Send(mb, "LateUpdate");
 			}
 			LeanTween.Update();
+			// Cameras have rendered: scripts beside a camera get OnPostRender.
+			foreach (MonoBehaviour mb in behaviours) {
+				if (mb.started && Runs(mb) && mb.gameObject.GetComponent<Camera>() != null) Send(mb, "OnPostRender");
+			}
 			keysDown.Clear();
 			keysUp.Clear();
 			EndOfFrame();

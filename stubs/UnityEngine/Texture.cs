@@ -60,6 +60,13 @@ namespace UnityEngine {
 		public void SetPixels32(Color32[] colors) {
 			for (int i = 0; i < pixels.Length; i++) pixels[i] = colors[i];
 		}
+		/// <summary>Copies from RenderTexture.active; nothing is rendered here, so its pixels are blank.</summary>
+		public void ReadPixels(Rect source, int destX, int destY) {
+			RenderTexture from = RenderTexture.active;
+			for (int y = 0; y < (int)source.height; y++) {
+				for (int x = 0; x < (int)source.width; x++) SetPixel(destX + x, destY + y, from == null ? Color.clear : from.GetPixel((int)source.x + x, (int)source.y + y));
+			}
+		}
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
 
@@ -110,6 +117,7 @@ namespace UnityEngine {
 	public class RenderTexture : Texture {
 		public static RenderTexture active;
 		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+		internal Color GetPixel(int x, int y) { return Color.clear; }
 	}
 
 	public class Sprite : Object {
