@@ -13,6 +13,7 @@ public static class Program {
 		EngineHost.RegisterScene("NewGameSettings", Scene_NewGameSettings.Build);
 		EngineHost.RegisterScene("Overmap", Scene_Overmap.Build);
 		EngineHost.RegisterScene("GameScene", Scene_GameScene.Build);
+		EngineHost.RegisterScene("Workshop", Scene_Workshop.Build);
 		// Script execution order: the creator's Update drives input and timers before the scenes' scripts.
 		EngineHost.SetExecutionOrder(typeof(Dont_Destroy_Creator), -100);
 		EngineHost.LoadSceneNow("ControllerRecommended");

@@ -72,14 +72,12 @@ public static class MapResults {
 	}
 
 	/// <summary>
-	/// The player and the friendly knights who fought here earn the same experience.
+	/// The player and every friendly knight earn the same experience.
 	/// </summary>
 	public static void CalculatePlayerExperience() {
 		experience = playerKills * EXPERIENCE_PER_KILL + (friendlyWin ? EXPERIENCE_WIN : EXPERIENCE_LOSS);
 		GameState.playerInfo.AddExperience(experience);
-		foreach (Overmap_Hero overmapHero in overmapHeroList) {
-			if (!overmapHero.IsEnemy() && overmapHero.heroInfo != null) overmapHero.heroInfo.AddExperience(experience);
-		}
+		Hero_Info.AddExperienceToFriendlyHeroes(experience);
 	}
 
 	public static void ShowResults() {

@@ -103,7 +103,10 @@ namespace Steamworks {
         }
     }
 
-    /// <summary>A persistent handler for one notification type, kept from Create on.</summary>
+    /// <summary>
+    /// A persistent handler for one notification type, kept from Create on. Creating one again for the same
+    /// handler (method and target) replaces the earlier one, so a handler runs once per notification.
+    /// </summary>
     public sealed class Callback<T> where T : struct {
 
         public delegate void DispatchDelegate(T param);
@@ -114,6 +117,7 @@ namespace Steamworks {
         public static Callback<T> Create(DispatchDelegate func) {
             Callback<T> callback = new Callback<T>();
             callback.func = func;
+            registered.RemoveAll(delegate (Callback<T> old) { return old.func != null && old.func.Equals(func); });
             registered.Add(callback);
             return callback;
         }

@@ -8,6 +8,7 @@ namespace Steamworks {
     public enum EResult {
         k_EResultOK = 1,
         k_EResultFail = 2,
+        k_EResultFileNotFound = 9,
         k_EResultInsufficientPrivilege = 14,
         k_EResultTimeout = 16,
         k_EResultNotLoggedOn = 21,
