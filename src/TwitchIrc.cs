@@ -26,7 +26,6 @@ public class TwitchIrc : MonoBehaviour {
     private string channel = string.Empty;
     private volatile TcpClient client; // the current connection; a thread whose socket is no longer this one ends quietly
     private Thread thread;
-    private volatile bool connected;
 
     void Awake() {
         instance = this;
@@ -75,7 +74,6 @@ public class TwitchIrc : MonoBehaviour {
     private void Disconnect() {
         TcpClient tcp = client;
         client = null;
-        connected = false;
         if (tcp != null) tcp.Close();
         if (thread != null) {
             thread.Join(1000);
@@ -96,7 +94,6 @@ public class TwitchIrc : MonoBehaviour {
             writer.WriteLine("PASS SCHMOOPIIE");
             writer.WriteLine("NICK " + nick);
             writer.WriteLine("JOIN #" + chan);
-            connected = client == tcp;
             QueueLog("TwitchIrc: connected to " + server + " #" + chan);
             string line;
             while (client == tcp && (line = reader.ReadLine()) != null) {
@@ -115,7 +112,6 @@ public class TwitchIrc : MonoBehaviour {
         } catch (Exception e) {
             if (client == tcp) QueueLog("TwitchIrc: " + e.Message);
         } finally {
-            if (client == tcp) connected = false;
             try { tcp.Close(); } catch (Exception) { }
         }
     }
@@ -143,22 +139,11 @@ public class TwitchIrc : MonoBehaviour {
         }
     }
 
-    public static bool IsConnected() {
-        return instance != null && instance.connected;
-    }
-
     // The next chatter's name not yet given to a knight, or null when none is waiting.
     public static string TakeUsername() {
         lock (nameLock) {
             if (usernamesTaken >= usernames.Count) return null;
             return usernames[usernamesTaken++];
-        }
-    }
-
-    // Every chatter's name collected so far, in arrival order (a copy).
-    public static List<string> GetUsernames() {
-        lock (nameLock) {
-            return new List<string>(usernames);
         }
     }
 }

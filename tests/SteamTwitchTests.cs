@@ -55,7 +55,8 @@ public class SteamTwitchTests {
 		using (StreamWriter writer = new StreamWriter(client.GetStream()) { AutoFlush = true }) {
 			while (!reader.ReadLine().StartsWith("JOIN #somechannel")) { }
 			writer.Write(":viewer_one!viewer_one@host PRIVMSG #somechannel :hello\r\n");
-			for (int i = 0; i < 500 && TwitchIrc.GetUsernames().Count == 0; i++) System.Threading.Thread.Sleep(10);
+			// The chat is read on the client's own thread.
+			System.Threading.Thread.Sleep(2000);
 			Assert.Equal("viewer_one", new Hero_Info(null, true).GetName());
 			Options.Twitch_ChannelName = string.Empty;
 			Assert.False(TwitchIrc_Single.IsEnabled());
