@@ -52,6 +52,7 @@ public class CapturePoint {
 	}
 
 	public static void Static_Update() {
+		if (GameHandler.IsMapOver()) return;
 		foreach (CapturePoint capturePoint in instanceList) {
 			capturePoint.Update();
 		}

@@ -1,0 +1,85 @@
+using System.Text;
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// <summary>
+/// The battle's actors, played from the start: the wilderness battle against the roamer up and to the
+/// right of the start (its minions come down the middle of the map). Keys: C is the X button, X the Y
+/// button, Space dashes, Z counters, F opens the combo window.
+/// </summary>
+public class BattleUnitsTests {
+
+	private const string NewCampaign = "frames 5\npress Space\npress Space\nframes 2\npress Space\nframes 3\n";
+	// Attack, wait for the scene, close the controls tutorial.
+	private const string Attack = "press Space\nframes 1\npress Space\nframes 60\npress Space\n";
+	private const string AttackRoamer = NewCampaign + "hold RightArrow 150\nhold UpArrow 120\nhold F 30\n" + Attack;
+	// The Space that closes the tutorial dashes the knight down; walk back up, right, then dash right
+	// into the minions' way.
+	private const string WalkAndDash = AttackRoamer + "hold UpArrow 44\nhold RightArrow 50\npress Space\n";
+
+	/// <summary>The kills by the player that MapResults logs when the battle ends, or -1.</summary>
+	private static int Kills(string output) {
+		Match match = Regex.Match(output, @"MapResults: battle over after \d+ s, (\d+) kills by the player");
+		return match.Success ? int.Parse(match.Groups[1].Value) : -1;
+	}
+
+	/// <summary>The key pressed every 6 frames, 150 times, then the battle runs out.</summary>
+	private static string Strikes(string key) {
+		StringBuilder script = new StringBuilder(WalkAndDash);
+		for (int i = 0; i < 150; i++) script.Append("press " + key + "\nframes 6\n");
+		return script.Append("frames 600\n").ToString();
+	}
+
+	[Fact]
+	public void TheKnightWalksDashesAndKillsAMinionWithItsButtons() {
+		// A minion takes X, X, X (key C); the Y button (key X) on it only flashes.
+		string kill = GameRun.Run(Strikes("C"), GameRun.NewDataFolder());
+		Assert.Contains("Player won Wilderness", kill);
+		Assert.True(Kills(kill) >= 1, "kills: " + Kills(kill));
+		// Each kill by the player is worth 2 gold and goes to the most-kills leaderboard.
+		Assert.Contains("Battle results: won, gold " + 2 * Kills(kill) + ",", kill);
+		Assert.Contains("Uploading leaderboard score: MostKillsSingleBattle -> " + Kills(kill), kill);
+		string wrong = GameRun.Run(Strikes("X"), GameRun.NewDataFolder());
+		Assert.Contains("Player won Wilderness", wrong);
+		Assert.Equal(0, Kills(wrong));
+	}
+
+	/// <summary>Z pressed every 4 frames (or not), then Spike (Y, Y, Y, Y: key X) in the combo window.</summary>
+	private static string CountersThenSpike(bool counter) {
+		StringBuilder script = new StringBuilder(WalkAndDash);
+		for (int i = 0; i < 150; i++) script.Append(counter ? "press Z\nframes 2\n" : "frames 4\n");
+		script.Append("press F\nframes 2\n");
+		for (int i = 0; i < 4; i++) script.Append("press X\nframes 2\n");
+		return script.Append("frames 600\n").ToString();
+	}
+
+	[Fact]
+	public void CounteringSwingsAndArrowsFillsTheComboBars() {
+		// Without a strike, only counters (3 specials each, 10 to a bar) can pay for Spike.
+		string countered = GameRun.Run(CountersThenSpike(true), GameRun.NewDataFolder());
+		Assert.Contains("Combo: Spike", countered);
+		string plain = GameRun.Run(CountersThenSpike(false), GameRun.NewDataFolder());
+		Assert.Contains("Not enough bars for Spike: 0/1", plain);
+	}
+
+	[Fact]
+	public void AnEnemyKnightFightsWithItsSquads() {
+		// A knight with 40 soldiers roams above the start: walking up into it starts its battle.
+		string script = NewCampaign + "hold RightArrow 150\nhold UpArrow 300\n" + Attack + "frames 3000\n";
+		string output = GameRun.Run(script, GameRun.NewDataFolder());
+		Assert.Contains("OvermapWindow_Battle: attack Wilderness, 30 vs 40", output);
+		Assert.Contains("Bryce the Resolute: L4", output);
+		Assert.Contains("Knight skill: Bryce the Resolute FovAttack", output);
+	}
+
+	[Fact]
+	public void TheSoldiersOfBothSidesFindEachOtherAndFall() {
+		// The knight stays back: the friendly squads meet the roamer's minions, archers and shielders.
+		string output = GameRun.Run(AttackRoamer + "frames 3000\n", GameRun.NewDataFolder());
+		Assert.Contains("Player won Wilderness", output);
+		Assert.Equal(0, Kills(output));
+		Match casualties = Regex.Match(output, @"Casualties: friendlies (\d+), enemies (\d+)");
+		Assert.True(casualties.Success);
+		Assert.True(int.Parse(casualties.Groups[1].Value) > 0 && int.Parse(casualties.Groups[2].Value) > 0, casualties.Value);
+	}
+}
