@@ -335,6 +335,8 @@ public class OvermapNode : IOvermapBattleable {
 	/// </summary>
 	public void NodeRaided() {
 		if (!isMapNode) return;
+		// The player taking the enemy's main castle (the one GameHandler's defeatMainCastle names) ends the campaign.
+		if (type == Type.Castle && IsEnemy() && Overmap.map == Overmap.Map.Large && region == Overmap.regionList[18]) Options.UnlockNewGamePlus();
 		Raided(!IsEnemy(), 0);
 	}
 

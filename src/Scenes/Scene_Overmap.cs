@@ -9,7 +9,8 @@ using UnityEngine;
 /// 200-pixel cells of the region colour texture (a pixel is 0.7 world units; the three top-right cells
 /// are outside the map), each with a castle, a village, an outpost and four roam points, and walls
 /// around the map and the cells outside it. Region 0, at the bottom right, holds the player's hideout;
-/// the regions of the left column are friendly, the others enemy.
+/// the regions of the left column are friendly, the others enemy, and region 18, the main castle's,
+/// enemy.
 /// </summary>
 public static class Scene_Overmap {
 
@@ -103,7 +104,8 @@ public static class Scene_Overmap {
 				regionLinesSprite = lines, regionLinesSpriteBlue = lines, regionLinesSpriteRed = lines,
 			};
 			// Region 0's nodes sit away from the hideout and the player's start.
-			bool isEnemy = cell.x > 0;
+			// Region 18 is the enemy's main castle (GameHandler's defeatMainCastle), so it stays enemy.
+			bool isEnemy = cell.x > 0 || i == 18;
 			AddNode(nodes, CellCenterWorld(cell, 0, 60), OvermapNode.Type.Castle, isEnemy, 40, 100);
 			AddNode(nodes, CellCenterWorld(cell, -80, 20), OvermapNode.Type.Village, isEnemy, 20, 40);
 			AddNode(nodes, CellCenterWorld(cell, 70, -60), OvermapNode.Type.Outpost, isEnemy, 30, 50);
