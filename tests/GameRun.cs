@@ -18,7 +18,7 @@ public static class GameRun {
 		return path;
 	}
 
-	public static string Run(string script, string gameData) {
+	public static string Run(string script, string gameData, string twitchIrc = "127.0.0.1:9") {
 		ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Game.dll") + "\"") {
 			RedirectStandardInput = true,
 			RedirectStandardOutput = true,
@@ -26,8 +26,8 @@ public static class GameRun {
 			UseShellExecute = false,
 		};
 		info.Environment["GAME_DATA"] = gameData;
-		// Nothing listens there: a set Twitch channel is refused at once instead of reaching Twitch.
-		info.Environment["TWITCH_IRC"] = "127.0.0.1:9";
+		// By default nothing listens there: a set Twitch channel is refused at once instead of reaching Twitch.
+		info.Environment["TWITCH_IRC"] = twitchIrc;
 		using (Process process = Process.Start(info)) {
 			process.StandardInput.Write(script);
 			process.StandardInput.Close();

@@ -43,26 +43,26 @@ public class SteamTwitchTests {
 
 	[Fact]
 	public void KnightsTakeTheNamesOfTheChattersWhileAChannelIsSet() {
+		// A chat server on 127.0.0.1 that says one line once the game has joined the channel.
 		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
 		listener.Start();
-		Environment.SetEnvironmentVariable("TWITCH_IRC", "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
-		Options.Twitch_ChannelName = "somechannel";
-		GameObject go = new GameObject("TwitchIrc");
-		go.AddComponent<TwitchIrc>();
-		EngineHost.RunFrame();
-		using (TcpClient client = listener.AcceptTcpClient())
-		using (StreamReader reader = new StreamReader(client.GetStream()))
-		using (StreamWriter writer = new StreamWriter(client.GetStream()) { AutoFlush = true }) {
-			while (!reader.ReadLine().StartsWith("JOIN #somechannel")) { }
-			writer.Write(":viewer_one!viewer_one@host PRIVMSG #somechannel :hello\r\n");
-			// The chat is read on the client's own thread.
-			System.Threading.Thread.Sleep(2000);
-			Assert.Equal("viewer_one", new Hero_Info(null, true).GetName());
-			Options.Twitch_ChannelName = string.Empty;
-			Assert.False(TwitchIrc_Single.IsEnabled());
-		}
-		UnityEngine.Object.DestroyImmediate(go);
+		System.Threading.Tasks.Task chat = System.Threading.Tasks.Task.Run(() => {
+			using (TcpClient client = listener.AcceptTcpClient())
+			using (StreamReader reader = new StreamReader(client.GetStream())) {
+				while (!reader.ReadLine().StartsWith("JOIN #somechannel")) { }
+				byte[] line = System.Text.Encoding.ASCII.GetBytes(":viewer_one!viewer_one@host PRIVMSG #somechannel :hello\r\n");
+				client.GetStream().Write(line, 0, line.Length);
+				reader.ReadLine();
+			}
+		});
+		// Idle at the main menu while the chat arrives, then into a battle with an enemy knight.
+		string script = "frames 600\n" + NewCampaign + "hold RightArrow 150\nhold UpArrow 300\npress Space\nframes 1\npress Space\nframes 60\npress Space\nframes 60\n";
+		string gameData = GameRun.NewDataFolder();
+		File.WriteAllText(Path.Combine(gameData, "PlayerPrefs.txt"), "Twitch_ChannelName=s:somechannel\n");
+		string output = GameRun.Run(script, gameData, "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
 		listener.Stop();
+		Assert.Contains("viewer_one: L4", output);
+		Assert.Contains("Bryce the Resolute: L4", GameRun.Run(script, GameRun.NewDataFolder()));
 	}
 
 	[Fact]
