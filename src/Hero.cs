@@ -380,11 +380,13 @@ public class Hero : MonoBehaviour, ITargetable {
 		inIntro = true;
 		unitWalker.StopMoving();
 		unitAnimation.PlayAnim(UnitAnimType.Hero_Intro);
+		Window_CinematicBars.Show(.3f, Window_CinematicBars.State.Show);
 	}
 
 	public void StopAnimHeroIntro() {
 		inIntro = false;
 		unitAnimation.PlayAnim(UnitAnimType.Idle);
+		Window_CinematicBars.Show(.3f, Window_CinematicBars.State.Hide);
 	}
 
 

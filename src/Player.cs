@@ -217,6 +217,9 @@ public class Player : MonoBehaviour, ITargetable {
 			target.Damage(this, damageInfo);
 			return;
 		}
+		// SuperSelf marks buttons "any" (All); the enemies take All only as a wildcard press, so pass it on.
+		List<GamepadButton> buttons = target.GetHealthButtonList();
+		if (buttons != null && buttons.Count > 0 && buttons[0] == GamepadButton.All) gamepadButton = GamepadButton.All;
 		if (target.Damage(gamepadButton)) {
 			AddSpecials(1);
 			if (target.IsDead()) {

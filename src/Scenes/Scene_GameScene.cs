@@ -23,7 +23,10 @@ public static class Scene_GameScene {
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
 		camera.transform.position = new Vector3(0, 0, -10);
-		new GameObject("EffectsCamera").AddComponent<Camera>().transform.SetParent(camera.transform, false);
+		GameObject effectsCamera = new GameObject("EffectsCamera");
+		effectsCamera.AddComponent<Camera>().transform.SetParent(camera.transform, false);
+		// The dark backdrop GameHandler.EffectsCamera_Enable/Disable fades.
+		new GameObject("EffectsCamera_Background").AddComponent<SpriteRenderer>().transform.SetParent(effectsCamera.transform, false);
 
 		GameObject bodies = new GameObject("Mesh_Bodies", typeof(MeshFilter), typeof(MeshRenderer));
 		bodies.AddComponent<Generic_Mesh_Script>();
@@ -216,7 +219,8 @@ public static class Scene_GameScene {
 		GameObject go = Inactive("Combo_Shield");
 		GameObject sprite = Marker(go.transform, "Sprite");
 		sprite.layer = LayerObjects;
-		sprite.AddComponent<BoxCollider2D>().size = new Vector2(20, 4);
+		// Around the knight, wider than the 5 units at which an arrow hits him plus an arrow's step.
+		sprite.AddComponent<BoxCollider2D>().size = new Vector2(16, 16);
 		go.AddComponent<Combo_Shield>();
 		return EngineHost.Prefab(go.transform);
 	}
