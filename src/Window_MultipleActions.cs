@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -87,21 +88,7 @@ public class Window_MultipleActions : MonoBehaviour {
 			Window_NodeInfo.Show(overmapNode);
 			return;
 		}
-		Overmap_Battle overmapBattle = Overmap_Battle.GetBattleWithNode(overmapNode);
-		List<Army> attackerArmyList;
-		List<Army> defenderArmyList;
-		OvermapNode battleLocationOvermapNode;
-		if (overmapBattle != null) {
-			attackerArmyList = overmapBattle.GetFriendlyArmies();
-			attackerArmyList.Add(GameState.playerInfo.army);
-			defenderArmyList = overmapBattle.GetEnemyArmies();
-			battleLocationOvermapNode = overmapBattle.battleLocationOvermapNode;
-		} else {
-			attackerArmyList = new List<Army>() { GameState.playerInfo.army };
-			defenderArmyList = new List<Army>() { overmapNode.GetArmy() };
-			battleLocationOvermapNode = overmapNode;
-		}
-		OvermapWindow_Battle.Show(battleLocationOvermapNode, attackerArmyList, defenderArmyList, overmapNode.region, false);
+		ShowBattle(Overmap_Battle.GetBattleWithNode(overmapNode), overmapNode.GetArmy(), () => overmapNode, overmapNode.region);
 	}
 
 	/// <summary>
@@ -114,7 +101,19 @@ public class Window_MultipleActions : MonoBehaviour {
 			Window_BuildingInfo.Show(battleableOvermapUnit as Overmap_Building);
 			return;
 		}
-		Overmap_Battle overmapBattle = Overmap_Battle.GetBattleWithUnit(battleableOvermapUnit);
+		ShowBattle(Overmap_Battle.GetBattleWithUnit(battleableOvermapUnit), battleableOvermapUnit.GetArmy(), () => {
+			if (battleableOvermapUnit is Overmap_Roamer || battleableOvermapUnit is Overmap_Hero || battleableOvermapUnit is Overmap_Building) {
+				return Overmap.GenerateWildernessNode((IOvermapUnit)battleableOvermapUnit);
+			}
+			return Overmap.GenerateConvoyNode((IOvermapUnit)battleableOvermapUnit);
+		}, Region.GetRegionWithPosition(battleableOvermapUnit.GetPosition()));
+	}
+
+	/// <summary>
+	/// The player joins the battle already fought there, on the friendly side, or starts one against
+	/// the defender's army on the node newNode gives.
+	/// </summary>
+	private void ShowBattle(Overmap_Battle overmapBattle, Army defenderArmy, Func<OvermapNode> newNode, Region region) {
 		List<Army> attackerArmyList;
 		List<Army> defenderArmyList;
 		OvermapNode battleLocationOvermapNode;
@@ -125,14 +124,9 @@ public class Window_MultipleActions : MonoBehaviour {
 			battleLocationOvermapNode = overmapBattle.battleLocationOvermapNode;
 		} else {
 			attackerArmyList = new List<Army>() { GameState.playerInfo.army };
-			defenderArmyList = new List<Army>() { battleableOvermapUnit.GetArmy() };
-			if (battleableOvermapUnit is Overmap_Roamer || battleableOvermapUnit is Overmap_Hero || battleableOvermapUnit is Overmap_Building) {
-				battleLocationOvermapNode = Overmap.GenerateWildernessNode((IOvermapUnit)battleableOvermapUnit);
-			} else {
-				battleLocationOvermapNode = Overmap.GenerateConvoyNode((IOvermapUnit)battleableOvermapUnit);
-			}
+			defenderArmyList = new List<Army>() { defenderArmy };
+			battleLocationOvermapNode = newNode();
 		}
-		Region battleLocationOvermapNodeRegion = Region.GetRegionWithPosition(battleableOvermapUnit.GetPosition());
-		OvermapWindow_Battle.Show(battleLocationOvermapNode, attackerArmyList, defenderArmyList, battleLocationOvermapNodeRegion, false);
+		OvermapWindow_Battle.Show(battleLocationOvermapNode, attackerArmyList, defenderArmyList, region, false);
 	}
 }
