@@ -25,6 +25,7 @@ public class OvermapNode : IOvermapBattleable {
 	private const int ROAMER_MAX = 3;
 	// Soldiers of one side on the battlefield at once.
 	private const int UNITS_MAX_AT_ONCE = 30;
+	private const int RECRUIT_OFFERS = 3;
 
 	public Vector2 position;
 	public Type type;
@@ -132,6 +133,13 @@ public class OvermapNode : IOvermapBattleable {
 		environment = Region.GetRegionEnvironment(position);
 		// Nodes send at different moments.
 		sendTimer = Random.Range(0f, SEND_TIME);
+		// The player's castles and hideout offer knights of levels 0 to 2, dearer and with more
+		// soldiers as they rise.
+		if (!IsEnemy() && (type == Type.Castle || type == Type.Hideout)) {
+			for (int level = 0; level < RECRUIT_OFFERS; level++) {
+				heroRecruitInfoList.Add(new Hero_Recruit_Info(false, level, level + 1, level + 1, level + 1, level + 1, 20 + level * 10, 1f));
+			}
+		}
 	}
 
 	public void Update() {

@@ -58,6 +58,20 @@ public class Overmap_Hero : IOvermapBattleable, IOvermapUnit {
 		skeleton = heroInfo.GetSkeleton();
 	}
 
+	/// <summary>
+	/// A knight recruited at a node, with the offer's soldiers, bound to the node's region.
+	/// </summary>
+	public Overmap_Hero(OvermapNode overmapNode, Hero_Recruit_Info recruitInfo) {
+		position = overmapNode.GetPosition();
+		isEnemy = recruitInfo.isEnemy;
+		region = overmapNode.region;
+		army = new Army(recruitInfo.soldierAmount);
+		maxSoldierAmount = recruitInfo.soldierAmount;
+		heroInfo = recruitInfo.heroInfo;
+		heroInfo.overmapHero = this;
+		skeleton = heroInfo.GetSkeleton();
+	}
+
 	public Vector3 GetPosition() {
 		return position;
 	}

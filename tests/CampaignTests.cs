@@ -59,4 +59,18 @@ public class CampaignTests {
 		Assert.Matches("Window_LoadGame/Entries/Entry_0/Text \\[Text\\] Campaign_\\d{8}_\\d{6}\n", GameRun.Screens(output)[0]);
 		Assert.Contains("Loaded campaign: 33 regions, 100 nodes", output);
 	}
+
+	[Fact]
+	public void TheHideoutOffersKnightsThatGoldRecruitsAndTheSaveKeeps() {
+		string gameData = GameRun.NewDataFolder();
+		string script = NewCampaign + "hold DownArrow 20\npress Space\nframes 1\nscreen\npress DownArrow\npress Space\nframes 1\nscreen\npress Z\n"
+			+ "press Backspace\nframes 1\nscreen\npress Z\npress Escape\npress DownArrow\npress Space\nframes 1\npress Z\n";
+		List<string> screens = GameRun.Screens(GameRun.Run(script, gameData));
+		Assert.Matches("Window_NodeInfo/Recruits/Recruit_1/Text \\[Text\\] RECRUIT [A-Z ]+: L1,H2,D2,S2,A2, 30 soldiers, 240 gold\n", screens[0]);
+		Assert.Contains("Recruit_2/Text", screens[0]);
+		Assert.DoesNotContain("Recruit_2/Text", screens[1]);
+		Assert.Contains("Window_PlayerUpgrades_2/Gold [Text] Gold: 760", screens[2]);
+		// The recruit is a knight of the campaign: the save brings back the player, 19 enemy knights and it.
+		Assert.Contains(", 21 knights", GameRun.Run("frames 5\npress Space\npress Space\nframes 3\n", gameData));
+	}
 }

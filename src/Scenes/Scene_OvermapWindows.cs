@@ -18,7 +18,11 @@ public static class Scene_OvermapWindows {
 		GameObject nodeInfo = SceneUI.Panel(canvas, "Window_NodeInfo");
 		SceneUI.Label(nodeInfo.transform, "Title");
 		SceneUI.Label(nodeInfo.transform, "Garrison");
-		nodeInfo.AddComponent<Window_NodeInfo>();
+		SceneUI.Panel(nodeInfo.transform, "Recruits");
+		SceneUI.Label(nodeInfo.transform, "Warning");
+		GameObject recruit = SceneUI.Entry(nodeInfo.transform, "RecruitTemplate");
+		recruit.SetActive(false);
+		nodeInfo.AddComponent<Window_NodeInfo>().pfEntry = recruit.transform;
 
 		GameObject multipleActions = SceneUI.Panel(canvas, "Window_MultipleActions");
 		SceneUI.Label(multipleActions.transform, "Title", "CHOOSE");
