@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
@@ -72,5 +73,16 @@ public class CampaignTests {
 		Assert.Contains("Window_PlayerUpgrades_2/Gold [Text] Gold: 760", screens[2]);
 		// The recruit is a knight of the campaign: the save brings back the player, 19 enemy knights and it.
 		Assert.Contains(", 21 knights", GameRun.Run("frames 5\npress Space\npress Space\nframes 3\n", gameData));
+	}
+
+	[Fact]
+	public void ARecruitEarnsTheExperienceOfTheBattlesThePlayerWins() {
+		// The first offer (level 0) hired, then the roamer up and to the right beaten: 100 experience.
+		string script = NewCampaign + "hold DownArrow 20\npress Space\nframes 1\nscreen\npress Space\nframes 1\npress Z\nhold UpArrow 20\n"
+			+ "hold RightArrow 150\nhold UpArrow 120\nhold F 30\npress Space\nframes 1\npress Space\nframes 60\npress Space\nframes 3000\n";
+		string output = GameRun.Run(script, GameRun.NewDataFolder());
+		string name = Regex.Match(GameRun.Screens(output)[0], "Recruit_0/Text \\[Text\\] RECRUIT ([A-Z ]+):").Groups[1].Value;
+		Assert.Contains("Player won Wilderness", output);
+		Assert.Contains("KNIGHT LEVEL UP: " + name + " -> 2", output.ToUpper());
 	}
 }
