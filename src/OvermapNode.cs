@@ -133,9 +133,14 @@ public class OvermapNode : IOvermapBattleable {
 		environment = Region.GetRegionEnvironment(position);
 		// Nodes send at different moments.
 		sendTimer = Random.Range(0f, SEND_TIME);
-		// The player's castles and hideout offer knights of levels 0 to 2, dearer and with more
-		// soldiers as they rise.
-		if (!IsEnemy() && (type == Type.Castle || type == Type.Hideout)) {
+	}
+
+	/// <summary>
+	/// On a visit with no knight offered here, the player's castles and hideout offer three, of levels
+	/// 0 to 2, dearer and with more soldiers as they rise.
+	/// </summary>
+	public void OfferRecruits() {
+		if (heroRecruitInfoList.Count == 0 && !IsEnemy() && (type == Type.Castle || type == Type.Hideout)) {
 			for (int level = 0; level < RECRUIT_OFFERS; level++) {
 				heroRecruitInfoList.Add(new Hero_Recruit_Info(false, level, level + 1, level + 1, level + 1, level + 1, 20 + level * 10, 1f));
 			}

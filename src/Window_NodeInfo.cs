@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// A visit to a friendly node: its type, garrison and the knights offered there, each with its level,
-/// stats, soldiers and cost. Select recruits the chosen knight for its gold; Back closes the window and
+/// stats, soldiers and cost (offered anew on a visit once all are hired). Select recruits the chosen knight for its gold; Back closes the window and
 /// gives the controls back.
 /// </summary>
 public class Window_NodeInfo : MonoBehaviour {
@@ -23,6 +23,7 @@ public class Window_NodeInfo : MonoBehaviour {
 
 	public static void Show(OvermapNode overmapNode) {
 		instance.overmapNode = overmapNode;
+		overmapNode.OfferRecruits();
 		instance.Refresh();
 		instance.gameObject.SetActive(true);
 	}
