@@ -68,9 +68,10 @@ public class Headquarters {
 		position = info.position;
 		this.isEnemy = isEnemy;
 		squadList = new List<Squad>();
-		// Friendly archers have no unit of their own.
+		// Friendly archers have no unit of their own. Stunners, listed first, come only once the other
+		// types have their shares.
 		unitRatioDic = isEnemy
-			? new Dictionary<Unit.Type, float>() { { Unit.Type.Minion, .5f }, { Unit.Type.Shielder, .25f }, { Unit.Type.Arrow, .25f } }
+			? new Dictionary<Unit.Type, float>() { { Unit.Type.Stunner, .15f }, { Unit.Type.Minion, .4f }, { Unit.Type.Shielder, .2f }, { Unit.Type.Arrow, .25f } }
 			: new Dictionary<Unit.Type, float>() { { Unit.Type.FMinion, .6f }, { Unit.Type.FShielder, .4f } };
 		heroSquad = new Squad(Player.GamepadButton.All, Color.white);
 		heroSquad.SetIsEnemy(isEnemy);

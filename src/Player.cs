@@ -490,6 +490,7 @@ public class Player : MonoBehaviour, ITargetable {
 
 	public void GetStunned() {
 		if (!CanBeTargeted()) return;
+		Debug.Log("Player stunned");
 		stunTimer = STUN_TIME;
 		if (Window_Combo.IsActive()) Window_Combo.CancelCombo(true);
 	}

@@ -17,6 +17,7 @@ public abstract class Unit : MonoBehaviour, ITargetable {
 		FMinion,
 		FShielder,
 		FArrow,
+		Stunner,
 	}
 
 	public enum BehaviourType {
@@ -43,6 +44,7 @@ public abstract class Unit : MonoBehaviour, ITargetable {
 		case Type.FMinion: return GameHandler.pfFriendly_Minion;
 		case Type.FShielder: return GameHandler.pfFriendly_Shielder;
 		case Type.FArrow: return GameHandler.pfFriendly_Arrow;
+		case Type.Stunner: return GameHandler.pfEnemy_Stunner;
 		}
 	}
 

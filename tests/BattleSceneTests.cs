@@ -42,8 +42,10 @@ public class BattleSceneTests {
 
 	[Fact]
 	public void AVillageAttackWhoseArmyIsWipedFailsAndGoesBack() {
+		// Overmap time first: the village grows to 33 defenders, too many for the 30 attackers.
+		string attack = NewCampaign + "hold F 1000\nhold UpArrow 60\nhold LeftArrow 70\n" + Attack;
 		string fight = "hold RightArrow 200\nframes 1500\nhold RightArrow 300\nframes 600\nscreen\n";
-		string output = GameRun.Run(AttackVillage + fight + BackToOvermap, GameRun.NewDataFolder());
+		string output = GameRun.Run(attack + fight + BackToOvermap, GameRun.NewDataFolder());
 		List<string> screens = GameRun.Screens(output);
 		Assert.Contains("Player lost Village attack", output);
 		Assert.Contains("Failed attack!", output);

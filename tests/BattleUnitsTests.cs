@@ -4,8 +4,9 @@ using Xunit;
 
 /// <summary>
 /// The battle's actors, played from the start: the wilderness battle against the roamer up and to the
-/// right of the start (its minions come down the middle of the map). Keys: C is the X button, X the Y
-/// button, Space dashes, Z counters, F opens the combo window.
+/// right of the start (its minions come down the middle of the map), the enemy village up and to the
+/// left and the enemy outpost to the right (its mine and mini turret). Keys: C is the X button, X the
+/// Y button, Space dashes, Z counters, F opens the combo window.
 /// </summary>
 public class BattleUnitsTests {
 
@@ -13,6 +14,8 @@ public class BattleUnitsTests {
 	// Attack, wait for the scene, close the controls tutorial.
 	private const string Attack = "press Space\nframes 1\npress Space\nframes 60\npress Space\n";
 	private const string AttackRoamer = NewCampaign + "hold RightArrow 150\nhold UpArrow 120\nhold F 30\n" + Attack;
+	private const string AttackVillage = NewCampaign + "hold UpArrow 60\nhold LeftArrow 70\n" + Attack;
+	private const string AttackOutpost = NewCampaign + "hold RightArrow 230\nhold DownArrow 80\n" + Attack;
 	// The Space that closes the tutorial dashes the knight down; walk back up, right, then dash right
 	// into the minions' way.
 	private const string WalkAndDash = AttackRoamer + "hold UpArrow 44\nhold RightArrow 50\npress Space\n";
@@ -81,5 +84,32 @@ public class BattleUnitsTests {
 		Match casualties = Regex.Match(output, @"Casualties: friendlies (\d+), enemies (\d+)");
 		Assert.True(casualties.Success);
 		Assert.True(int.Parse(casualties.Groups[1].Value) > 0 && int.Parse(casualties.Groups[2].Value) > 0, casualties.Value);
+	}
+
+	[Fact]
+	public void StunnersStunTheKnight() {
+		// Region 0's soldiers are below the level that throws stun rocks and no knight is here: only a
+		// stunner's strike stuns the knight walking into the village.
+		string output = GameRun.Run(AttackVillage + "hold RightArrow 300\nframes 200\n", GameRun.NewDataFolder());
+		Assert.Contains("Player stunned", output);
+	}
+
+	[Fact]
+	public void TheOutpostMineSendsACartThatReachesItsCapturePoint() {
+		// The knight and his squads stay at the start, out of every fight: the one enemy lost by the
+		// retreat is the cart, gone at its capture point.
+		string output = GameRun.Run(AttackOutpost + "frames 2000\npress Escape\nframes 1\npress DownArrow\nframes 1\npress Space\nframes 5\n", GameRun.NewDataFolder());
+		Assert.Contains("Mine sent a cart", output);
+		Assert.Contains("Casualties: friendlies 0, enemies 1", output);
+	}
+
+	[Fact]
+	public void TheOutpostMiniTurretShootsTheKnightAndHisSoldiers() {
+		// Up, then right along the top, the knight stays out of the defenders' reach and comes into the
+		// turret's: its shot stuns him, then it turns on his soldiers following.
+		string output = GameRun.Run(AttackOutpost + "hold UpArrow 200\nhold RightArrow 200\nframes 300\n", GameRun.NewDataFolder());
+		int shot = output.IndexOf("Mini turret fires at PlayerInstance");
+		Assert.True(shot >= 0 && output.IndexOf("Player stunned", shot) > shot, output);
+		Assert.Contains("Mini turret fires at Friendly_Minion(Clone)", output);
 	}
 }

@@ -16,7 +16,7 @@ public class CombosTests {
 	// The roamer up and to the right: walk back up, dash right, step into the minions' way, then
 	// strike (C) and counter (Z) until three bars are full.
 	private const string FillBarsOnTheRoamer = "hold RightArrow 150\nhold UpArrow 120\nhold F 30\n" + Attack
-		+ "hold UpArrow 44\nhold RightArrow 50\npress Space\nhold RightArrow 55\n";
+		+ "hold UpArrow 50\nhold RightArrow 50\npress Space\nhold RightArrow 100\n";
 	// The knight Bryce the Resolute with 40 soldiers roams above the start.
 	private const string AttackBryce = NewCampaign + "hold RightArrow 150\nhold UpArrow 300\n" + Attack;
 
@@ -77,7 +77,7 @@ public class CombosTests {
 		for (int i = 0; i < 55; i++) script.Append("press Z\nframes 3\n");
 		script.Append("press F\nframes 2\n");
 		foreach (string key in keys.Split(' ')) script.Append("press " + key + "\nframes 2\n");
-		return script.Append("hold UpArrow 30\nhold RightArrow 40\nframes 400\n").ToString();
+		return script.Append("hold UpArrow 30\nhold RightArrow 80\nframes 400\n").ToString();
 	}
 
 	[Fact]
@@ -109,12 +109,12 @@ public class CombosTests {
 	/// </summary>
 	private static string ThreeBarsThenY(string keys) {
 		StringBuilder script = new StringBuilder(Continue + "hold UpArrow 60\nhold LeftArrow 70\n" + Attack + "hold RightArrow 230\n");
-		for (int i = 0; i < 46; i++) script.Append("press Z\nframes 3\n");
+		for (int i = 0; i < 55; i++) script.Append("press Z\nframes 3\n");
 		script.Append("press F\nframes 2\n");
 		foreach (string key in keys.Split(' ')) script.Append("press " + key + "\nframes 2\n");
 		script.Append("frames 60\nhold DownArrow 3\n");
 		for (int i = 0; i < 30; i++) script.Append("press X\nframes 6\n");
-		script.Append("hold RightArrow 3\n");
+		script.Append("hold RightArrow 20\n");
 		for (int i = 0; i < 30; i++) script.Append("press X\nframes 6\n");
 		return script.Append("press F\nframes 2\nscreen\n").ToString();
 	}

@@ -121,7 +121,7 @@ public static class Scene_GameScene {
 		fields.m_pfEnemy_Minion = UnitPrefab("Enemy_Minion", typeof(Enemy_Minion), typeof(UnitAnimation_Minion), Unit.Type.Minion);
 		fields.m_pfEnemy_Arrow = UnitPrefab("Enemy_Arrow", typeof(Enemy_Arrow), typeof(UnitAnimation_Arrow), Unit.Type.Arrow);
 		fields.m_pfEnemy_Shielder = UnitPrefab("Enemy_Shielder", typeof(Enemy_Shielder), typeof(UnitAnimation_Shielder), Unit.Type.Shielder);
-		fields.m_pfEnemy_Stunner = UnitPrefab("Enemy_Stunner", typeof(Enemy_Stunner), typeof(UnitAnimation_Stunner), Unit.Type.Minion);
+		fields.m_pfEnemy_Stunner = UnitPrefab("Enemy_Stunner", typeof(Enemy_Stunner), typeof(UnitAnimation_Stunner), Unit.Type.Stunner);
 		fields.m_pfEnemy_Cart = UnitPrefab("Enemy_Cart", typeof(Enemy_Cart), typeof(UnitAnimation_Cart), Unit.Type.Minion);
 		fields.m_pfFriendly_Minion = UnitPrefab("Friendly_Minion", typeof(Friendly_Minion), typeof(UnitAnimation_FMinion), Unit.Type.FMinion);
 		fields.m_pfFriendly_Shielder = UnitPrefab("Friendly_Shielder", typeof(Friendly_Shielder), typeof(UnitAnimation_FShielder), Unit.Type.FShielder);
@@ -279,6 +279,10 @@ public static class Scene_GameScene {
 			Transform shields = Point(specials, "Shields", 0, 0);
 			Marker(shields, "Shield").transform.position = new Vector3(width - 30, height / 2 + 40);
 		}
+		// Ready buildings among the specials, which BuildMap moves into the scene: the outpost's mine and a
+		// mini turret on outposts and castles (Instantiate under the asleep map, so they wake in battle only).
+		if (type == OvermapNode.Type.Outpost) UnityEngine.Object.Instantiate(Prefabs().m_pfBuilding_Mine, specials).position = new Vector3(width * .7f, height / 2 - 120);
+		if (type == OvermapNode.Type.Outpost || type == OvermapNode.Type.Castle) UnityEngine.Object.Instantiate(Prefabs().m_pfBuilding_MiniTurret, specials).position = new Vector3(width * .45f, height - 70);
 		Transform buildings = Point(specials, "Buildings", 0, 0);
 		Point(buildings, "Flag", width - 80, height / 2 + 30);
 		if (type == OvermapNode.Type.Outpost || type == OvermapNode.Type.Castle) {

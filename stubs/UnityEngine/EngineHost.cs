@@ -239,7 +239,7 @@ namespace UnityEngine {
 			GameObject clone;
 			try {
 				clone = CloneTree(original, parent, map);
-				if (parent == null) clone.name = original.name + "(Clone)";
+				clone.name = original.name + "(Clone)";
 				foreach (KeyValuePair<Object, Object> pair in map) {
 					if (pair.Key is Component src && !(src is Transform)) CopyFields(src, (Component)pair.Value, map);
 				}

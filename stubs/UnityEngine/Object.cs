@@ -44,11 +44,10 @@ namespace UnityEngine {
 			return clone;
 		}
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
+		// As in Unity, the copy is made under parent, so it wakes only if parent is active.
 		public static T Instantiate<T>(T original, Transform parent) where T : Object {
-			T clone = Instantiate(original);
-			Transform t = clone is GameObject g ? g.transform : (clone as Component).transform;
-			t.SetParent(parent, false);
-			return clone;
+			if (original is GameObject go) return (T)(Object)EngineHost.Clone(go, parent);
+			return (T)(Object)EngineHost.CloneComponentOwner((Component)(Object)original, parent);
 		}
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
 	}
