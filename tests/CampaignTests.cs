@@ -85,4 +85,18 @@ public class CampaignTests {
 		Assert.Contains("Player won Wilderness", output);
 		Assert.Contains("KNIGHT LEVEL UP: " + name + " -> 2", output.ToUpper());
 	}
+
+	[Fact]
+	public void TheTrebuchetStonesTheVillageInItsRangeAndTheSafehouseRefillsTheArmy() {
+		// Beside the enemy village (29 soldiers), a trebuchet; overmap time, then the village's garrison.
+		string stoned = GameRun.Run(NewCampaign + "hold UpArrow 60\nhold LeftArrow 70\npress Delete\npress UpArrow\npress Space\nframes 1\nhold F 400\npress Space\nframes 1\nscreen\n", GameRun.NewDataFolder());
+		int garrison = int.Parse(Regex.Match(GameRun.Screens(stoned)[0], "Entry_0/Text \\[Text\\] VILLAGE \\(ENEMY\\): (\\d+) soldiers").Groups[1].Value);
+		Assert.True(garrison < 20, "village: " + garrison);
+		// Back from the roamer's battle with 27 of 30 soldiers, a safehouse where the army stands.
+		string script = NewCampaign + "hold RightArrow 150\nhold UpArrow 120\nhold F 30\npress Space\nframes 1\npress Space\nframes 60\npress Space\nframes 3000\npress Space\nframes 5\n"
+			+ "press Delete\npress LeftArrow\npress Space\nframes 1\npress Backspace\nframes 1\nscreen\npress Z\nhold F 300\npress Backspace\nframes 1\nscreen\n";
+		List<string> screens = GameRun.Screens(GameRun.Run(script, GameRun.NewDataFolder()));
+		Assert.Contains("Window_PlayerUpgrades_2/Soldiers [Text] Soldiers: 27", screens[0]);
+		Assert.Contains("Window_PlayerUpgrades_2/Soldiers [Text] Soldiers: 30", screens[1]);
+	}
 }
