@@ -99,4 +99,13 @@ public class CampaignTests {
 		Assert.Contains("Window_PlayerUpgrades_2/Soldiers [Text] Soldiers: 27", screens[0]);
 		Assert.Contains("Window_PlayerUpgrades_2/Soldiers [Text] Soldiers: 30", screens[1]);
 	}
+
+	[Fact]
+	public void WaitingAtOnesOwnMineRunsOvermapTimeForItsGold() {
+		// The mine beside the hideout chosen from the two in reach, then Wait: 10 s standing still.
+		string script = MineByTheHideout + "press Space\nframes 1\npress DownArrow\npress Space\nframes 1\nscreen\npress Space\nframes 600\npress Backspace\nframes 1\nscreen\n";
+		List<string> screens = GameRun.Screens(GameRun.Run(script, GameRun.NewDataFolder()));
+		Assert.Contains("Window_BuildingInfo/Description [Text] Brings in gold over time.", screens[0]);
+		Assert.Contains("Window_PlayerUpgrades_2/Gold [Text] Gold: 870", screens[1]);
+	}
 }
