@@ -108,4 +108,11 @@ public class CampaignTests {
 		Assert.Contains("Window_BuildingInfo/Description [Text] Brings in gold over time.", screens[0]);
 		Assert.Contains("Window_PlayerUpgrades_2/Gold [Text] Gold: 870", screens[1]);
 	}
+
+	[Fact]
+	public void ABattlesStartSavesTheCampaign() {
+		string gameData = GameRun.NewDataFolder();
+		GameRun.Run(NewCampaign + "hold UpArrow 60\nhold LeftArrow 70\npress Space\nframes 1\npress Space\nframes 60\n", gameData);
+		Assert.Single(Directory.GetFiles(Path.Combine(gameData, "Saves"), "*.sav"));
+	}
 }
