@@ -408,7 +408,6 @@ public class GameHandler : MonoBehaviour {
         unitTypeSpawnLevelDic[Unit.Type.FMinion] = overmapNode.GetUnitTypeSpawnLevelArr(Unit.Type.FMinion);
         unitTypeSpawnLevelDic[Unit.Type.FShielder] = overmapNode.GetUnitTypeSpawnLevelArr(Unit.Type.FShielder);
         unitTypeSpawnLevelDic[Unit.Type.FArrow] = overmapNode.GetUnitTypeSpawnLevelArr(Unit.Type.FArrow);
-        unitTypeSpawnLevelDic[Unit.Type.Stunner] = overmapNode.GetUnitTypeSpawnLevelArr(Unit.Type.Stunner);
     }
 
 

@@ -167,7 +167,8 @@ public class Headquarters {
 	/// </summary>
 	private void SpawnUnit() {
 		Unit.Type unitType = GameHandler.GetNextSpawnType(GameHandler.GetAliveUnitList(isEnemy), unitRatioDic);
-		int level = GameHandler.GetNextSpawnLevel(unitType);
+		// Stunners have no spawn level cycle: nothing of theirs depends on level.
+		int level = unitType == Unit.Type.Stunner ? 0 : GameHandler.GetNextSpawnLevel(unitType);
 		foreach (Squad squad in squadList) {
 			if (!squad.IsFull()) {
 				squad.AddUnit(GameHandler.instance.SpawnUnit(unitType, GetSpawnPosition(position), Unit.BehaviourType.FollowFollowable, level));

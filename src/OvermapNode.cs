@@ -326,7 +326,7 @@ public class OvermapNode : IOvermapBattleable {
 	/// types go by the node's difficulty, friendly ones by the player's level (one step every 5 levels).
 	/// </summary>
 	public int[] GetUnitTypeSpawnLevelArr(Unit.Type unitType) {
-		bool isEnemyType = unitType == Unit.Type.Minion || unitType == Unit.Type.Shielder || unitType == Unit.Type.Arrow || unitType == Unit.Type.Stunner;
+		bool isEnemyType = unitType == Unit.Type.Minion || unitType == Unit.Type.Shielder || unitType == Unit.Type.Arrow;
 		int baseLevel = isEnemyType ? difficulty : GameState.playerInfo.level / 5;
 		return new int[] { 1, GetSpawnLevel(baseLevel - 1), GetSpawnLevel(baseLevel), GetSpawnLevel(baseLevel), GetSpawnLevel(baseLevel + 1) };
 	}
