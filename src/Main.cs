@@ -20,7 +20,7 @@ public static class Program {
 
 		string line;
 		int lineNumber = 0;
-		while ((line = input.ReadLine()) != null && !EngineHost.quitRequested) {
+		while ((line = input.ReadLine()) != null) {
 			lineNumber++;
 			int comment = line.IndexOf('#');
 			if (comment >= 0) line = line.Substring(0, comment);
@@ -57,7 +57,7 @@ public static class Program {
 	}
 
 	private static void Frames(int count) {
-		for (int i = 0; i < count && !EngineHost.quitRequested; i++) EngineHost.RunFrame();
+		for (int i = 0; i < count; i++) EngineHost.RunFrame();
 	}
 
 	/// <summary>

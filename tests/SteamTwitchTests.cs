@@ -77,6 +77,6 @@ public class SteamTwitchTests {
 		Assert.True(png.LoadImage(File.ReadAllBytes("RenderTextureSpriteSheet.png")));
 		Assert.Equal(64, png.width);
 		Assert.Equal(32, png.height);
-		UnityEngine.Object.DestroyImmediate(go);
+		UnityEngine.Object.Destroy(go);
 	}
 }

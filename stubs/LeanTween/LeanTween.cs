@@ -3,7 +3,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum LeanTweenType { notUsed, linear, easeOutQuad, easeInQuad, easeOutQuint, easeOutBack }
+public enum LeanTweenType { linear, easeOutQuad, easeInQuad, easeOutQuint, easeOutBack }
 
 public class LTDescr {
 	internal GameObject target;

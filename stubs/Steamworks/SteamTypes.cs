@@ -15,7 +15,6 @@ namespace Steamworks {
     }
 
     public enum ELeaderboardUploadScoreMethod {
-        k_ELeaderboardUploadScoreMethodNone = 0,
         k_ELeaderboardUploadScoreMethodKeepBest = 1,
         k_ELeaderboardUploadScoreMethodForceUpdate = 2,
     }
@@ -32,8 +31,6 @@ namespace Steamworks {
         public override bool Equals(object other) { return other is SteamAPICall_t && Equals((SteamAPICall_t)other); }
         public override int GetHashCode() { return m_SteamAPICall.GetHashCode(); }
         public override string ToString() { return m_SteamAPICall.ToString(CultureInfo.InvariantCulture); }
-        public static bool operator ==(SteamAPICall_t a, SteamAPICall_t b) { return a.m_SteamAPICall == b.m_SteamAPICall; }
-        public static bool operator !=(SteamAPICall_t a, SteamAPICall_t b) { return a.m_SteamAPICall != b.m_SteamAPICall; }
     }
 
     /// <summary>Handle of a leaderboard; ToString gives the number.</summary>

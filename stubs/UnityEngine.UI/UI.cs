@@ -21,14 +21,12 @@ namespace UnityEngine.UI {
 
 	public class Text : Graphic {
 		public string text = string.Empty;
-		public int fontSize = 14;
 		public Font font = new Font();
 		internal override string Describe() { return "[Text] " + text.Replace("\n", "\\n") + ColorSuffix(); }
 	}
 
 	public class Image : Graphic {
 		public Sprite sprite;
-		public float fillAmount = 1f;
 		internal override string Describe() { return "[Image]" + (sprite == null ? string.Empty : " " + sprite.name) + ColorSuffix(); }
 	}
 

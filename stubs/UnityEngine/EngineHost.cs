@@ -17,8 +17,6 @@ namespace UnityEngine {
 		private static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
 		private static List<MonoBehaviour> deferredAwake;
 		private static string pendingLevel;
-		public static bool quitRequested;
-
 		internal static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
 		internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 		internal static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
@@ -88,7 +86,6 @@ namespace UnityEngine {
 			foreach (MonoBehaviour mb in behaviours) {
 				if (mb.started && Runs(mb)) {
 					Send(mb, "Update");
-					mb.RunInvokes();
 				}
 			}
 			foreach (MonoBehaviour mb in behaviours) {

@@ -18,14 +18,11 @@ namespace UnityEngine {
 			return ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
-		public static implicit operator bool(Object o) { return o != null; }
 		public override bool Equals(object other) { return other is Object o ? this == o : other == null && destroyed; }
 		public override int GetHashCode() { return base.GetHashCode(); }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
 		public static void Destroy(Object obj) { if (!ReferenceEquals(obj, null)) EngineHost.QueueDestroy(obj); }
-		public static void Destroy(Object obj, float t) { Destroy(obj); }
-		public static void DestroyImmediate(Object obj) { if (!ReferenceEquals(obj, null)) EngineHost.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object obj) {
 			GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
 			if (go != null) go.transform.root.gameObject.keep = true;
@@ -73,7 +70,6 @@ namespace UnityEngine {
 		}
 
 		public Transform transform { get { return (Transform)components[0]; } }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return activeSelfValue; } }
 		public bool activeInHierarchy {
 			get {
@@ -131,25 +127,7 @@ namespace UnityEngine {
 			}
 			return list.ToArray();
 		}
-		public T GetComponentInChildren<T>() { return transform.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return transform.GetComponentsInChildren<T>(includeInactive); }
-
-		public static GameObject Find(string name) {
-			foreach (GameObject root in EngineHost.Roots()) {
-				GameObject found = FindActive(root.transform, name);
-				if (found != null) return found;
-			}
-			return null;
-		}
-		private static GameObject FindActive(Transform t, string name) {
-			if (!t.gameObject.activeSelfValue) return null;
-			if (t.name == name) return t.gameObject;
-			foreach (Transform child in t.children) {
-				GameObject found = FindActive(child, name);
-				if (found != null) return found;
-			}
-			return null;
-		}
 	}
 
 	public class Component : Object {
@@ -157,20 +135,10 @@ namespace UnityEngine {
 		public Transform transform { get { return gameObject.transform; } }
 		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() { return transform.FindInChildren<T>(transform, false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) {
 			List<T> list = new List<T>();
 			transform.CollectInChildren(list, includeInactive);
 			return list.ToArray();
-		}
-		public T GetComponentInParent<T>() {
-			for (Transform t = transform; t != null; t = t.parent) {
-				T found = t.gameObject.GetComponent<T>();
-				if (found != null) return found;
-			}
-			return default(T);
 		}
 	}
 
@@ -184,32 +152,11 @@ namespace UnityEngine {
 				if (gameObject.activeInHierarchy && this is MonoBehaviour mb) EngineHost.Send(mb, value ? "OnEnable" : "OnDisable");
 			}
 		}
-		public bool isActiveAndEnabled { get { return enabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour {
 		internal bool awoken;
 		internal bool started;
-		private readonly List<KeyValuePair<float, string>> invokes = new List<KeyValuePair<float, string>>();
-
-		public void Invoke(string methodName, float time) {
-			invokes.Add(new KeyValuePair<float, string>(Time.time + time, methodName));
-		}
-		public void CancelInvoke() { invokes.Clear(); }
-		public bool IsInvoking(string methodName) { return invokes.Exists(i => i.Value == methodName); }
-
-		internal void RunInvokes() {
-			for (int i = 0; i < invokes.Count; i++) {
-				if (invokes[i].Key <= Time.time) {
-					string method = invokes[i].Value;
-					invokes.RemoveAt(i);
-					i--;
-					EngineHost.Send(this, method);
-				}
-			}
-		}
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class Transform : Component, IEnumerable {
@@ -223,7 +170,6 @@ namespace UnityEngine {
 			get { return parentValue; }
 			set { SetParent(value, true); }
 		}
-		public void SetParent(Transform newParent) { SetParent(newParent, true); }
 		public void SetParent(Transform newParent, bool worldPositionStays) {
 			Vector3 world = position;
 			if (parentValue != null) parentValue.children.Remove(this);
@@ -238,9 +184,6 @@ namespace UnityEngine {
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
-		public int GetSiblingIndex() { return parentValue == null ? 0 : parentValue.children.IndexOf(this); }
-		public void SetAsLastSibling() { if (parentValue != null) { parentValue.children.Remove(this); parentValue.children.Add(this); } }
-		public void SetAsFirstSibling() { if (parentValue != null) { parentValue.children.Remove(this); parentValue.children.Insert(0, this); } }
 
 		/// <summary>A child by name, inactive ones included; a path "a/b" goes down level by level.</summary>
 		public Transform Find(string path) {
@@ -254,11 +197,6 @@ namespace UnityEngine {
 				t = next;
 			}
 			return t;
-		}
-		public Transform FindChild(string name) { return Find(name); }
-		public bool IsChildOf(Transform other) {
-			for (Transform t = this; t != null; t = t.parentValue) if (t == other) return true;
-			return false;
 		}
 
 		public new string name { get { return gameObject.name; } set { gameObject.name = value; } }
@@ -280,29 +218,13 @@ namespace UnityEngine {
 			get { return parentValue == null ? localRotation : parentValue.rotation * localRotation; }
 			set { localRotation = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public void Translate(Vector3 v) { position += v; }
 		public Vector3 InverseTransformPoint(Vector3 point) {
 			Vector3 local = Quaternion.Inverse(rotation) * (point - position);
 			Vector3 s = lossyScale;
 			return new Vector3(s.x == 0 ? 0 : local.x / s.x, s.y == 0 ? 0 : local.y / s.y, s.z == 0 ? 0 : local.z / s.z);
 		}
-		public void Rotate(Vector3 euler) { localRotation = localRotation * Quaternion.Euler(euler); }
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 
-		internal T FindInChildren<T>(Transform t, bool includeInactive) {
-			if (!includeInactive && !t.gameObject.activeInHierarchy) return default(T);
-			T found = t.gameObject.GetComponent<T>();
-			if (found != null) return found;
-			foreach (Transform child in t.children) {
-				found = FindInChildren<T>(child, includeInactive);
-				if (found != null) return found;
-			}
-			return default(T);
-		}
 		internal void CollectInChildren<T>(List<T> list, bool includeInactive) {
 			if (!includeInactive && !gameObject.activeInHierarchy) return;
 			list.AddRange(gameObject.GetComponents<T>());
@@ -318,6 +240,5 @@ namespace UnityEngine {
 		public Vector2 anchorMax = new Vector2(.5f, .5f);
 		public Vector2 offsetMin;
 		public Vector2 offsetMax;
-		public Rect rect { get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); } }
 	}
 }

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's 2D physics (not rebuilt): real geometry over the enabled box and
-// circle colliders of active objects, with layers and masks, for the raycasts and overlaps the game
+// Stand-in for the Unity engine's 2D physics (not rebuilt): real geometry over the enabled box
+// colliders of active objects, with layers and masks, for the raycasts and overlaps the game
 // calls. Boxes are axis-aligned; scale applies, rotation does not.
 using System.Collections.Generic;
 
@@ -7,7 +7,6 @@ namespace UnityEngine {
 
 	public abstract class Collider2D : Behaviour {
 		public Vector2 offset;
-		public bool isTrigger;
 		internal Vector2 Center { get { return (Vector2)transform.position + Vector2.Scale2(offset, transform.lossyScale); } }
 		/// <summary>Distance along the ray to the first contact, or -1.</summary>
 		internal abstract float Cast(Vector2 origin, Vector2 direction, float distance);
@@ -52,33 +51,11 @@ namespace UnityEngine {
 		}
 	}
 
-	public class CircleCollider2D : Collider2D {
-		public float radius = .5f;
-		private float WorldRadius { get { Vector3 s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)); } }
-
-		internal override float Cast(Vector2 origin, Vector2 direction, float distance) {
-			Vector2 m = origin - Center;
-			float r = WorldRadius, b = m.x * direction.x + m.y * direction.y, c = m.sqrMagnitude - r * r;
-			if (c <= 0f) return 0f;
-			if (b > 0f) return -1f;
-			float disc = b * b - c;
-			if (disc < 0f) return -1f;
-			float t = -b - Mathf.Sqrt(disc);
-			return t <= distance ? t : -1f;
-		}
-
-		internal override bool OverlapsCircle(Vector2 point, float radius) {
-			float r = WorldRadius + radius;
-			return (point - Center).sqrMagnitude <= r * r;
-		}
-	}
-
 	public struct RaycastHit2D {
 		public Collider2D collider;
 		public Vector2 point;
 		public float distance;
 		public Transform transform { get { return collider == null ? null : collider.transform; } }
-		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}
 
 	public static class Physics2D {
@@ -111,14 +88,6 @@ namespace UnityEngine {
 				if (collider.OverlapsCircle(point, radius)) return collider;
 			}
 			return null;
-		}
-
-		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = ~0) {
-			List<Collider2D> list = new List<Collider2D>();
-			foreach (Collider2D collider in Colliders(layerMask)) {
-				if (collider.OverlapsCircle(point, radius)) list.Add(collider);
-			}
-			return list.ToArray();
 		}
 	}
 }

@@ -10,12 +10,10 @@ namespace UnityEngine {
 
 	public static class Time {
 		public static float timeScale = 1f;
-		public static float fixedDeltaTime = .02f;
 		public static float unscaledDeltaTime { get; private set; }
 		public static float deltaTime { get { return unscaledDeltaTime * timeScale; } }
 		public static float unscaledTime { get; private set; }
 		public static float time { get; private set; }
-		public static float realtimeSinceStartup { get { return unscaledTime; } }
 		public static int frameCount { get; private set; }
 
 		internal static void Advance() {
@@ -30,7 +28,6 @@ namespace UnityEngine {
 		public static bool GetKey(KeyCode key) { return EngineHost.keysHeld.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return EngineHost.keysDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return EngineHost.keysUp.Contains(key); }
-		public static bool anyKeyDown { get { return EngineHost.keysDown.Count > 0; } }
 	}
 
 	public static class Debug {
@@ -46,7 +43,6 @@ namespace UnityEngine {
 		OSXDashboardPlayer = 4,
 		WindowsEditor = 7,
 		LinuxPlayer = 13,
-		LinuxEditor = 16,
 	}
 
 	public static class Application {
@@ -69,16 +65,12 @@ namespace UnityEngine {
 
 		/// <summary>Takes effect at the end of the frame.</summary>
 		public static void LoadLevel(string name) { EngineHost.RequestLoad(name); }
-		public static void Quit() { Debug.Log("Application.Quit"); EngineHost.quitRequested = true; }
-		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 	}
 
 	public static class Screen {
 		public static int width = 1920;
 		public static int height = 1080;
-		public static bool fullScreen = true;
 		public static bool showCursor = true;
-		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
 	}
 
 	public static class QualitySettings {
@@ -112,20 +104,13 @@ namespace UnityEngine {
 		}
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); }
 		public static void SetInt(string key, int value) { Values[key] = "i:" + value.ToString(CultureInfo.InvariantCulture); }
-		public static void SetFloat(string key, float value) { Values[key] = "f:" + value.ToString(CultureInfo.InvariantCulture); }
 		public static void SetString(string key, string value) { Values[key] = "s:" + value; }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) {
 			string v;
 			return Values.TryGetValue(key, out v) && v.StartsWith("i:") ? int.Parse(v.Substring(2), CultureInfo.InvariantCulture) : defaultValue;
 		}
-		public static float GetFloat(string key, float defaultValue = 0f) {
-			string v;
-			return Values.TryGetValue(key, out v) && v.StartsWith("f:") ? float.Parse(v.Substring(2), CultureInfo.InvariantCulture) : defaultValue;
-		}
-		public static string GetString(string key) { return GetString(key, string.Empty); }
 		public static string GetString(string key, string defaultValue) {
 			string v;
 			return Values.TryGetValue(key, out v) && v.StartsWith("s:") ? v.Substring(2) : defaultValue;

@@ -3,7 +3,6 @@
 namespace UnityEngine {
 
 	public class Camera : Behaviour {
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
 		public RenderTexture targetTexture;
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
@@ -44,7 +43,6 @@ namespace UnityEngine {
 		public Vector3 center;
 		public Vector3 size;
 		public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-		public Vector3 extents { get { return size / 2f; } }
 	}
 
 	public class Renderer : Behaviour {
@@ -63,7 +61,6 @@ namespace UnityEngine {
 	public class SpriteRenderer : Renderer {
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX;
 	}
 
 	public class MeshRenderer : Renderer { }

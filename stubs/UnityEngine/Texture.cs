@@ -6,13 +6,9 @@ using BigGustave;
 
 namespace UnityEngine {
 
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
+	public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
 	public class Texture : Object {
-		public FilterMode filterMode;
-		public TextureWrapMode wrapMode;
 		public virtual int width { get; protected set; }
 		public virtual int height { get; protected set; }
 	}
@@ -37,7 +33,6 @@ namespace UnityEngine {
 		public void SetPixel(int x, int y, Color color) {
 			if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color;
 		}
-		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
 		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight) {
 			if (x < 0 || y < 0 || x + blockWidth > width || y + blockHeight > height) throw new UnityException("Texture rectangle is out of bounds (" + x + "," + y + "," + blockWidth + "," + blockHeight + ") for " + width + "x" + height);
 			Color[] block = new Color[blockWidth * blockHeight];
@@ -68,7 +63,6 @@ namespace UnityEngine {
 			}
 		}
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
 
 		public bool LoadImage(byte[] data) {
 			Png png;
