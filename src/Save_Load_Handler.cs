@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using Steamworks;
 
 /// <summary>
 /// The campaign saves on disk, one file a save in the Saves folder; Continue picks the most recent.
@@ -49,12 +50,14 @@ public static class Save_Load_Handler {
 	}
 
 	/// <summary>
-	/// Copies the saves kept in Steam Cloud into the Saves folder.
+	/// Copies the saves kept in Steam Cloud that the Saves folder lacks, with the time they were saved in the
+	/// cloud, so the most recent save stays the most recent.
 	/// </summary>
 	public static void Cloud_Load() {
 		foreach (string file in Steamworks_Cloud.GetAllCloudFiles()) {
-			if (!file.EndsWith(".sav")) continue;
+			if (!file.EndsWith(".sav") || File.Exists(SAVE_LOC + file)) continue;
 			File.WriteAllBytes(SAVE_LOC + file, Steamworks_Cloud.Load_ByteArr(file));
+			File.SetLastWriteTimeUtc(SAVE_LOC + file, System.DateTimeOffset.FromUnixTimeSeconds(SteamRemoteStorage.GetFileTimestamp(file)).UtcDateTime);
 			Debug.Log("Cloud Load: " + file);
 		}
 	}

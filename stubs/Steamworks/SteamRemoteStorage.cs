@@ -76,6 +76,15 @@ namespace Steamworks {
             return names[iFile];
         }
 
+        /// <summary>When the file was last written, in seconds since 1970 (UTC); 0 if it is missing.</summary>
+        public static long GetFileTimestamp(string pchFile) {
+            string path = PathOf(pchFile);
+            if (path == null || !File.Exists(path)) {
+                return 0;
+            }
+            return new DateTimeOffset(File.GetLastWriteTimeUtc(path)).ToUnixTimeSeconds();
+        }
+
         /// <summary>Reads up to cubDataToRead bytes into pvData; returns the count read (0 if missing).</summary>
         public static int FileRead(string pchFile, byte[] pvData, int cubDataToRead) {
             string path = PathOf(pchFile);
