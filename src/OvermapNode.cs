@@ -400,6 +400,8 @@ public class OvermapNode : IOvermapBattleable {
 			"" + MyUtils.Save_Index(Overmap.regionList, overmapNode.region),
 			MyUtils.Save_List(overmapNode.heroRecruitInfoList, Hero_Recruit_Info.Save_Static, "#OVERMAPNODERECRUIT#"),
 			"" + overmapNode.nodeMap,
+			MyUtils.Save_Float(overmapNode.regrowTimer),
+			MyUtils.Save_Float(overmapNode.sendTimer),
 		};
 		return string.Join("#OVERMAPNODE#", save);
 	}
@@ -427,6 +429,11 @@ public class OvermapNode : IOvermapBattleable {
 		overmapNode.heroRecruitInfoList = MyUtils.Load_List(content[14], Hero_Recruit_Info.Load, "#OVERMAPNODERECRUIT#");
 		overmapNode.environment = Region.GetRegionEnvironment(overmapNode.position);
 		overmapNode.SetupNodeMap(MyUtils.GetEnumFromString<NodeMap>(content[15]));
+		// The timers were appended later; older saves start them at 0.
+		MyUtils.StringArrPushIfIndex(16, ref content, "0");
+		overmapNode.regrowTimer = MyUtils.Load_Float(content[16]);
+		MyUtils.StringArrPushIfIndex(17, ref content, "0");
+		overmapNode.sendTimer = MyUtils.Load_Float(content[17]);
 		return overmapNode;
 	}
 }
