@@ -62,6 +62,19 @@ public class CampaignTests {
 	}
 
 	[Fact]
+	public void ContinueAfterARestartLoadsTheCampaignSavedLast() {
+		// A campaign with a recruit saved, a second one saved, then the first loaded and saved again.
+		string gameData = GameRun.NewDataFolder(), save = "press Escape\npress DownArrow\npress Space\nframes 1\npress Z\n";
+		string first = Regex.Match(GameRun.Run(NewCampaign + "hold DownArrow 20\npress Space\nframes 1\npress DownArrow\npress Space\nframes 1\npress Z\n" + save, gameData), "Saved: (\\w+)").Groups[1].Value;
+		GameRun.Run("frames 5\npress Space\npress DownArrow\npress Space\nframes 2\npress Space\nframes 3\n" + save, gameData);
+		GameRun.Run("frames 5\npress Space\npress DownArrow\npress DownArrow\npress Space\nframes 1\npress DownArrow\npress Space\nframes 3\n" + save, gameData);
+		string output = GameRun.Run("frames 5\npress Space\npress DownArrow\npress DownArrow\npress Space\nframes 1\nscreen\npress Z\npress UpArrow\npress UpArrow\npress Space\nframes 3\n", gameData);
+		Assert.Contains("Window_LoadGame/Entries/Entry_0/Text [Text] " + first + "\n", GameRun.Screens(output)[0]);
+		Assert.Contains("Load: " + Path.Combine(gameData, "Saves") + "/" + first + ".sav", output);
+		Assert.Contains(", 21 knights", output);
+	}
+
+	[Fact]
 	public void TheHideoutOffersKnightsThatGoldRecruitsAndTheSaveKeeps() {
 		string gameData = GameRun.NewDataFolder();
 		string script = NewCampaign + "hold DownArrow 20\npress Space\nframes 1\nscreen\npress DownArrow\npress Space\nframes 1\nscreen\npress Z\n"
