@@ -153,6 +153,7 @@ public static class Workshop
 		if (!Directory.Exists(WORKSHOP_LOC)) {
 			Directory.CreateDirectory(WORKSHOP_LOC);
 		}
+		MakeSureDefaultPreviewExists();
 		var workshop = WORKSHOP_LOC;
 		var d = new DirectoryInfo(workshop);
 		var Dir = d.GetDirectories();
@@ -926,6 +927,10 @@ public static class Workshop
 
 	public static void MakeSureDefaultPreviewExists() {
 		Debug.Log("Making sure defaultPreview.jpg exists");
+		// The game ships it in Data/, beside the texts.
+		if (!File.Exists(WORKSHOP_LOC + "defaultPreview.jpg")) {
+			File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", "defaultPreview.jpg"), WORKSHOP_LOC + "defaultPreview.jpg");
+		}
 	}
 
 	#endregion

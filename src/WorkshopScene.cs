@@ -8,7 +8,8 @@ using UnityEngine.UI;
 /// downloaded ("_&lt;id&gt;", a subscribed item), and offers Create Pack, Upload for each local pack
 /// folder, and Back to the main menu. Create Pack makes an item of every *.png at the root of the
 /// Workshop folder (its type from its size) and a pack of them, named after and previewed by the newest
-/// root *.jpg. Subscribing is done in Steam; the items it installs are loaded here and at the main menu.
+/// root *.jpg but defaultPreview.jpg. Subscribing is done in Steam; the items it installs are loaded here
+/// and at the main menu.
 /// </summary>
 public class WorkshopScene : MonoBehaviour {
 
@@ -107,6 +108,8 @@ public class WorkshopScene : MonoBehaviour {
 
 	private void Click_CreatePack() {
 		List<Texture2D> thumbnails = Workshop.GetPossibleThumbnailsInWorkshopLoc();
+		// The default preview that the Workshop places for uploads is no cover of the player's.
+		thumbnails.RemoveAll(thumbnail => thumbnail.name == "defaultPreview");
 		if (thumbnails.Count == 0) {
 			ShowMessage("Create pack: no preview (.jpg) in the Workshop folder");
 			return;
