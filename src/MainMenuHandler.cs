@@ -23,9 +23,9 @@ public class MainMenuHandler : MonoBehaviour {
 		alreadyInit = true;
 		// Steam is up once boot has run: the options and saves kept in its cloud are read back once.
 		if (SteamManager.Initialized && !Steamworks_Cloud.isInit) Steamworks_Cloud.Init();
-		Workshop.LoadAll(true);
 		transform.Find("Window_Options").GetComponent<Window_Options>().SetBackFunc(() => ActiveWindow(WindowType.Main));
 		ActiveWindow(WindowType.Main);
+		Workshop.LoadAll(true);
 	}
 
 	public static void ActiveWindow_Static(WindowType windowType) {
