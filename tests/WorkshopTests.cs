@@ -123,6 +123,22 @@ public class WorkshopTests {
 	}
 
 	[Fact]
+	public void AHandMadePackWithoutPreviewUploadsWithTheDefaultOneAndASubscriberGetsItInANewGame() {
+		string ugc = GameRun.NewDataFolder();
+		string uploader = GameRun.NewDataFolder();
+		WriteItem(uploader, "Heroes", "Sword", SwordIni);
+		// The entries are Create Pack, Upload Heroes, Back.
+		Match uploaded = Regex.Match(Run(OpenWorkshop + "press DownArrow\npress Space\nframes 3\n", uploader, ugc), @"Workshop: Uploaded Heroes: (\d+)");
+		Assert.True(uploaded.Success);
+		string id = uploaded.Groups[1].Value;
+		Assert.Equal(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Data", "defaultPreview.jpg")), File.ReadAllBytes(Path.Combine(ugc, "items", id, "preview.jpg")));
+
+		string subscriber = GameRun.NewDataFolder();
+		Subscribe(subscriber, ugc, ulong.Parse(id));
+		Assert.Contains("Label_Weapon [Text] WEAPON (16/17)", Run(Customize + "screen\n", subscriber, ugc));
+	}
+
+	[Fact]
 	public void AnUnsubscribedItemGoesAwayOnTheNextLoad() {
 		string ugc = GameRun.NewDataFolder();
 		string content = GameRun.NewDataFolder();
