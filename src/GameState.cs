@@ -153,7 +153,7 @@ public static class GameState {
 
 	public static void PlayerTriedToAttackNonVillage() {
 		OvermapControls.isEnabled = false;
-		Window_Message.Show("Attack a village first!", delegate {
+		Window_Message.Show(Localization.GetString(Localization.Key.AttackVillageFirst), delegate {
 			OvermapControls.isEnabled = true;
 		}, null);
 	}

@@ -38,9 +38,11 @@ public class OvermapWindow_Battle : MonoBehaviour {
 		this.attackers = attackers;
 		this.defenders = defenders;
 		this.region = region;
-		transform.Find("Title").GetComponent<Text>().text = ("Battle: " + battleNode.type).ToUpper();
-		transform.Find("Attackers").GetComponent<Text>().text = "Attackers: " + GetSoldierAmount(attackers);
-		transform.Find("Defenders").GetComponent<Text>().text = "Defenders: " + GetSoldierAmount(defenders);
+		transform.Find("Title").GetComponent<Text>().text = (Localization.GetString(Localization.Key.Battle) + ": " + battleNode.type).ToUpper();
+		transform.Find("Attackers").GetComponent<Text>().text = Localization.GetString(Localization.Key.Attackers) + ": " + GetSoldierAmount(attackers);
+		transform.Find("Defenders").GetComponent<Text>().text = Localization.GetString(Localization.Key.Defenders) + ": " + GetSoldierAmount(defenders);
+		transform.Find("Attack").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Attack).ToUpper();
+		transform.Find("Cancel").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Cancel).ToUpper();
 		gameObject.SetActive(true);
 		cursorMenu.SelectFirstAction();
 	}

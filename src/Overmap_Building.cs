@@ -18,7 +18,7 @@ public class Overmap_Building : IOvermapBattleable, IOvermapUnit {
 	private static readonly int[] buildCostArr = { 300, 200, 150 };
 	private static readonly float[] rangeArr = { 100f, 40f, 60f };
 	private static readonly Localization.Key[] nameKeyArr = { Localization.Key.Building_Trebuchet, Localization.Key.Building_Safehouse, Localization.Key.Building_Mine };
-	private static readonly string[] descriptionArr = { "Throws rocks at enemies in range.", "Knights resting nearby regain soldiers.", "Brings in gold over time." };
+	private static readonly Localization.Key[] descriptionKeyArr = { Localization.Key.Building_Trebuchet_Desc, Localization.Key.Building_Safehouse_Desc, Localization.Key.Building_Mine_Desc };
 
 	public Type type;
 
@@ -115,7 +115,7 @@ public class Overmap_Building : IOvermapBattleable, IOvermapUnit {
 	}
 
 	public static string GetDescription(Type type) {
-		return descriptionArr[(int)type];
+		return Localization.GetString(descriptionKeyArr[(int)type]);
 	}
 
 	public static string Save_Static(Overmap_Building building) {

@@ -32,6 +32,7 @@ public class Window_BuildingInfo : MonoBehaviour {
 		this.overmapBuilding = overmapBuilding;
 		transform.Find("Title").GetComponent<Text>().text = Overmap_Building.GetName(overmapBuilding.type).ToUpper();
 		transform.Find("Description").GetComponent<Text>().text = Overmap_Building.GetDescription(overmapBuilding.type);
+		transform.Find("Wait").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.WaitHere).ToUpper();
 		transform.Find("Back").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Back).ToUpper();
 		gameObject.SetActive(true);
 		cursorMenu.SelectFirstAction();

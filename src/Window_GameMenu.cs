@@ -20,7 +20,7 @@ public class Window_GameMenu : MonoBehaviour {
 		MyUtils.DelVoid setLocalization = delegate () {
 			transform.Find("Label_Menu").GetComponent<Text>().text = Localization.GetString(Localization.Key.Menu).ToUpper();
 			transform.Find("Resume").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Resume).ToUpper();
-			transform.Find("Retreat").Find("Text").GetComponent<Text>().text = "RETREAT";
+			transform.Find("Retreat").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Retreat).ToUpper();
 			transform.Find("ControlledDisconnectedMessage").GetComponent<Text>().text = Localization.GetString(Localization.Key.ControllerDisconnected).ToUpper();
 		};
 		setLocalization();

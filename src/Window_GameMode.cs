@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The main menu's game-mode window, reached from New Game once New Game Plus is unlocked: the
@@ -9,6 +10,13 @@ public class Window_GameMode : MonoBehaviour, IMainMenuWindow {
 	CursorMenu cursorMenu;
 
 	private void Awake() {
+		MyUtils.DelVoid setLocalization = delegate () {
+			transform.Find("Campaign").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Menu_Campaign).ToUpper();
+			transform.Find("NewGamePlus").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Menu_NewGamePlus).ToUpper();
+		};
+		setLocalization();
+		Localization.onChangeLanguage += setLocalization;
+
 		cursorMenu = new CursorMenu();
 		cursorMenu.AddCursorAction(0, 1, 1, -1, -1, SetBackgroundVisibility("Campaign", false), SetBackgroundVisibility("Campaign", true), () => Click_GameMode(GameState.GameMode.Campaign));
 		cursorMenu.AddCursorAction(1, 0, 0, -1, -1, SetBackgroundVisibility("NewGamePlus", false), SetBackgroundVisibility("NewGamePlus", true), () => Click_GameMode(GameState.GameMode.NewGamePlus));

@@ -51,8 +51,8 @@ public class Window_Info : MonoBehaviour {
 	}
 
 	public static void RefreshReinforcementAmount() {
-		instance.transform.Find("Reinforcements_Friendly").GetComponent<Text>().text = "REINFORCEMENTS: " + GameHandler.mapArmiesFighting.GetSoldierAmount(false);
-		instance.transform.Find("Reinforcements_Enemy").GetComponent<Text>().text = "ENEMY REINFORCEMENTS: " + GameHandler.mapArmiesFighting.GetSoldierAmount(true);
+		instance.transform.Find("Reinforcements_Friendly").GetComponent<Text>().text = Localization.GetString(Localization.Key.Reinforcements).ToUpper() + ": " + GameHandler.mapArmiesFighting.GetSoldierAmount(false);
+		instance.transform.Find("Reinforcements_Enemy").GetComponent<Text>().text = Localization.GetString(Localization.Key.EnemyReinforcements).ToUpper() + ": " + GameHandler.mapArmiesFighting.GetSoldierAmount(true);
 	}
 
 	/// <summary>

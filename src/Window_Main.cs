@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The first window of the main menu: its entries open the Play, Options and Credits windows.
@@ -8,6 +9,14 @@ public class Window_Main : MonoBehaviour, IMainMenuWindow {
 	CursorMenu cursorMenu;
 
 	private void Awake() {
+		MyUtils.DelVoid setLocalization = delegate () {
+			transform.Find("Play").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Menu_Play).ToUpper();
+			transform.Find("Options").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Menu_Options).ToUpper();
+			transform.Find("Credits").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Menu_Credits).ToUpper();
+		};
+		setLocalization();
+		Localization.onChangeLanguage += setLocalization;
+
 		cursorMenu = new CursorMenu();
 		cursorMenu.AddCursorAction(0, 2, 1, -1, -1, SetBackgroundVisibility("Play", false), SetBackgroundVisibility("Play", true), delegate { MainMenuHandler.ActiveWindow_Static(MainMenuHandler.WindowType.Play); });
 		cursorMenu.AddCursorAction(1, 0, 2, -1, -1, SetBackgroundVisibility("Options", false), SetBackgroundVisibility("Options", true), delegate { MainMenuHandler.ActiveWindow_Static(MainMenuHandler.WindowType.Options); });

@@ -19,10 +19,10 @@ public class Window_MapResults : MonoBehaviour {
 	}
 
 	private void Show_Instance(bool friendlyWin, int gold, int experience, int friendlySurvivors, int enemySurvivors) {
-		transform.Find("Title").GetComponent<Text>().text = friendlyWin ? "VICTORY" : "DEFEAT";
-		transform.Find("Gold").GetComponent<Text>().text = "GOLD: " + gold;
-		transform.Find("Experience").GetComponent<Text>().text = "EXPERIENCE: " + experience;
-		transform.Find("Survivors").GetComponent<Text>().text = "SURVIVORS: " + friendlySurvivors + " FRIENDLIES, " + enemySurvivors + " ENEMIES";
+		transform.Find("Title").GetComponent<Text>().text = Localization.GetString(friendlyWin ? Localization.Key.Victory : Localization.Key.Defeat).ToUpper();
+		transform.Find("Gold").GetComponent<Text>().text = Localization.GetString(Localization.Key.Gold).ToUpper() + ": " + gold;
+		transform.Find("Experience").GetComponent<Text>().text = Localization.GetString(Localization.Key.Experience).ToUpper() + ": " + experience;
+		transform.Find("Survivors").GetComponent<Text>().text = Localization.GetString(Localization.Key.Survivors, friendlySurvivors, enemySurvivors).ToUpper();
 		transform.Find("Continue").GetComponent<Text>().text = Localization.GetString(Localization.Key.Menu_Continue).ToUpper();
 		Debug.Log("Battle results: " + (friendlyWin ? "won" : "lost") + ", gold " + gold + ", experience " + experience + ", survivors " + friendlySurvivors + "/" + enemySurvivors);
 		gameObject.SetActive(true);

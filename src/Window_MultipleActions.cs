@@ -29,17 +29,18 @@ public class Window_MultipleActions : MonoBehaviour {
 
 	private void Show_Instance(List<OvermapNode> overmapNodeList, List<IOvermapBattleable> overmapBattleableList) {
 		OvermapControls.isEnabled = false;
+		transform.Find("Title").GetComponent<Text>().text = Localization.GetString(Localization.Key.Choose).ToUpper();
 		Transform entries = transform.Find("Entries");
 		MyUtils.DestroyChildren(entries);
 
 		List<string> labelList = new List<string>();
 		List<MyUtils.DelVoid> clickList = new List<MyUtils.DelVoid>();
 		foreach (OvermapNode overmapNode in overmapNodeList) {
-			labelList.Add(("" + overmapNode.type).ToUpper() + (overmapNode.IsEnemy() ? " (ENEMY)" : "") + ": " + overmapNode.GetArmy().soldierAmount + " soldiers");
+			labelList.Add(GetLabel("" + overmapNode.type, overmapNode.IsEnemy(), overmapNode.GetArmy().soldierAmount));
 			clickList.Add(() => Click_Node(overmapNode));
 		}
 		foreach (IOvermapBattleable overmapBattleable in overmapBattleableList) {
-			labelList.Add(GetName(overmapBattleable).ToUpper() + (overmapBattleable.IsEnemy() ? " (ENEMY)" : "") + ": " + overmapBattleable.GetArmy().soldierAmount + " soldiers");
+			labelList.Add(GetLabel(GetName(overmapBattleable), overmapBattleable.IsEnemy(), overmapBattleable.GetArmy().soldierAmount));
 			clickList.Add(() => Click_Battleable(overmapBattleable));
 		}
 
@@ -58,15 +59,19 @@ public class Window_MultipleActions : MonoBehaviour {
 		gameObject.SetActive(true);
 	}
 
+	private static string GetLabel(string name, bool isEnemy, int soldierAmount) {
+		return Localization.GetString(Localization.Key.ArmyEntry, name.ToUpper() + (isEnemy ? " (" + Localization.GetString(Localization.Key.Enemy).ToUpper() + ")" : ""), soldierAmount);
+	}
+
 	/// <summary>
 	/// A readable name for a unit on the overmap.
 	/// </summary>
 	public static string GetName(IOvermapBattleable overmapBattleable) {
-		if (overmapBattleable is Overmap_Hero) return "Knight " + (overmapBattleable as Overmap_Hero).GetName();
+		if (overmapBattleable is Overmap_Hero) return Localization.GetString(Localization.Key.KnightName, (overmapBattleable as Overmap_Hero).GetName());
 		if (overmapBattleable is Overmap_Building) return Overmap_Building.GetName((overmapBattleable as Overmap_Building).type);
-		if (overmapBattleable is Overmap_Convoy) return "Convoy";
-		if (overmapBattleable is Overmap_Roamer) return "Roamers";
-		return "Garrison";
+		if (overmapBattleable is Overmap_Convoy) return Localization.GetString(Localization.Key.Convoy);
+		if (overmapBattleable is Overmap_Roamer) return Localization.GetString(Localization.Key.Roamers);
+		return Localization.GetString(Localization.Key.Garrison);
 	}
 
 	private void Update() {

@@ -30,7 +30,7 @@ public class Window_NodeInfo : MonoBehaviour {
 
 	private void Refresh() {
 		transform.Find("Title").GetComponent<Text>().text = ("" + overmapNode.type).ToUpper();
-		transform.Find("Garrison").GetComponent<Text>().text = "Garrison: " + overmapNode.GetArmy().soldierAmount;
+		transform.Find("Garrison").GetComponent<Text>().text = Localization.GetString(Localization.Key.Garrison) + ": " + overmapNode.GetArmy().soldierAmount;
 		transform.Find("Warning").GetComponent<Text>().text = "";
 		Transform recruits = transform.Find("Recruits");
 		MyUtils.DestroyChildren(recruits);
@@ -43,7 +43,7 @@ public class Window_NodeInfo : MonoBehaviour {
 			Transform entry = Instantiate(pfEntry, recruits);
 			entry.name = "Recruit_" + i;
 			entry.gameObject.SetActive(true);
-			entry.Find("Text").GetComponent<Text>().text = "RECRUIT " + heroInfo.GetName().ToUpper() + ": L" + heroInfo.level + ",H" + heroInfo.levelHealth + ",D" + heroInfo.levelDefense + ",S" + heroInfo.levelSpeed + ",A" + heroInfo.levelAttack + ", " + recruitInfo.soldierAmount + " soldiers, " + recruitInfo.cost + " gold";
+			entry.Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Recruit).ToUpper() + " " + Localization.GetString(Localization.Key.RecruitOffer, heroInfo.GetName().ToUpper(), heroInfo.level, heroInfo.levelHealth, heroInfo.levelDefense, heroInfo.levelSpeed, heroInfo.levelAttack, recruitInfo.soldierAmount, recruitInfo.cost);
 			GameObject background = entry.Find("Background").gameObject;
 			cursorMenu.AddCursorAction(i, (i + count - 1) % count, (i + 1) % count, -1, -1, () => background.SetActive(false), () => background.SetActive(true), () => Recruit(recruitInfo));
 		}

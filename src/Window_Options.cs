@@ -39,14 +39,21 @@ public class Window_Options : MonoBehaviour, IMainMenuWindow {
 		AddVolumeRow("MusicVolume", Options.AudioType.Music);
 		AddVolumeRow("SoundVolume", Options.AudioType.Sound);
 		AddRow("Language", () => "" + Options.language, NextLanguage);
-		AddRow("VSync", () => Options.GetVSync() ? "ON" : "OFF", () => Options.SetVSync(!Options.GetVSync()));
-		AddRow("RunInBackground", () => Options.RunInBackground ? "ON" : "OFF", () => Options.SetRunInBackground(!Options.RunInBackground));
+		AddRow("VSync", () => OnOff(Options.GetVSync()), () => Options.SetVSync(!Options.GetVSync()));
+		AddRow("RunInBackground", () => OnOff(Options.RunInBackground), () => Options.SetRunInBackground(!Options.RunInBackground));
 		foreach (FieldInfo field in typeof(Options).GetFields(BindingFlags.Public | BindingFlags.Static)) {
 			if (field.FieldType != typeof(KeyCode)) continue;
 			FieldInfo keyField = field;
 			AddRow(field.Name, () => waitingForKey == keyField ? "..." : Options.GetKeyString((KeyCode)keyField.GetValue(null)), () => waitingForKey = keyField);
 		}
 		AddRow("Twitch_ChannelName", () => Options.Twitch_ChannelName + (typingTwitch ? "_" : ""), () => typingTwitch = true);
+		MyUtils.DelVoid setLocalization = delegate () {
+			foreach (Row row in rowList) {
+				row.transform.Find("Text").GetComponent<Text>().text = Localization.GetString(MyUtils.GetEnumFromString<Localization.Key>("Options_" + row.name)).ToUpper();
+			}
+		};
+		setLocalization();
+		Localization.onChangeLanguage += setLocalization;
 
 		cursorMenu = new CursorMenu();
 		for (int i = 0; i < rowList.Count; i++) {
@@ -67,11 +74,14 @@ public class Window_Options : MonoBehaviour, IMainMenuWindow {
 		rowList[rowList.Count - 1].audioType = audioType;
 	}
 
+	private static string OnOff(bool on) {
+		return Localization.GetString(on ? Localization.Key.On : Localization.Key.Off).ToUpper();
+	}
+
 	private void AddRow(string name, Func<string> getValue, MyUtils.DelVoid onClick) {
 		Transform rowTransform = Instantiate(pfOptionRow, transform);
 		rowTransform.name = name;
 		rowTransform.gameObject.SetActive(true);
-		rowTransform.Find("Text").GetComponent<Text>().text = name;
 		rowList.Add(new Row { name = name, transform = rowTransform, getValue = getValue, onClick = onClick });
 	}
 

@@ -35,25 +35,29 @@ public class Window_OvermapFeed : MonoBehaviour {
 		}
 	}
 
+	private static string GetSide(bool isEnemy) {
+		return Localization.GetString(isEnemy ? Localization.Key.Enemy : Localization.Key.Friendly);
+	}
+
 	private static string GetText(OvermapFeed.Single single) {
 		switch (single.type) {
 		default:
 		case OvermapFeed.Type.CastleTaken: {
 			OvermapNode overmapNode = (single as OvermapFeed.Single_CastleTaken).overmapNode;
-			return "Castle taken by " + (overmapNode.IsEnemy() ? "the enemy" : "your army");
+			return Localization.GetString(overmapNode.IsEnemy() ? Localization.Key.CastleTakenByEnemy : Localization.Key.CastleTakenByFriendlies);
 		}
 		case OvermapFeed.Type.NodeDestroyed: {
 			OvermapNode overmapNode = (single as OvermapFeed.Single_NodeDestroyed).overmapNode;
-			return (overmapNode.IsEnemy() ? "Enemy " : "Friendly ") + overmapNode.type + " destroyed";
+			return Localization.GetString(Localization.Key.NodeDestroyed, GetSide(overmapNode.IsEnemy()), overmapNode.type);
 		}
 		case OvermapFeed.Type.NodeRepaired: {
 			OvermapNode overmapNode = (single as OvermapFeed.Single_NodeRepaired).overmapNode;
-			return (overmapNode.IsEnemy() ? "Enemy " : "Friendly ") + overmapNode.type + " repaired";
+			return Localization.GetString(Localization.Key.NodeRepaired, GetSide(overmapNode.IsEnemy()), overmapNode.type);
 		}
 		case OvermapFeed.Type.UnitDied: {
 			OvermapFeed.Single_UnitDied unitDied = single as OvermapFeed.Single_UnitDied;
-			string text = (unitDied.overmapBattleable.IsEnemy() ? "Enemy " : "Friendly ") + Window_MultipleActions.GetName(unitDied.overmapBattleable) + " defeated";
-			if (unitDied.attackers.Count > 0) text += " by " + Window_MultipleActions.GetName(unitDied.attackers[0]);
+			string text = Localization.GetString(Localization.Key.UnitDefeated, GetSide(unitDied.overmapBattleable.IsEnemy()), Window_MultipleActions.GetName(unitDied.overmapBattleable));
+			if (unitDied.attackers.Count > 0) text = Localization.GetString(Localization.Key.UnitDefeatedBy, text, Window_MultipleActions.GetName(unitDied.attackers[0]));
 			return text;
 		}
 		}

@@ -14,9 +14,9 @@ public class Window_PlayerUpgrades_2 : MonoBehaviour {
 	}
 
 	public static void Show() {
-		instance.transform.Find("Speed").GetComponent<Text>().text = "Speed: " + GameState.overmapUpgrades.GetSpeed();
-		instance.transform.Find("Gold").GetComponent<Text>().text = "Gold: " + GameState.gold;
-		instance.transform.Find("Soldiers").GetComponent<Text>().text = "Soldiers: " + GameState.playerInfo.GetArmy().soldierAmount;
+		instance.transform.Find("Speed").GetComponent<Text>().text = Localization.GetString(Localization.Key.Speed) + ": " + GameState.overmapUpgrades.GetSpeed();
+		instance.transform.Find("Gold").GetComponent<Text>().text = Localization.GetString(Localization.Key.Gold) + ": " + GameState.gold;
+		instance.transform.Find("Soldiers").GetComponent<Text>().text = Localization.GetString(Localization.Key.Soldiers) + ": " + GameState.playerInfo.GetArmy().soldierAmount;
 		instance.gameObject.SetActive(true);
 	}
 

@@ -21,7 +21,7 @@ public class Window_SecondChance : MonoBehaviour {
 
 	public static void Show() {
 		instance.gameObject.SetActive(true);
-		instance.transform.Find("Title").GetComponent<Text>().text = "SECOND CHANCE";
+		instance.transform.Find("Title").GetComponent<Text>().text = Localization.GetString(Localization.Key.SecondChance).ToUpper();
 		instance.transform.Find("Message").GetComponent<Text>().text = "";
 	}
 
@@ -47,6 +47,6 @@ public class Window_SecondChance : MonoBehaviour {
 	}
 
 	public static void SecondChance_Completed() {
-		SetMessage("REVIVED!", new Color(0f, 1f, 0f));
+		SetMessage(Localization.GetString(Localization.Key.Revived).ToUpper() + "!", new Color(0f, 1f, 0f));
 	}
 }

@@ -26,12 +26,12 @@ public class Window_Tutorial : MonoBehaviour {
 		gameObject.SetActive(true);
 		switch (state) {
 		case State.Controls:
-			transform.Find("Title").GetComponent<Text>().text = "CONTROLS";
-			SetRow("Attack_X", InputHandler.ButtonAction.Attack_X, "ATTACK BLUE");
-			SetRow("Attack_Y", InputHandler.ButtonAction.Attack_Y, "ATTACK YELLOW");
-			SetRow("Dash", InputHandler.ButtonAction.Dash, "DASH");
-			SetRow("Counter", InputHandler.ButtonAction.Counter, "COUNTER");
-			SetRow("ComboWindow", InputHandler.ButtonAction.ComboWindow, "COMBO");
+			transform.Find("Title").GetComponent<Text>().text = Localization.GetString(Localization.Key.Controls).ToUpper();
+			SetRow("Attack_X", InputHandler.ButtonAction.Attack_X, Localization.GetString(Localization.Key.Options_K_Attack_X).ToUpper());
+			SetRow("Attack_Y", InputHandler.ButtonAction.Attack_Y, Localization.GetString(Localization.Key.Options_K_Attack_Y).ToUpper());
+			SetRow("Dash", InputHandler.ButtonAction.Dash, Localization.GetString(Localization.Key.Options_K_Dash).ToUpper());
+			SetRow("Counter", InputHandler.ButtonAction.Counter, Localization.GetString(Localization.Key.Options_K_Counter).ToUpper());
+			SetRow("ComboWindow", InputHandler.ButtonAction.ComboWindow, Localization.GetString(Localization.Key.Options_K_ComboWindow).ToUpper());
 			SetRow("StartButton", InputHandler.ButtonAction.StartButton, Localization.GetString(Localization.Key.Menu).ToUpper());
 			break;
 		}

@@ -58,16 +58,16 @@ public class WorkshopScene : MonoBehaviour {
 			AddItem(items, i++, sprite.type + ": " + sprite.spriteName, sprite);
 		}
 		foreach (Workshop_Knight knight in Workshop.workshopKnights) {
-			AddItem(items, i++, "Knight: " + knight.knightName, knight);
+			AddItem(items, i++, Localization.GetString(Localization.Key.Workshop_Knight, knight.knightName), knight);
 		}
-		transform.Find("Label_Items").GetComponent<Text>().text = "ITEMS (" + i + ")";
+		transform.Find("Label_Items").GetComponent<Text>().text = Localization.GetString(Localization.Key.Workshop_Items, i).ToUpper();
 	}
 
 	private void AddItem(Transform items, int i, string text, Workshop_Base item) {
 		Transform label = Instantiate(pfItem, items);
 		label.name = "Item_" + i;
 		label.gameObject.SetActive(true);
-		string origin = (item.parent[0] == '_') ? "downloaded " + item.parent.Substring(1) : "local";
+		string origin = (item.parent[0] == '_') ? Localization.GetString(Localization.Key.Workshop_Downloaded, item.parent.Substring(1)) : Localization.GetString(Localization.Key.Workshop_Local);
 		label.GetComponent<Text>().text = text + " (" + item.GetWorkshopName() + ", " + origin + ")";
 	}
 
@@ -84,12 +84,12 @@ public class WorkshopScene : MonoBehaviour {
 		MyUtils.DestroyChildren(entries);
 		cursorMenu = new CursorMenu();
 		int count = packs.Count + 2;
-		AddEntry(entries, 0, count, "CreatePack", "CREATE PACK", Click_CreatePack);
+		AddEntry(entries, 0, count, "CreatePack", Localization.GetString(Localization.Key.Workshop_CreatePack).ToUpper(), Click_CreatePack);
 		for (int i = 0; i < packs.Count; i++) {
 			string pack = packs[i];
-			AddEntry(entries, i + 1, count, "Upload_" + pack, "UPLOAD " + pack, delegate { Click_Upload(pack); });
+			AddEntry(entries, i + 1, count, "Upload_" + pack, Localization.GetString(Localization.Key.Workshop_Upload).ToUpper() + " " + pack, delegate { Click_Upload(pack); });
 		}
-		AddEntry(entries, count - 1, count, "Back", "BACK", delegate { Loader.Load("MainMenu"); });
+		AddEntry(entries, count - 1, count, "Back", Localization.GetString(Localization.Key.Back).ToUpper(), delegate { Loader.Load("MainMenu"); });
 		cursorMenu.SetupDirections();
 		cursorMenu.SelectFirstAction();
 	}
@@ -108,14 +108,14 @@ public class WorkshopScene : MonoBehaviour {
 	private void Click_CreatePack() {
 		List<Texture2D> thumbnails = Workshop.GetPossibleThumbnailsInWorkshopLoc();
 		if (thumbnails.Count == 0) {
-			ShowMessage("Create pack: no preview (.jpg) in the Workshop folder");
+			ShowMessage(Localization.GetString(Localization.Key.Workshop_NoPreview));
 			return;
 		}
 		List<Workshop_Base> list = new List<Workshop_Base>();
 		foreach (Workshop.FileSprite fileSprite in Workshop.GetFileSpriteListInWorkshopLoc()) {
 			Workshop.ObjectType objectType = fileSprite.GetPossibleObjectType()[0];
 			if (objectType == Workshop.ObjectType.Unknown) {
-				ShowMessage("Create pack: " + fileSprite.fileName + ".png is neither 256x256 nor 256x768");
+				ShowMessage(Localization.GetString(Localization.Key.Workshop_WrongSize, fileSprite.fileName));
 				continue;
 			}
 			// CreateObject picks a free folder name; the new folder holds the item.
@@ -128,19 +128,19 @@ public class WorkshopScene : MonoBehaviour {
 			}
 		}
 		if (list.Count == 0) {
-			ShowMessage("Create pack: no sprite (.png) in the Workshop folder");
+			ShowMessage(Localization.GetString(Localization.Key.Workshop_NoSprite));
 			return;
 		}
 		string pack = Workshop.CreatePack(list, thumbnails[0].name, thumbnails[0].name);
-		ShowMessage("Created pack " + pack + " (" + list.Count + " items)");
+		ShowMessage(Localization.GetString(Localization.Key.Workshop_Created, pack, list.Count));
 		Workshop.LoadAll(true);
 	}
 
 	private void Click_Upload(string pack) {
-		ShowMessage("Uploading " + pack);
+		ShowMessage(Localization.GetString(Localization.Key.Workshop_Uploading, pack));
 		Workshop.Try_Upload_Workshop_Pack(pack, pack,
-			delegate (string id) { ShowMessage("Uploaded " + pack + ": " + id); },
-			delegate (string message) { ShowMessage("Upload of " + pack + " failed: " + message); });
+			delegate (string id) { ShowMessage(Localization.GetString(Localization.Key.Workshop_Uploaded, pack, id)); },
+			delegate (string message) { ShowMessage(Localization.GetString(Localization.Key.Workshop_UploadFailed, pack, message)); });
 	}
 
 	/// <summary>

@@ -36,6 +36,7 @@ public class OptionsWindowTests {
 		List<string> screens = GameRun.Screens(GameRun.Run(script, gameData));
 		Assert.Equal("UpArrow", GameRun.Value(screens[0], "K_Move_Down"));
 		Assert.Equal("DownArrow", GameRun.Value(screens[0], "K_Move_Up"));
+		Assert.Contains("Window_Options/K_Move_Down/Text [Text] MOVE DOWN", screens[0]);
 		Assert.Equal(new[] { "K_Move_Left" }, GameRun.Lit(screens[1]));
 
 		string restarted = GameRun.Screens(GameRun.Run("frames 5\npress UpArrow\nscreen\n", gameData))[0];

@@ -12,9 +12,9 @@ public static class Scene_MainMenu {
 		Transform root = mainMenu.transform;
 
 		GameObject main = SceneUI.Panel(root, "Window_Main", false);
-		SceneUI.Entry(main.transform, "Play", "PLAY");
-		SceneUI.Entry(main.transform, "Options", "OPTIONS");
-		SceneUI.Entry(main.transform, "Credits", "CREDITS");
+		SceneUI.Entry(main.transform, "Play");
+		SceneUI.Entry(main.transform, "Options");
+		SceneUI.Entry(main.transform, "Credits");
 		main.AddComponent<Window_Main>();
 
 		GameObject play = SceneUI.Panel(root, "Window_Play", false);
@@ -25,8 +25,8 @@ public static class Scene_MainMenu {
 		play.AddComponent<Window_Play>();
 
 		GameObject gameMode = SceneUI.Panel(root, "Window_GameMode", false);
-		SceneUI.Entry(gameMode.transform, "Campaign", "CAMPAIGN");
-		SceneUI.Entry(gameMode.transform, "NewGamePlus", "NEW GAME+");
+		SceneUI.Entry(gameMode.transform, "Campaign");
+		SceneUI.Entry(gameMode.transform, "NewGamePlus");
 		gameMode.AddComponent<Window_GameMode>();
 
 		GameObject loadGame = SceneUI.Panel(root, "Window_LoadGame", false);

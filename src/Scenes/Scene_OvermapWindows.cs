@@ -11,8 +11,8 @@ public static class Scene_OvermapWindows {
 		SceneUI.Label(battle.transform, "Title");
 		SceneUI.Label(battle.transform, "Attackers");
 		SceneUI.Label(battle.transform, "Defenders");
-		SceneUI.Entry(battle.transform, "Attack", "ATTACK");
-		SceneUI.Entry(battle.transform, "Cancel", "CANCEL");
+		SceneUI.Entry(battle.transform, "Attack");
+		SceneUI.Entry(battle.transform, "Cancel");
 		battle.AddComponent<OvermapWindow_Battle>();
 
 		GameObject nodeInfo = SceneUI.Panel(canvas, "Window_NodeInfo");
@@ -25,7 +25,7 @@ public static class Scene_OvermapWindows {
 		nodeInfo.AddComponent<Window_NodeInfo>().pfEntry = recruit.transform;
 
 		GameObject multipleActions = SceneUI.Panel(canvas, "Window_MultipleActions");
-		SceneUI.Label(multipleActions.transform, "Title", "CHOOSE");
+		SceneUI.Label(multipleActions.transform, "Title");
 		SceneUI.Panel(multipleActions.transform, "Entries");
 		GameObject entry = SceneUI.Entry(multipleActions.transform, "EntryTemplate");
 		entry.SetActive(false);
@@ -50,7 +50,7 @@ public static class Scene_OvermapWindows {
 		GameObject buildingInfo = SceneUI.Panel(canvas, "Window_BuildingInfo");
 		SceneUI.Label(buildingInfo.transform, "Title");
 		SceneUI.Label(buildingInfo.transform, "Description");
-		SceneUI.Entry(buildingInfo.transform, "Wait", "WAIT HERE");
+		SceneUI.Entry(buildingInfo.transform, "Wait");
 		SceneUI.Entry(buildingInfo.transform, "Back");
 		buildingInfo.AddComponent<Window_BuildingInfo>();
 
