@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// <summary>
 /// The options window: one row per setting, made from the row template. Left and right change a
 /// volume; Select toggles, picks the next language, waits for the key of a binding or types the
-/// Twitch channel (Return ends it). Back saves and runs the back function.
+/// Twitch channel (applied once Return ends it). Back saves and runs the back function.
 /// </summary>
 public class Window_Options : MonoBehaviour, IMainMenuWindow {
 
@@ -21,6 +21,7 @@ public class Window_Options : MonoBehaviour, IMainMenuWindow {
 	private Row selectedRow;
 	private FieldInfo waitingForKey;
 	private bool typingTwitch;
+	private string twitchName;
 
 	private class Row {
 		public string name;
@@ -46,7 +47,7 @@ public class Window_Options : MonoBehaviour, IMainMenuWindow {
 			FieldInfo keyField = field;
 			AddRow(field.Name, () => waitingForKey == keyField ? "..." : Options.GetKeyString((KeyCode)keyField.GetValue(null)), () => waitingForKey = keyField);
 		}
-		AddRow("Twitch_ChannelName", () => Options.Twitch_ChannelName + (typingTwitch ? "_" : ""), () => typingTwitch = true);
+		AddRow("Twitch_ChannelName", () => typingTwitch ? twitchName + "_" : Options.Twitch_ChannelName, () => { twitchName = Options.Twitch_ChannelName; typingTwitch = true; });
 		MyUtils.DelVoid setLocalization = delegate () {
 			foreach (Row row in rowList) {
 				row.transform.Find("Text").GetComponent<Text>().text = Localization.GetString(MyUtils.GetEnumFromString<Localization.Key>("Options_" + row.name)).ToUpper();
@@ -131,7 +132,7 @@ public class Window_Options : MonoBehaviour, IMainMenuWindow {
 	}
 
 	private void TypeTwitch() {
-		string name = Options.Twitch_ChannelName;
+		string name = twitchName;
 		foreach (KeyCode keyCode in Enum.GetValues(typeof(KeyCode))) {
 			if (!Input.GetKeyDown(keyCode)) continue;
 			if (keyCode == KeyCode.Return) {
@@ -146,7 +147,8 @@ public class Window_Options : MonoBehaviour, IMainMenuWindow {
 				name += "_";
 			}
 		}
-		Options.SetTwitch_ChannelName(name);
+		if (typingTwitch) twitchName = name;
+		else Options.SetTwitch_ChannelName(name);
 	}
 
 	public static void RefreshAll_Static() {

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using Xunit;
 
 /// <summary>
@@ -46,9 +48,20 @@ public class OptionsWindowTests {
 	[Fact]
 	public void TwitchChannelAndLanguageAreSavedAndReadBack() {
 		string gameData = GameRun.NewDataFolder();
-		string script = OpenOptions + "press UpArrow\npress Space\npress A\npress B\npress Alpha1\npress Return\n"
+		string script = OpenOptions + "press UpArrow\npress Space\npress A\npress B\npress Alpha1\npress Return\nframes 600\n"
 			+ "press DownArrow\npress DownArrow\npress DownArrow\npress DownArrow\npress Space\npress Z\n";
-		string output = GameRun.Run(script, gameData);
+		// A chat server on 127.0.0.1: the typed channel is joined once, when Return ends the entry.
+		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		string output = GameRun.Run(script, gameData, "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+		List<string> joins = new List<string>();
+		while (listener.Pending()) {
+			using (StreamReader reader = new StreamReader(listener.AcceptTcpClient().GetStream())) {
+				for (string line; (line = reader.ReadLine()) != null; ) if (line.StartsWith("JOIN")) joins.Add(line);
+			}
+		}
+		listener.Stop();
+		Assert.Equal(new[] { "JOIN #ab1" }, joins);
 		Assert.Equal(2, output.Split("Localization.ChangeLanguage: English").Length - 1);
 		string prefs = File.ReadAllText(Path.Combine(gameData, "PlayerPrefs.txt"));
 		Assert.Contains("Language=s:English", prefs);
