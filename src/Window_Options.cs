@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// <summary>
 /// The options window: one row per setting, made from the row template. Left and right change a
 /// volume; Select toggles, picks the next language, waits for the key of a binding or types the
-/// Twitch channel (Return ends it). Back saves and runs the back function.
+/// Twitch channel (applied once Return ends it). Back saves and runs the back function.
 /// </summary>
 public class Window_Options : MonoBehaviour, IMainMenuWindow {
 
@@ -21,6 +21,7 @@ public class Window_Options : MonoBehaviour, IMainMenuWindow {
 	private Row selectedRow;
 	private FieldInfo waitingForKey;
 	private bool typingTwitch;
+	private string twitchName;
 
 	private class Row {
 		public string name;
@@ -39,14 +40,21 @@ public class Window_Options : MonoBehaviour, IMainMenuWindow {
 		AddVolumeRow("MusicVolume", Options.AudioType.Music);
 		AddVolumeRow("SoundVolume", Options.AudioType.Sound);
 		AddRow("Language", () => "" + Options.language, NextLanguage);
-		AddRow("VSync", () => Options.GetVSync() ? "ON" : "OFF", () => Options.SetVSync(!Options.GetVSync()));
-		AddRow("RunInBackground", () => Options.RunInBackground ? "ON" : "OFF", () => Options.SetRunInBackground(!Options.RunInBackground));
+		AddRow("VSync", () => OnOff(Options.GetVSync()), () => Options.SetVSync(!Options.GetVSync()));
+		AddRow("RunInBackground", () => OnOff(Options.RunInBackground), () => Options.SetRunInBackground(!Options.RunInBackground));
 		foreach (FieldInfo field in typeof(Options).GetFields(BindingFlags.Public | BindingFlags.Static)) {
 			if (field.FieldType != typeof(KeyCode)) continue;
 			FieldInfo keyField = field;
 			AddRow(field.Name, () => waitingForKey == keyField ? "..." : Options.GetKeyString((KeyCode)keyField.GetValue(null)), () => waitingForKey = keyField);
 		}
-		AddRow("Twitch_ChannelName", () => Options.Twitch_ChannelName + (typingTwitch ? "_" : ""), () => typingTwitch = true);
+		AddRow("Twitch_ChannelName", () => typingTwitch ? twitchName + "_" : Options.Twitch_ChannelName, () => { twitchName = Options.Twitch_ChannelName; typingTwitch = true; });
+		MyUtils.DelVoid setLocalization = delegate () {
+			foreach (Row row in rowList) {
+				row.transform.Find("Text").GetComponent<Text>().text = Localization.GetString(MyUtils.GetEnumFromString<Localization.Key>("Options_" + row.name)).ToUpper();
+			}
+		};
+		setLocalization();
+		Localization.onChangeLanguage += setLocalization;
 
 		cursorMenu = new CursorMenu();
 		for (int i = 0; i < rowList.Count; i++) {
@@ -67,11 +75,14 @@ public class Window_Options : MonoBehaviour, IMainMenuWindow {
 		rowList[rowList.Count - 1].audioType = audioType;
 	}
 
+	private static string OnOff(bool on) {
+		return Localization.GetString(on ? Localization.Key.On : Localization.Key.Off).ToUpper();
+	}
+
 	private void AddRow(string name, Func<string> getValue, MyUtils.DelVoid onClick) {
 		Transform rowTransform = Instantiate(pfOptionRow, transform);
 		rowTransform.name = name;
 		rowTransform.gameObject.SetActive(true);
-		rowTransform.Find("Text").GetComponent<Text>().text = name;
 		rowList.Add(new Row { name = name, transform = rowTransform, getValue = getValue, onClick = onClick });
 	}
 
@@ -121,7 +132,7 @@ public class Window_Options : MonoBehaviour, IMainMenuWindow {
 	}
 
 	private void TypeTwitch() {
-		string name = Options.Twitch_ChannelName;
+		string name = twitchName;
 		foreach (KeyCode keyCode in Enum.GetValues(typeof(KeyCode))) {
 			if (!Input.GetKeyDown(keyCode)) continue;
 			if (keyCode == KeyCode.Return) {
@@ -136,7 +147,8 @@ public class Window_Options : MonoBehaviour, IMainMenuWindow {
 				name += "_";
 			}
 		}
-		Options.SetTwitch_ChannelName(name);
+		if (typingTwitch) twitchName = name;
+		else Options.SetTwitch_ChannelName(name);
 	}
 
 	public static void RefreshAll_Static() {
