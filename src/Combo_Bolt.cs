@@ -140,6 +140,7 @@ public class Combo_Bolt {
     void DestroySelf() {
         GameObject.Destroy(transform.gameObject);
         instance = null;
+        GameState_Stats.ComboOver();
     }
 
 

@@ -56,6 +56,7 @@ public static class Combo_SuperSlash {
 
 	private static void End() {
 		targetList = null;
+		GameState_Stats.ComboOver();
 		TimeScaleManager.RemoveEffect(TimeScaleManager.Effect.Combo_Slowdown);
 		Sound_Manager.PlaySound(myNameSpace.Sound.BulletTime_Out, Player.instance.GetPosition());
 		GameHandler.EffectsCamera_Disable(.2f);

@@ -27,6 +27,10 @@ public static class GameState_Stats {
 	private static Dictionary<OvermapNode.Environment, int> environmentLostDic;
 	// Kills of the running battle, for the leaderboard.
 	private static int battleKills;
+	// Kills since the player last took damage, the most of them in the running battle, and the running combo's kills.
+	private static int noDamageKills;
+	private static int noDamageKillsMost;
+	private static int comboKills;
 
 	public static void Init() {
 		statsDic = new Dictionary<Type, int>();
@@ -36,7 +40,8 @@ public static class GameState_Stats {
 	}
 
 	/// <summary>
-	/// Kills, wins, losses and regions taken also go to the Steam stats.
+	/// Kills, wins, losses and regions taken also go to the Steam stats. Manual_Kill comes for every
+	/// kill by the player, a combo's too; ComboKills counts that kill again for the running combo only.
 	/// </summary>
 	public static void AddStats(Type type) {
 		int amount;
@@ -44,9 +49,13 @@ public static class GameState_Stats {
 		statsDic[type] = amount + 1;
 		switch (type) {
 		case Type.Manual_Kill:
-		case Type.ComboKills:
 			battleKills++;
+			noDamageKills++;
+			if (noDamageKills > noDamageKillsMost) noDamageKillsMost = noDamageKills;
 			Steamworks_Stats.TriggerStats(Steamworks_Stats.Stat.UnitKilled);
+			break;
+		case Type.ComboKills:
+			comboKills++;
 			break;
 		case Type.BattleWon:
 			Steamworks_Stats.TriggerStats(Steamworks_Stats.Stat.BattleWon);
@@ -67,11 +76,27 @@ public static class GameState_Stats {
 		dic[environment] = amount + 1;
 	}
 
+	public static void PlayerDamaged() {
+		noDamageKills = 0;
+	}
+
 	/// <summary>
-	/// The battle's kills go to the leaderboard; the next battle counts from zero.
+	/// The combo's kills go to the leaderboard; the next combo counts from zero.
+	/// </summary>
+	public static void ComboOver() {
+		Steamworks_Stats.UploadLeaderboardScores(Steamworks_Stats.Leaderboard.MostKillsSingleCombo, comboKills);
+		comboKills = 0;
+	}
+
+	/// <summary>
+	/// The battle's kills, and the most of them without taking damage, go to the leaderboards; the
+	/// next battle counts from zero.
 	/// </summary>
 	public static void BattleOver() {
 		Steamworks_Stats.UploadLeaderboardScores(Steamworks_Stats.Leaderboard.MostKillsSingleBattle, battleKills);
+		Steamworks_Stats.UploadLeaderboardScores(Steamworks_Stats.Leaderboard.MostKillsWithoutTakingDamage, noDamageKillsMost);
 		battleKills = 0;
+		noDamageKills = 0;
+		noDamageKillsMost = 0;
 	}
 }

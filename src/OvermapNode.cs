@@ -349,7 +349,11 @@ public class OvermapNode : IOvermapBattleable {
 	public void NodeRaided() {
 		if (!isMapNode) return;
 		// The player taking the enemy's main castle (the one GameHandler's defeatMainCastle names) ends the campaign.
-		if (type == Type.Castle && IsEnemy() && Overmap.map == Overmap.Map.Large && region == Overmap.regionList[18]) Options.UnlockNewGamePlus();
+		// A New Game Plus campaign's time goes to the fastest-time leaderboard, in whole seconds.
+		if (type == Type.Castle && IsEnemy() && Overmap.map == Overmap.Map.Large && region == Overmap.regionList[18]) {
+			Options.UnlockNewGamePlus();
+			if (GameState.IsGameMode_NewGamePlus()) Steamworks_Stats.UploadLeaderboardScores(Steamworks_Stats.Leaderboard.FastestTimeNewGamePlus, (int)GameState.overmapTimer);
+		}
 		Raided(!IsEnemy(), 0);
 	}
 

@@ -324,6 +324,7 @@ public class Player : MonoBehaviour, ITargetable {
 
 	private void ActivateCombo(Combo combo) {
 		Debug.Log("Combo: " + combo);
+		Steamworks_Stats.TriggerStats(Steamworks_Stats.Stat.ComboUsed);
 		specials -= GameState.ComboInfo.GetComboBarCost(combo) * SPECIALS_PER_BAR;
 		float[] effects = GameState.comboInfo.GetEffect(combo) as float[];
 		switch (combo) {
@@ -379,6 +380,8 @@ public class Player : MonoBehaviour, ITargetable {
 			Combo_SuperSlash.Activate(GetPosition());
 			break;
 		}
+		// Bolt and SuperSlash end later, in Combo_Bolt and Combo_SuperSlash.
+		if (combo != Combo.Bolt && combo != Combo.SuperSlash) GameState_Stats.ComboOver();
 	}
 
 	private static int GetHealthButtonCount(ITargetable target) {
@@ -446,6 +449,7 @@ public class Player : MonoBehaviour, ITargetable {
 	private void TakeDamage(int amount, Vector3 from) {
 		if (!CanBeTargeted() || dashTimer > 0f) return;
 		health -= amount;
+		GameState_Stats.PlayerDamaged();
 		Blood_Handler.SpawnBlood(GetPosition(), GetPosition() - from);
 		if (health > 0) return;
 		health = 0;

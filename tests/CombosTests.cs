@@ -54,9 +54,8 @@ public class CombosTests {
 		// Y, X, X, Y with the stick at rest: the bolt flies right, into the minions coming on.
 		string output = GameRun.Run(Combo("X C C X", "frames 1200\n"), Level12Campaign());
 		Assert.Contains("Combo: Bolt", output);
-		int manual = Number(output, @"MapResults: battle over after \d+ s, (\d+) kills by the player");
-		int all = Number(output, @"MostKillsSingleBattle -> (\d+)");
-		Assert.True(all - manual >= 2, "combo kills: " + (all - manual));
+		int kills = Number(output, @"MostKillsSingleCombo -> (\d+)");
+		Assert.True(kills >= 2, "combo kills: " + kills);
 	}
 
 	[Fact]
