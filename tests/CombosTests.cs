@@ -25,7 +25,7 @@ public class CombosTests {
 	/// campaign is saved at once, its player level set to 12 in the save (all combos known), and
 	/// Continue brings it back.
 	/// </summary>
-	private static string Level12Campaign() {
+	internal static string Level12Campaign() {
 		string gameData = GameRun.NewDataFolder();
 		GameRun.Run(NewCampaign + "press Escape\npress DownArrow\npress Space\nframes 1\npress Z\n", gameData);
 		foreach (string save in Directory.GetFiles(gameData, "*.sav", SearchOption.AllDirectories)) {
