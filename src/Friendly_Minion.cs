@@ -282,6 +282,7 @@ public class Friendly_Minion : Friendly {
 	}
 
 	private void StunStart() {
+		if(state == State.Dead) return;
 		unitWalker.StopMoving();
 		state = State.Stunned;
 		stunnedTimer = 4f;

@@ -339,6 +339,7 @@ public class Friendly_Shielder : Friendly {
 	}
 
 	private void StunStart() {
+		if(state == State.Dead) return;
 		unitWalker.StopMoving();
 		state = State.Stunned;
 		stunnedTimer = 4f;

@@ -59,6 +59,7 @@ public class UnitAnimation_Base : MonoBehaviour {
 	}
 
 	private UnitSkeleton unitSkeleton;
+	private Unit unit;
 	private UnitAnimType animType;
 	private AnimInfo animInfo;
 	private Vector3 animDir = new Vector3(0, -1);
@@ -70,10 +71,12 @@ public class UnitAnimation_Base : MonoBehaviour {
 
 	private void Awake() {
 		unitSkeleton = transform.Find("Body").GetComponent<UnitSkeleton>();
+		unit = GetComponent<Unit>();
 	}
 
 	private void Update() {
-		if (!playing) return;
+		// A dead unit's animation calls nothing back, so its attack's end can't set it fighting again.
+		if (!playing || (unit != null && unit.IsDead())) return;
 		frameTimer -= Time.deltaTime * speedMod * unitSkeleton.GetFrameRateMod();
 		int thisPlay = playCount;
 		while (frameTimer <= 0f) {
