@@ -158,6 +158,7 @@ public class Headquarters {
 		spawnTimer = SPAWN_TIME;
 		if (GameHandler.GetAliveUnitCount(isEnemy) >= unitsMax) return;
 		if (!GameHandler.mapArmiesFighting.TakeSoldier(isEnemy)) return;
+		Window_Info.RefreshReinforcementAmount();
 		SpawnUnit();
 	}
 
