@@ -4,7 +4,7 @@ using myNameSpace;
 
 /// <summary>
 /// Broadcasts game events to named listeners; a listener added again under the same name replaces
-/// the old one. It also broadcasts Time_Tick_10 ten times a game second and Time_10FPS_Unscaled ten
+/// the old one. It also broadcasts Time_Tick_10 every ten game seconds and Time_10FPS_Unscaled ten
 /// times a real second.
 /// </summary>
 public static class Event_Speaker {
@@ -41,7 +41,7 @@ public static class Event_Speaker {
 	private static void Update() {
 		tickTimer -= Time.deltaTime;
 		if (tickTimer <= 0f) {
-			tickTimer += .1f;
+			tickTimer += 10f;
 			Broadcast(Event_Trigger.Time_Tick_10);
 		}
 		tickTimerUnscaled -= Time.unscaledDeltaTime;
