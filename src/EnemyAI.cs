@@ -16,6 +16,8 @@ public class EnemyAI {
 
     public EnemyAI(Headquarters headquarters) {
         this.headquarters = headquarters;
+        // The headquarters' attack squad takes its orders from this AI.
+        if (headquarters.attackSquad != null) new EnemySquadAI(this, headquarters.attackSquad);
         Event_Speaker.Add_Listener(Event_Callback, "EnemyAI");
     }
 

@@ -5,9 +5,9 @@ using UnityEngine;
 /// <summary>
 /// One side's base in a battle. It brings the side's reserve soldiers onto the field, one every
 /// SPAWN_TIME while fewer than unitsMax live: first into its squads up to their caps, then as
-/// defenders of the side's capture points when it defends, or into the AI's attack squad, which
-/// EnemySquadAI sends from capture point to capture point, when it attacks. Knights appear around it;
-/// the friendly knights' squad follows the player.
+/// defenders of the side's capture points when it defends, or into its attack squad when it attacks:
+/// the enemy's EnemyAI sends that from capture point to capture point, the player's follows the player.
+/// Knights appear around it; the friendly knights' squad follows the player.
 /// </summary>
 public class Headquarters {
 
@@ -53,11 +53,11 @@ public class Headquarters {
 	}
 
 	public List<Squad> squadList;
+	public Squad attackSquad;
 
 	private Vector3 position;
 	private bool isEnemy;
 	private Squad heroSquad;
-	private Squad attackSquad;
 	private Dictionary<Unit.Type, float> unitRatioDic;
 	private int unitsMax;
 	private float spawnTimer;
@@ -81,7 +81,7 @@ public class Headquarters {
 			attackSquad = new Squad(Player.GamepadButton.X, MyUtils.GetColor255(UnityEngine.Random.Range(0, 255), UnityEngine.Random.Range(0, 255), UnityEngine.Random.Range(0, 255), 255));
 			attackSquad.SetIsEnemy(isEnemy);
 			attackSquad.SetMoveTo(position);
-			new EnemySquadAI(new EnemyAI(this), attackSquad);
+			if (!isEnemy) attackSquad.SetFollowPlayer();
 		}
 		instanceList.Add(this);
 		ReCalculateUnitsMax();
