@@ -15,19 +15,19 @@ public class BattleTests {
 
 	[Fact]
 	public void AVillageBattleIsBuiltAndItsHeadquartersSpawnTheArmies() {
-		// The squads follow the knight into the village; the counts refresh as units fall.
+		// The squads follow the knight into the village; the counts go down as the headquarters send soldiers out.
 		string output = GameRun.Run(AttackVillage + "screen\nhold RightArrow 300\nframes 900\nscreen\n", GameRun.NewDataFolder());
 		Assert.Contains("Loading OvermapNode: Village, Village_1, True, (714.0, 84.0)", output);
 		List<string> screens = GameRun.Screens(output);
-		Assert.Contains("Window_Info/Reinforcements_Friendly [Text] REINFORCEMENTS: 30", screens[0]);
-		Assert.Contains("Window_Info/Reinforcements_Enemy [Text] ENEMY REINFORCEMENTS: 29", screens[0]);
+		Assert.Contains("Window_Info/Reinforcements_Friendly [Text] REINFORCEMENTS: 25", screens[0]);
+		Assert.Contains("Window_Info/Reinforcements_Enemy [Text] ENEMY REINFORCEMENTS: 24", screens[0]);
 		Assert.Contains("Window_Info/Reinforcements_Friendly [Text] REINFORCEMENTS: 0", screens[1]);
 		Assert.Contains("Window_Info/Reinforcements_Enemy [Text] ENEMY REINFORCEMENTS: 0", screens[1]);
 	}
 
 	[Fact]
 	public void AWonWildernessBattleShowsItsResultsAndTheSurvivorsGoBack() {
-		string output = GameRun.Run(AttackRoamer + "frames 3000\nscreen\npress Space\nframes 5\npress Backspace\nframes 1\nscreen\n", GameRun.NewDataFolder());
+		string output = GameRun.Run(AttackRoamer + "hold RightArrow 110\nframes 2890\nscreen\npress Space\nframes 5\npress Backspace\nframes 1\nscreen\n", GameRun.NewDataFolder());
 		List<string> screens = GameRun.Screens(output);
 		Assert.Contains("Loading OvermapNode: Wilderness, Wilderness_1, True", output);
 		Assert.Contains("Window_MapResults/Title [Text] VICTORY", screens[0]);
@@ -38,7 +38,7 @@ public class BattleTests {
 
 	[Fact]
 	public void StartOpensTheGameMenuAndTheLastEnemiesGetArrows() {
-		string script = AttackRoamer + "frames 60\npress Escape\nframes 1\nscreen\npress Escape\nframes 1\nscreen\n";
+		string script = AttackRoamer + "frames 60\npress Escape\nframes 1\nscreen\npress Escape\nframes 1\nscreen\nhold RightArrow 250\n";
 		for (int i = 0; i < 12; i++) script += "frames 150\nscreen\n";
 		List<string> screens = GameRun.Screens(GameRun.Run(script, GameRun.NewDataFolder()));
 		Assert.Contains("Window_GameMenu/Resume/Background [Image]", screens[0]);

@@ -67,8 +67,8 @@ public class BattleUnitsTests {
 
 	[Fact]
 	public void AnEnemyKnightFightsWithItsSquads() {
-		// A knight with 40 soldiers roams above the start: walking up into it starts its battle.
-		string script = NewCampaign + "hold RightArrow 150\nhold UpArrow 300\n" + Attack + "frames 3000\n";
+		// A knight with 40 soldiers roams above the start: walking up into it starts its battle; the knight leads in.
+		string script = NewCampaign + "hold RightArrow 150\nhold UpArrow 300\n" + Attack + "hold RightArrow 100\nframes 2900\n";
 		string output = GameRun.Run(script, GameRun.NewDataFolder());
 		Assert.Contains("OvermapWindow_Battle: attack Wilderness, 30 vs 40", output);
 		Assert.Contains("Bryce the Resolute: L4", output);
@@ -77,8 +77,8 @@ public class BattleUnitsTests {
 
 	[Fact]
 	public void TheSoldiersOfBothSidesFindEachOtherAndFall() {
-		// The knight stays back: the friendly squads meet the roamer's minions, archers and shielders.
-		string output = GameRun.Run(AttackRoamer + "frames 3000\n", GameRun.NewDataFolder());
+		// The knight leads and never strikes: the friendly squads meet the roamer's minions, archers and shielders.
+		string output = GameRun.Run(AttackRoamer + "hold RightArrow 250\nframes 2750\n", GameRun.NewDataFolder());
 		Assert.Contains("Player won Wilderness", output);
 		Assert.Equal(0, Kills(output));
 		Match casualties = Regex.Match(output, @"Casualties: friendlies (\d+), enemies (\d+)");

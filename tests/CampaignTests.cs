@@ -79,7 +79,7 @@ public class CampaignTests {
 	public void ARecruitEarnsTheExperienceOfTheBattlesThePlayerWins() {
 		// The first offer (level 0) hired, then the roamer up and to the right beaten: 100 experience.
 		string script = NewCampaign + "hold DownArrow 20\npress Space\nframes 1\nscreen\npress Space\nframes 1\npress Z\nhold UpArrow 20\n"
-			+ "hold RightArrow 150\nhold UpArrow 120\nhold F 30\npress Space\nframes 1\npress Space\nframes 60\npress Space\nframes 3000\n";
+			+ "hold RightArrow 150\nhold UpArrow 120\nhold F 30\npress Space\nframes 1\npress Space\nframes 60\npress Space\nhold RightArrow 250\nframes 2750\n";
 		string output = GameRun.Run(script, GameRun.NewDataFolder());
 		string name = Regex.Match(GameRun.Screens(output)[0], "Recruit_0/Text \\[Text\\] RECRUIT ([A-Z ]+):").Groups[1].Value;
 		Assert.Contains("Player won Wilderness", output);
@@ -93,7 +93,7 @@ public class CampaignTests {
 		int garrison = int.Parse(Regex.Match(GameRun.Screens(stoned)[0], "Entry_0/Text \\[Text\\] VILLAGE \\(ENEMY\\): (\\d+) soldiers").Groups[1].Value);
 		Assert.True(garrison < 20, "village: " + garrison);
 		// Back from the roamer's battle with 27 of 30 soldiers, a safehouse where the army stands.
-		string script = NewCampaign + "hold RightArrow 150\nhold UpArrow 120\nhold F 30\npress Space\nframes 1\npress Space\nframes 60\npress Space\nframes 3000\npress Space\nframes 5\n"
+		string script = NewCampaign + "hold RightArrow 150\nhold UpArrow 120\nhold F 30\npress Space\nframes 1\npress Space\nframes 60\npress Space\nhold RightArrow 110\nframes 2890\npress Space\nframes 5\n"
 			+ "press Delete\npress LeftArrow\npress Space\nframes 1\npress Backspace\nframes 1\nscreen\npress Z\nhold F 300\npress Backspace\nframes 1\nscreen\n";
 		List<string> screens = GameRun.Screens(GameRun.Run(script, GameRun.NewDataFolder()));
 		Assert.Contains("Window_PlayerUpgrades_2/Soldiers [Text] Soldiers: 27", screens[0]);

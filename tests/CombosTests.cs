@@ -38,7 +38,7 @@ public class CombosTests {
 	/// <summary>Three bars, then the combo window and the keys of a combo; then `after`.</summary>
 	private static string Combo(string keys, string after) {
 		StringBuilder script = new StringBuilder(Continue + FillBarsOnTheRoamer);
-		for (int i = 0; i < 50; i++) script.Append("press C\nframes 3\npress Z\nframes 3\n");
+		for (int i = 0; i < 40; i++) script.Append("press C\nframes 3\npress Z\nframes 3\n");
 		script.Append("press F\nframes 2\nscreen\n");
 		foreach (string key in keys.Split(' ')) script.Append("press " + key + "\nframes 2\n");
 		return script.Append(after).ToString();
@@ -109,7 +109,7 @@ public class CombosTests {
 	/// </summary>
 	private static string ThreeBarsThenY(string keys) {
 		StringBuilder script = new StringBuilder(Continue + "hold UpArrow 60\nhold LeftArrow 70\n" + Attack + "hold RightArrow 230\n");
-		for (int i = 0; i < 55; i++) script.Append("press Z\nframes 3\n");
+		for (int i = 0; i < 50; i++) script.Append("press Z\nframes 3\n");
 		script.Append("press F\nframes 2\n");
 		foreach (string key in keys.Split(' ')) script.Append("press " + key + "\nframes 2\n");
 		script.Append("frames 60\nhold DownArrow 3\n");
@@ -165,13 +165,13 @@ public class CombosTests {
 	}
 
 	// Straight right into Bryce's squads: the knight falls and the second chance starts.
-	private const string IntoTheSquads = AttackBryce + "hold UpArrow 44\nhold RightArrow 300\nframes 30\nscreen\n";
+	private const string IntoTheSquads = AttackBryce + "hold UpArrow 44\nhold RightArrow 300\nframes 60\nscreen\n";
 
 	[Fact]
 	public void CompletingTheSecondChanceRevivesTheKnight() {
 		// Every prompt key in turn: a press that is not the prompt is ignored.
 		StringBuilder script = new StringBuilder(IntoTheSquads);
-		for (int i = 0; i < 12; i++) script.Append("press C\npress X\npress Space\npress Z\n");
+		for (int i = 0; i < 6; i++) script.Append("press C\npress X\npress Space\npress Z\n");
 		string output = GameRun.Run(script.Append("screen\n").ToString(), GameRun.NewDataFolder());
 		var screens = GameRun.Screens(output);
 		Assert.Contains("Window_SecondChance/Correct [Text] 0/5", screens[0]);

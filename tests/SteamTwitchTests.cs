@@ -12,7 +12,7 @@ using Xunit;
 public class SteamTwitchTests {
 
 	private const string NewCampaign = "frames 5\npress Space\npress Space\nframes 2\npress Space\nframes 3\n";
-	private const string WinAgainstARoamer = NewCampaign + "hold RightArrow 150\nhold UpArrow 120\nhold F 30\npress Space\nframes 1\npress Space\nframes 60\npress Space\nframes 3000\npress Space\nframes 5\n";
+	private const string WinAgainstARoamer = NewCampaign + "hold RightArrow 150\nhold UpArrow 120\nhold F 30\npress Space\nframes 1\npress Space\nframes 60\npress Space\nhold RightArrow 250\nframes 2750\npress Space\nframes 5\n";
 
 	[Fact]
 	public void AWonBattlesStatsAreStoredAndCountOnAfterARestart() {
