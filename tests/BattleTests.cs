@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
@@ -26,14 +28,28 @@ public class BattleTests {
 	}
 
 	[Fact]
-	public void AWonWildernessBattleShowsItsResultsAndTheSurvivorsGoBack() {
-		string output = GameRun.Run(AttackRoamer + "hold RightArrow 110\nframes 2890\nscreen\npress Space\nframes 5\npress Backspace\nframes 1\nscreen\n", GameRun.NewDataFolder());
+	public void AWonWildernessBattleShowsItsResultsTheSurvivorsGoBackAndItsStatsCountOn() {
+		// The knight leads and never strikes: the friendly squads meet the roamer's minions, archers and shielders.
+		string gameData = GameRun.NewDataFolder();
+		string script = AttackRoamer + "hold RightArrow 110\nframes 2890\nscreen\npress Space\nframes 5\npress Backspace\nframes 1\nscreen\n";
+		string output = GameRun.Run(script, gameData);
 		List<string> screens = GameRun.Screens(output);
 		Assert.Contains("Loading OvermapNode: Wilderness, Wilderness_1, True", output);
+		Assert.Contains("Player won Wilderness", output);
+		Assert.Matches(@"battle over after \d+ s, 0 kills by the player", output);
+		Match casualties = Regex.Match(output, @"Casualties: friendlies (\d+), enemies (\d+)");
+		Assert.True(casualties.Success);
+		Assert.True(int.Parse(casualties.Groups[1].Value) > 0 && int.Parse(casualties.Groups[2].Value) > 0, casualties.Value);
 		Assert.Contains("Window_MapResults/Title [Text] VICTORY", screens[0]);
 		Assert.Contains("Window_MapResults/Experience [Text] EXPERIENCE: 100", screens[0]);
 		Assert.Contains("Window_MapResults/Survivors [Text] SURVIVORS: 27 FRIENDLIES, 0 ENEMIES", screens[0]);
 		Assert.Contains("Window_PlayerUpgrades_2/Soldiers [Text] Soldiers: 27", screens[1]);
+		// Steam's stats are stored and count on after a restart.
+		string stats = Path.Combine(gameData, "steam", "userstats", "stats.txt");
+		Assert.Contains("battlesWon=1", File.ReadAllText(stats));
+		Assert.Contains("Leaderboard MostKillsSingleBattle; Score submit: 0", output);
+		GameRun.Run(script, gameData);
+		Assert.Contains("battlesWon=2", File.ReadAllText(stats));
 	}
 
 	[Fact]

@@ -76,17 +76,6 @@ public class BattleUnitsTests {
 	}
 
 	[Fact]
-	public void TheSoldiersOfBothSidesFindEachOtherAndFall() {
-		// The knight leads and never strikes: the friendly squads meet the roamer's minions, archers and shielders.
-		string output = GameRun.Run(AttackRoamer + "hold RightArrow 250\nframes 2750\n", GameRun.NewDataFolder());
-		Assert.Contains("Player won Wilderness", output);
-		Assert.Equal(0, Kills(output));
-		Match casualties = Regex.Match(output, @"Casualties: friendlies (\d+), enemies (\d+)");
-		Assert.True(casualties.Success);
-		Assert.True(int.Parse(casualties.Groups[1].Value) > 0 && int.Parse(casualties.Groups[2].Value) > 0, casualties.Value);
-	}
-
-	[Fact]
 	public void StunnersStunTheKnight() {
 		// Region 0's soldiers are below the level that throws stun rocks and no knight is here: only a
 		// stunner's strike stuns the knight walking into the village.

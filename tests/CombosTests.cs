@@ -58,15 +58,6 @@ public class CombosTests {
 		Assert.True(kills >= 2, "combo kills: " + kills);
 	}
 
-	[Fact]
-	public void RefreshShowsItsBarForItsTime() {
-		string output = GameRun.Run(Combo("Space Space Space Space", "frames 60\nscreen\nframes 480\nscreen\nframes 600\n"), Level12Campaign());
-		Assert.Contains("Combo: Refresh", output);
-		var screens = GameRun.Screens(output);
-		Assert.Contains("Window_Combo_Refresh/Bar/Text [Text] REFRESH", screens[1]);
-		Assert.DoesNotContain("Window_Combo_Refresh", screens[2]);
-	}
-
 	/// <summary>
 	/// The enemy village up and to the left: counter (Z) the archers' arrows in front of it until the
 	/// bars are full, enter `keys` in the combo window, then walk up and right into the arrows.
@@ -91,15 +82,17 @@ public class CombosTests {
 	}
 
 	[Fact]
-	public void SuperSelfShowsItsBarForItsTime() {
-		// X, Y, A, B: the world slows while the bar drains, then everything is back.
-		string output = GameRun.Run(Combo("C X Space Z", "frames 60\nscreen\nframes 600\nscreen\nframes 600\n"), Level12Campaign());
-		Assert.Contains("Combo: SuperSelf", output);
-		var screens = GameRun.Screens(output);
-		Assert.Contains("Window_Combo_SuperSelf/Bar/Text [Text] SUPER SELF", screens[1]);
-		Assert.DoesNotContain("Window_Combo_SuperSelf", screens[2]);
-		Assert.Contains("Player won Wilderness", output);
-		Assert.DoesNotContain("Error", output);
+	public void RefreshAndSuperSelfShowTheirBarsForTheirTime() {
+		// A, A, A, A: Refresh; X, Y, A, B: SuperSelf, the world slows while its bar drains. Then everything is back.
+		foreach (string[] combo in new string[][] { new string[] { "Space Space Space Space", "Refresh", "REFRESH" }, new string[] { "C X Space Z", "SuperSelf", "SUPER SELF" } }) {
+			string output = GameRun.Run(Combo(combo[0], "frames 60\nscreen\nframes 600\nscreen\nframes 600\n"), Level12Campaign());
+			Assert.Contains("Combo: " + combo[1], output);
+			var screens = GameRun.Screens(output);
+			Assert.Contains("Window_Combo_" + combo[1] + "/Bar/Text [Text] " + combo[2], screens[1]);
+			Assert.DoesNotContain("Window_Combo_" + combo[1], screens[2]);
+			Assert.Contains("Player won Wilderness", output);
+			Assert.DoesNotContain("Error", output);
+		}
 	}
 
 	/// <summary>

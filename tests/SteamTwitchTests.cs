@@ -13,41 +13,29 @@ using Xunit;
 public class SteamTwitchTests {
 
 	private const string NewCampaign = "frames 5\npress Space\npress Space\nframes 2\npress Space\nframes 3\n";
-	private const string WinAgainstARoamer = NewCampaign + "hold RightArrow 150\nhold UpArrow 120\nhold F 30\npress Space\nframes 1\npress Space\nframes 60\npress Space\nhold RightArrow 250\nframes 2750\npress Space\nframes 5\n";
-
-	[Fact]
-	public void AWonBattlesStatsAreStoredAndCountOnAfterARestart() {
-		string gameData = GameRun.NewDataFolder();
-		string stats = Path.Combine(gameData, "steam", "userstats", "stats.txt");
-		string output = GameRun.Run(WinAgainstARoamer, gameData);
-		Assert.Contains("battlesWon=1", File.ReadAllText(stats));
-		Assert.Contains("Leaderboard MostKillsSingleBattle; Score submit: 0", output);
-		GameRun.Run(WinAgainstARoamer, gameData);
-		Assert.Contains("battlesWon=2", File.ReadAllText(stats));
-	}
 
 	[Fact]
 	public void ComboKillsCountOnceAndGoToTheComboAndNoDamageBoards() {
-		// In front of the enemy village with four bars: a Bolt fells 6 archers, the knight walks into
-		// the arrows, a second Bolt fells 1, then he retreats.
+		// In front of the enemy village with four bars: a Bolt fells 4, the knight walks right into the
+		// defenders' blows and back up, a second Bolt fells 3, then he retreats.
 		StringBuilder script = new StringBuilder("frames 5\npress Space\npress Space\nframes 3\nhold UpArrow 60\nhold LeftArrow 70\n"
 			+ "press Space\nframes 1\npress Space\nframes 60\npress Space\nhold RightArrow 230\n");
 		for (int i = 0; i < 55; i++) script.Append("press Z\nframes 3\n");
 		string bolt = "press F\nframes 2\npress X\nframes 2\npress C\nframes 2\npress C\nframes 2\npress X\nframes 2\n";
-		script.Append(bolt + "frames 30\nhold UpArrow 100\nhold RightArrow 200\nframes 100\n" + bolt
+		script.Append(bolt + "frames 30\nhold RightArrow 170\nframes 20\nhold UpArrow 60\nhold LeftArrow 70\n" + bolt
 			+ "frames 200\npress Escape\nframes 1\npress DownArrow\nframes 1\npress Space\nframes 5\n");
 		string gameData = CombosTests.Level12Campaign();
 		Dictionary<string, string> saves = new Dictionary<string, string>();
 		foreach (string save in Directory.GetFiles(gameData, "*.sav", SearchOption.AllDirectories)) saves[save] = File.ReadAllText(save);
 		string output = GameRun.Run(script.ToString(), gameData);
 		Assert.Matches(@"battle over after \d+ s, 7 kills by the player", output);
-		Assert.Contains("MostKillsSingleCombo -> 6\n", output);
-		Assert.Contains("MostKillsSingleCombo -> 1\n", output);
+		Assert.Contains("MostKillsSingleCombo -> 4\n", output);
+		Assert.Contains("MostKillsSingleCombo -> 3\n", output);
 		Assert.Contains("MostKillsSingleBattle -> 7\n", output);
 		string boards = File.ReadAllText(Path.Combine(gameData, "steam", "userstats", "leaderboards.txt"));
 		Assert.Contains("mostKillsSingleBatte=7\n", boards);
-		Assert.Contains("mostKillsSingleCombo=6\n", boards);
-		Assert.Contains("mostKillsWithoutTakingDamage=6\n", boards);
+		Assert.Contains("mostKillsSingleCombo=4\n", boards);
+		Assert.Contains("mostKillsWithoutTakingDamage=4\n", boards);
 		// The same battle after a restart (the saves and their cloud copies as before it) counts on from the stored stats.
 		foreach (KeyValuePair<string, string> save in saves) File.WriteAllText(save.Key, save.Value);
 		GameRun.Run(script.ToString(), gameData);
