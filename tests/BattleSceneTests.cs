@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// Battles run to their end from the start of a new campaign: a village won and two lost (the enemy village
+/// Battles run to their end from the start of a new campaign: a village won and lost (the enemy village
 /// up and to the left of the start), a convoy raided (found at a roamer point up and to the right), and a
 /// friendly roamer called to a village battle next to the friendly column.
 /// </summary>
@@ -41,12 +41,13 @@ public class BattleSceneTests {
 	}
 
 	[Fact]
-	public void AVillageAttackWhoseArmyIsWipedFailsAndGoesBack() {
-		// Overmap time first: the village grows to 33 defenders, too many for the 30 attackers.
-		string attack = NewCampaign + "hold F 1000\nhold UpArrow 60\nhold LeftArrow 70\n" + Attack;
-		string fight = "hold RightArrow 200\nframes 1500\nhold RightArrow 300\nframes 600\nscreen\n";
+	public void AVillageAttackAgainstTooManyDefendersEndsInDefeatAndGoesBack() {
+		// Overmap time first: 37 defenders with their stunners; every attacker killed stays dead, so the battle ends.
+		string attack = NewCampaign + "hold F 1300\nhold UpArrow 60\nhold LeftArrow 70\n" + Attack;
+		string fight = "hold RightArrow 200\nframes 1500\nhold RightArrow 300\nframes 1200\nscreen\n";
 		string output = GameRun.Run(attack + fight + BackToOvermap, GameRun.NewDataFolder());
 		List<string> screens = GameRun.Screens(output);
+		Assert.Contains("OvermapWindow_Battle: attack Village, 30 vs 37", output);
 		Assert.Contains("Player lost Village attack", output);
 		Assert.Contains("Failed attack!", output);
 		Assert.Contains("Window_MapResults/Title [Text] DEFEAT", screens[0]);
@@ -54,16 +55,6 @@ public class BattleSceneTests {
 		Assert.Contains("Loader.Load(Overmap)", output.Substring(output.IndexOf("Failed attack!")));
 		Assert.DoesNotContain("Enemy Village destroyed", screens[1]);
 		Assert.Contains("Window_PlayerUpgrades_2/Soldiers [Text] Soldiers: 0", screens[1]);
-	}
-
-	[Fact]
-	public void AVillageAttackAgainstTooManyDefendersEndsInDefeat() {
-		// More overmap time: 37 defenders with their stunners; every attacker killed stays dead, so the battle ends.
-		string attack = NewCampaign + "hold F 1300\nhold UpArrow 60\nhold LeftArrow 70\n" + Attack;
-		string output = GameRun.Run(attack + "hold RightArrow 200\nframes 1500\nhold RightArrow 300\nframes 1200\nscreen\n", GameRun.NewDataFolder());
-		Assert.Contains("OvermapWindow_Battle: attack Village, 30 vs 37", output);
-		Assert.Contains("Player lost Village attack", output);
-		Assert.Contains("Window_MapResults/Title [Text] DEFEAT", GameRun.Screens(output)[0]);
 	}
 
 	[Fact]
