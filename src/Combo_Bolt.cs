@@ -57,7 +57,7 @@ public class Combo_Bolt {
         distanceTravelled = 0f;
 
         transform = ((Transform)GameObject.Instantiate(SpriteHolder.instance.t_pfCombo_Bolt)).transform;
-        transform.position = Player.instance.GetPosition() + dir * 10f;
+        transform.position = Player.instance.GetPosition() + this.dir * 10f;
 
         float ca = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
         transform.localEulerAngles = new Vector3(0f, 0f, ca);

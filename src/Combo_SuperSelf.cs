@@ -35,7 +35,7 @@ public class Combo_SuperSelf {
         colorSpeed = 1.5f;
         playerMaterial.color = matColor;
 
-        // effects[0] is the duration.
+        // effects[0] is the duration, effects[1] the dash recharge multiplier.
         timer = effects[0];
         timerMax = effects[0];
 
@@ -62,7 +62,7 @@ public class Combo_SuperSelf {
     }
     public static float GetDashRechargeModifier() {
         if (IsActive()) {
-            return instance.effects[0];
+            return instance.effects[1];
         } else {
             return 1f;
         }

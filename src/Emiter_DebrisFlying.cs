@@ -117,7 +117,7 @@ public class Emiter_DebrisFlying {
         // Static call to create a new Emiter_DebrisFlying
         GameObject gameObject = new GameObject();
         gameObject.transform.position = position;
-        // The holder object is never destroyed here; only the pieces are.
+        // The holder object is destroyed with the last piece.
         gameObject.transform.localScale = Vector3.one;
         Emiter_DebrisFlying emiter_DebrisFlying = new Emiter_DebrisFlying(gameObject.transform, dir);
     }
@@ -134,8 +134,9 @@ public class Emiter_DebrisFlying {
         if (bDestroySelf) {
             // Being destroyed
             if (singleList.Count <= 0) {
-                // Done, fully destroyed
+                // Done, fully destroyed, with the holder object
                 bIsFullyDestroyed = true;
+                UnityEngine.Object.Destroy(parent.gameObject);
             }
         }
     }

@@ -49,14 +49,14 @@ public class EnemySquadAI {
                             break;
                         case Behaviour.Defend:
                             // Check if Capture Point is being taken and needs defending
-                            if (!activeSquadAIOrder.capturePoint.NeedsDefending()) {
+                            if (activeSquadAIOrder.capturePoint == null || !activeSquadAIOrder.capturePoint.NeedsDefending()) {
                                 // Doesn't need defending
                                 ActivateSquadAIOrder(enemyAI.SquadRequestOrder(this));
                             }
                             break;
                         case Behaviour.Attack:
                             // Check if Capture Point is no longer an enemy
-                            if (activeSquadAIOrder.capturePoint.IsEnemy() == IsEnemy()) {
+                            if (activeSquadAIOrder.capturePoint == null || activeSquadAIOrder.capturePoint.IsEnemy() == IsEnemy()) {
                                 ActivateSquadAIOrder(enemyAI.SquadRequestOrder(this));
                             }
                             break;

@@ -490,6 +490,7 @@ public class Enemy_Arrow : Enemy {
 
 
     public override void Damage(ITargetableObject attackerObject, Damage_Info damageInfo) {
+        if (state == State.Dead) return;
         health -= damageInfo.arrow;
         Blood_Handler.SpawnBlood(GetPosition(), GetPosition() - attackerObject.GetPosition());
         if (health <= 0) {
@@ -503,6 +504,7 @@ public class Enemy_Arrow : Enemy {
     }
 
     public override void Damage(ITargetable attacker, Damage_Info damageInfo) {
+        if (state == State.Dead) return;
         health -= damageInfo.arrow;
         Blood_Handler.SpawnBlood(GetPosition(), GetPosition() - attacker.GetPosition());
         if (health <= 0) {

@@ -13,12 +13,12 @@ public class Enemy_DeadBody : MonoBehaviour {
     private int level;
 
     /// <summary>
-    /// These starting values are random for each instance, set when the component is created.
+    /// These starting values are random for each instance, set in Awake.
     /// </summary>
-    private float vSpeed = UnityEngine.Random.Range(40f, 60f);
-    private float hSpeed = UnityEngine.Random.Range(20f, 40f);
+    private float vSpeed;
+    private float hSpeed;
     private Vector3 euler;
-    private float eulerSpeed = UnityEngine.Random.Range(6f, 10f);
+    private float eulerSpeed;
     private Vector3 moveDir;
     private float moveDirSpeed;
     private Vector3 scale;
@@ -33,6 +33,9 @@ public class Enemy_DeadBody : MonoBehaviour {
     public bool useRandomDir;
 
     private void Awake() {
+        vSpeed = UnityEngine.Random.Range(40f, 60f);
+        hSpeed = UnityEngine.Random.Range(20f, 40f);
+        eulerSpeed = UnityEngine.Random.Range(6f, 10f);
         unitAnimation = transform.GetComponent<UnitAnimation_Base>();
         unitSkeleton = transform.Find("Body").GetComponent<UnitSkeleton>();
     }

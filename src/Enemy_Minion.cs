@@ -486,8 +486,8 @@ public class Enemy_Minion : Enemy {
 
     public override void Damage(ITargetableObject attackerObject, Damage_Info damageInfo) {
         // While the stun rock skill plays, all damage is ignored, so the minion cannot be killed
-        // mid-throw by arrows or units.
-        if (state == State.Skill_StunRock) {
+        // mid-throw by arrows or units, and a dead minion dies only once.
+        if (state == State.Skill_StunRock || state == State.Dead) {
             return;
         }
         int damage = damageInfo.minion;
@@ -512,7 +512,7 @@ public class Enemy_Minion : Enemy {
     /// broadcasts death events.
     /// </summary>
     public override void Damage(ITargetable attacker, Damage_Info damageInfo) {
-        if (state == State.Skill_StunRock) {
+        if (state == State.Skill_StunRock || state == State.Dead) {
             return;
         }
         int damage = damageInfo.minion;

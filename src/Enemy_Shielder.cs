@@ -707,6 +707,7 @@ public class Enemy_Shielder : Enemy {
 
     public override void Damage(ITargetableObject attackerObject, Damage_Info damageInfo)
     {
+        if (state == State.Dead) return;
         int _damage = damageInfo.shielder;
 
         health -= _damage;
@@ -727,6 +728,7 @@ public class Enemy_Shielder : Enemy {
 
     public override void Damage(ITargetable attacker, Damage_Info damageInfo)
     {
+        if (state == State.Dead) return;
         int _damage = damageInfo.shielder;
         // Minions deal one extra point to shielders.
         if (attacker is Enemy_Minion) _damage += 1;

@@ -194,16 +194,18 @@ public class Enemy_Stunner : Enemy {
         {
             default: break;
             case myNameSpace.UnitAnimType.Stunner_Attack:
+                if (state == State.Dead) return;
                 state = State.Chasing;
                 break;
         }
     }
 
     /// <summary>
-    /// Unlike the shielder, this has no Dead guard, so a stun can pull a dying stunner out of Dead.
+    /// Never leaves Dead, like the shielder.
     /// </summary>
     private void StunStart()
     {
+        if (state == State.Dead) return;
         unitWalker.StopMoving();
         state = State.Stunned;
         // The stunner stays stunned for 4 seconds.

@@ -271,7 +271,7 @@ public class Friendly_Minion : Friendly {
 	public void OnAnimComplete(UnitAnimType unitAnimtype) {
 		switch(unitAnimtype) {
 		// The attack state ends when the attack animation completes, not on a timer.
-		case myNameSpace.UnitAnimType.Minion_Attack: state = State.Chasing; break;
+		case myNameSpace.UnitAnimType.Minion_Attack: if(state == State.Dead) return; state = State.Chasing; break;
 		}
 	}
 
@@ -307,6 +307,7 @@ public class Friendly_Minion : Friendly {
 	}
 
 	public override void Damage(ITargetableObject attackerObject, Damage_Info damageInfo) {
+		if(state == State.Dead) return;
 		int damage = damageInfo.minion;
 		if(attackerObject is Object_Arrow) {
 			// Arrows deal one extra point to this unit.
@@ -323,6 +324,7 @@ public class Friendly_Minion : Friendly {
 	}
 
 	public override void Damage(ITargetable attacker, Damage_Info damageInfo) {
+		if(state == State.Dead) return;
 		int damage = damageInfo.minion;
 		health -= damage;
 		Blood_Handler.SpawnBlood(GetPosition(), GetPosition() - attacker.GetPosition());

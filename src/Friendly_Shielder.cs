@@ -122,7 +122,7 @@ public class Friendly_Shielder : Friendly {
 			}
 			break;
 		case State.ForcedMovement:
-			unitAnimation.MovementDir(unitWalker.GetLastMoveDir(), UnitAnimType.Walk);
+			unitAnimation.MovementDir(unitWalker.GetLastMoveDir(), GetUnitAnimType(UnitAnimType.Walk));
 			break;
 		case State.LookingForTarget:
 			if(target == null) {
@@ -265,8 +265,8 @@ public class Friendly_Shielder : Friendly {
 
 	/// <summary>
 	/// Scans arrows, turret shots and mini-turret shots within 20 that come from the other side and
-	/// can be countered. Each break only leaves its own loop, but each later loop stops at its
-	/// first deflection once the cap is reached.
+	/// can be countered. Each break only leaves its own loop, so each later loop checks the cap
+	/// before it deflects.
 	/// </summary>
 	private void TryDeflectArrows() {
 		if(arrowsDeflected < arrowsDeflectedMax) {
@@ -284,6 +284,7 @@ public class Friendly_Shielder : Friendly {
 				}
 			}
 			foreach(Object_TurretProjectile turretProjectile in Object_TurretProjectile.instanceList) {
+				if(arrowsDeflected >= arrowsDeflectedMax) break;
 				if(this.IsEnemy() == turretProjectile.IsFromEnemy()) continue;
 				if(!turretProjectile.CanBeCountered()) continue;
 				if(Vector3.Distance(turretProjectile.GetPosition(), this.GetPosition()) < 20f) {
@@ -296,6 +297,7 @@ public class Friendly_Shielder : Friendly {
 				}
 			}
 			foreach(Object_MiniTurretProjectile miniTurretProjectile in Object_MiniTurretProjectile.instanceList) {
+				if(arrowsDeflected >= arrowsDeflectedMax) break;
 				if(this.IsEnemy() == miniTurretProjectile.IsFromEnemy()) continue;
 				if(!miniTurretProjectile.CanBeCountered()) continue;
 				if(Vector3.Distance(miniTurretProjectile.GetPosition(), this.GetPosition()) < 20f) {
@@ -326,7 +328,7 @@ public class Friendly_Shielder : Friendly {
 
 	public void OnAnimComplete(UnitAnimType unitAnimtype) {
 		switch(unitAnimtype) {
-		case myNameSpace.UnitAnimType.Shielder_Attack: state = State.Chasing; break;
+		case myNameSpace.UnitAnimType.Shielder_Attack: if(state == State.Dead) return; state = State.Chasing; break;
 		}
 	}
 
@@ -363,6 +365,7 @@ public class Friendly_Shielder : Friendly {
 	}
 
 	public override void Damage(ITargetableObject attackerObject, Damage_Info damageInfo) {
+		if(state == State.Dead) return;
 		health -= damageInfo.shielder;
 		Blood_Handler.SpawnBlood(GetPosition(), GetPosition() - attackerObject.GetPosition());
 		if(health <= 0) {
@@ -374,6 +377,7 @@ public class Friendly_Shielder : Friendly {
 	}
 
 	public override void Damage(ITargetable attacker, Damage_Info damageInfo) {
+		if(state == State.Dead) return;
 		int damage = damageInfo.shielder;
 		// Enemy minions deal one extra point to this unit.
 		if(attacker is Enemy_Minion) {

@@ -216,7 +216,7 @@ public static class GameState {
 		/// Layouts: Spike [0] reach. Whirlwind [0] radius, [1] hits. Healing [0] health.
 		/// Inspire [0] radius, [1] knights' health. Shield: none. Flurry [0] reach, [1] hits, [2] cone
 		/// angle. Earthshatter [0] radius, [1] push. Refresh [0] dash recharge multiplier, [1] duration.
-		/// Bolt [0] travel distance, [1] size, [2] target cap, [3] building damage. SuperSelf [0] duration.
+		/// Bolt [0] travel distance, [1] size, [2] target cap, [3] building damage. SuperSelf [0] duration, [1] dash recharge multiplier.
 		/// SuperSlash [0] radius, [1] most targets.
 		/// </summary>
 		public object GetEffect(Player.Combo combo) {
@@ -231,7 +231,7 @@ public static class GameState {
 			case Player.Combo.Earthshatter: return new float[] { 50f, 20f };
 			case Player.Combo.Refresh: return new float[] { 4f, 8f };
 			case Player.Combo.Bolt: return new float[] { 300f, 1.5f, 10f, 30f };
-			case Player.Combo.SuperSelf: return new float[] { 6f };
+			case Player.Combo.SuperSelf: return new float[] { 6f, 2f };
 			case Player.Combo.SuperSlash: return new float[] { 150f, 20f };
 			}
 		}

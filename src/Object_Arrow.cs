@@ -157,13 +157,13 @@ public class Object_Arrow : MonoBehaviour, ICounterable, ITargetableObject {
 					if (Player.instance.CanBeTargeted()) {
 						float distance = Vector3.Distance(transform.position, Player.instance.GetPosition());
 
-						// Hitting the player does not return, so the unit, hero and building
-						// checks below still run this frame and may damage and destroy again.
+						// Hitting the player ends the shot: nothing else is hit or deflects it.
 						if (distance < 5f) {
 							Sound_Manager.PlaySound(Sound.Arrow_Hit, GetPosition());
 				        	Player.instance.Damage(this, damageInfo);
 							DestroySelf();
 							GameHandler.counterList.Remove(this);
+							return;
 						}
 						
 						transform.Find("Counterable").gameObject.SetActive(distance < GetMaxCounterDistance());
@@ -171,7 +171,7 @@ public class Object_Arrow : MonoBehaviour, ICounterable, ITargetableObject {
 		        } 
 
 				// Hits only the opposing side's units; the first unit within 5 units takes the
-				// damage.
+				// damage, and the shot ends there.
 				List<Unit> unitList = from.IsEnemy() ? Unit.friendlyList : Unit.enemyList;
 
 				foreach (ITargetable unit in unitList) {
@@ -180,7 +180,7 @@ public class Object_Arrow : MonoBehaviour, ICounterable, ITargetableObject {
 						unit.Damage(this, damageInfo);
 						DestroySelf();
 						GameHandler.counterList.Remove(this);
-						break;
+						return;
 					}
 				}
 
@@ -194,7 +194,7 @@ public class Object_Arrow : MonoBehaviour, ICounterable, ITargetableObject {
 						hero.Damage(this, 1);
 						DestroySelf();
 						GameHandler.counterList.Remove(this);
-						break;
+						return;
 					}
 				}
 
@@ -211,7 +211,7 @@ public class Object_Arrow : MonoBehaviour, ICounterable, ITargetableObject {
 						building.Damage(this, damageInfo);
 						DestroySelf();
 						GameHandler.counterList.Remove(this);
-						break;
+						return;
 					}
 				}
 	        }

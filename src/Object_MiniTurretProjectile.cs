@@ -92,11 +92,11 @@ public class Object_MiniTurretProjectile : MonoBehaviour, ICounterable, ITargeta
 						// Damage is read from the turret when the shot lands, so changes to the
 						// turret after firing apply.
 						Player.instance.Damage(this, from.damageInfo);
-						// Hitting the player also stuns; the unit loop below still runs in the
-						// same frame.
+						// Hitting the player also stuns, and ends the shot.
 						Player.instance.GetStunned();
 						DestroySelf();
 						GameHandler.counterList.Remove(this);
+						return;
 					}
 					
 					transform.Find("Counterable").gameObject.SetActive(distance < GetMaxCounterDistance());

@@ -1,5 +1,8 @@
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -100,5 +103,19 @@ public class BattleUnitsTests {
 		int shot = output.IndexOf("Mini turret fires at PlayerInstance");
 		Assert.True(shot >= 0 && output.IndexOf("Player stunned", shot) > shot, output);
 		Assert.Contains("Mini turret fires at Friendly_Minion(Clone)", output);
+	}
+
+	[Fact]
+	public void AnEnemySquadSetToDefendOrAttackTakesAnOrderOnTheTenTick() {
+		// Built without a headquarters' battle: the squad is empty (so in position), one point to go for.
+		Squad.Init_Static(); EnemySquadAI.Init_Static(); CapturePoint.Init_Static();
+		new CapturePoint(new CapturePoint.Info("Gate", new Vector3(100, 0), false, new List<string>()), false);
+		EnemyAI enemyAI = new EnemyAI((Headquarters)RuntimeHelpers.GetUninitializedObject(typeof(Headquarters)));
+		foreach (EnemySquadAI.Behaviour behaviour in new[] { EnemySquadAI.Behaviour.Defend, EnemySquadAI.Behaviour.Attack }) {
+			Squad squad = new Squad(Player.GamepadButton.X, Color.white);
+			new EnemySquadAI(enemyAI, squad, behaviour);
+			Event_Speaker.Broadcast(myNameSpace.Event_Trigger.Time_Tick_10);
+			Assert.Equal(new Vector3(100, 0), squad.GetMoveTo());
+		}
 	}
 }
