@@ -118,4 +118,12 @@ public class BattleUnitsTests {
 			Assert.Equal(new Vector3(100, 0), squad.GetMoveTo());
 		}
 	}
+
+	[Fact]
+	public void ACorpseIsMadeWithoutRandomCallsInItsFieldInitialisers() {
+		// Unity, and its stand-in, refuse Random while a script is constructed.
+		GameObject corpse = new GameObject("Corpse");
+		corpse.SetActive(false);
+		Assert.NotNull(corpse.AddComponent<Enemy_DeadBody>());
+	}
 }

@@ -274,7 +274,7 @@ namespace UnityEngine {
 				rect.sizeDelta = srcRect.sizeDelta;
 			}
 			for (int i = 1; i < src.components.Count; i++) {
-				Component c = (Component)Activator.CreateInstance(src.components[i].GetType(), true);
+				Component c = GameObject.Construct(src.components[i].GetType());
 				c.gameObject = go;
 				c.name = go.name;
 				go.components.Add(c);

@@ -133,7 +133,12 @@ namespace UnityEngine {
 	/// <summary>Seeded at start, so the same run gives the same result.</summary>
 	public static class Random {
 		private static System.Random random = new System.Random(0);
-		public static int Range(int min, int max) { return max <= min ? min : random.Next(min, max); }
-		public static float Range(float min, float max) { return min + (float)random.NextDouble() * (max - min); }
+		// As in Unity, a script's constructor (its field initialisers) may not call Random.
+		internal static int constructing;
+		public static int Range(int min, int max) { Allowed(); return max <= min ? min : random.Next(min, max); }
+		public static float Range(float min, float max) { Allowed(); return min + (float)random.NextDouble() * (max - min); }
+		private static void Allowed() {
+			if (constructing > 0) throw new UnityException("Range is not allowed to be called from a MonoBehaviour constructor (or instance field initializer), call it in Awake or Start instead.");
+		}
 	}
 }

@@ -105,12 +105,17 @@ namespace UnityEngine {
 				components[0] = rect;
 				return rect;
 			}
-			Component c = (Component)Activator.CreateInstance(type, true);
+			Component c = Construct(type);
 			c.gameObject = this;
 			c.name = name;
 			components.Add(c);
 			if (activeInHierarchy) EngineHost.Awaken(c);
 			return c;
+		}
+
+		internal static Component Construct(Type type) {
+			Random.constructing++;
+			try { return (Component)Activator.CreateInstance(type, true); } finally { Random.constructing--; }
 		}
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
