@@ -636,12 +636,12 @@ public static class GameSettings {
 	}
 
 	/// <summary>
-	/// Steps backward through usable indexes and wraps from the first to the last.
+	/// Steps backward through usable indexes and wraps from the first, or an unusable index, to the last.
 	/// </summary>
 	public static int GetPrevIndex(SpriteType spriteType, int index, bool isEnemy) {
 		List<int> possibleIndexes = GetPossibleIndexes(spriteType, isEnemy);
 		int indexOf = possibleIndexes.IndexOf(index);
-		if (indexOf == 0) {
+		if (indexOf <= 0) {
 			indexOf = possibleIndexes.Count - 1;
 		} else {
 			indexOf--;

@@ -87,6 +87,7 @@ public static class InputHandler {
         // Guard so repeat calls do not subscribe the connect handler and the update hooks a second
         // time, which would run each frame step twice.
         if (isInit) return;
+        isInit = true;
 
         player = Rewired.ReInput.players.GetPlayer(playerId);
         lastActiveController = null;
@@ -283,8 +284,12 @@ public static class InputHandler {
                 // activeInputDevice is left as it was.
                 if (IsActiveInput_Gamepad())
                     if (onControllerDisconnected != null) onControllerDisconnected();
-                if (onControllerReconnected != null) onControllerReconnected();
             } else {
+                // A controller active again after a disconnect is the reconnection; the first one
+                // after Init is not.
+                if (lastActiveController == null && hasConnectedController)
+                    if (onControllerReconnected != null) onControllerReconnected();
+                hasConnectedController = true;
                 lastActiveController = newActiveController;
 
                 switch (lastActiveController.type) {

@@ -51,7 +51,7 @@ public static class Localization {
 		Workshop_NoPreview, Workshop_WrongSize, Workshop_NoSprite, Workshop_Created, Workshop_Uploading, Workshop_Uploaded, Workshop_UploadFailed,
 	}
 
-	// Relabel callbacks, run after every ChangeLanguage. Subscribers never unsubscribe.
+	// Relabel callbacks, run after every ChangeLanguage. Some subscribers never unsubscribe.
 	public static MyUtils.DelVoid onChangeLanguage;
 
 	private static Language language;

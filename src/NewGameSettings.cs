@@ -46,6 +46,7 @@ public class NewGameSettings : MonoBehaviour
     private bool actionMenuActive;
 
     private static NewGameSettings instance;
+    private MyUtils.DelVoid onChangeLanguage;
 
 
     public static bool preSelect_Defaults = true;
@@ -54,11 +55,12 @@ public class NewGameSettings : MonoBehaviour
     void Awake()
     {
         // This screen needs state that the main menu sets up. If it is opened first, the code
-        // loads another scene and skips all the setup below, so Update must never run on a screen
-        // that was not initialised.
+        // loads another scene, skips all the setup below and disables itself, so Update never runs
+        // on a screen that was not initialised.
         if (!MainMenuHandler.alreadyInit)
         {
             Loader.Load("ControllerRecommended");
+            enabled = false;
             return;
         }
 
@@ -69,7 +71,7 @@ public class NewGameSettings : MonoBehaviour
 
         // Runs once now to fill the labels and again on every language change. The Find paths must
         // match the child names in the scene hierarchy.
-        MyUtils.DelVoid onChangeLanguage = delegate ()
+        onChangeLanguage = delegate ()
         {
             transform.Find("Label_Title").GetComponent<Text>().text = Localization.GetString(Localization.Key.NewGameSettings).ToUpper();
 
@@ -408,6 +410,11 @@ public class NewGameSettings : MonoBehaviour
     {
         InputHandler.onChangeInput += OnChangeInput;
         OnChangeInput();
+    }
+
+    void OnDestroy()
+    {
+        Localization.onChangeLanguage -= onChangeLanguage;
     }
 
     /// <summary>

@@ -43,7 +43,7 @@ public class SecondChance {
         failTimer = failTimerMax;
 
         Window_SecondChance.Show();
-        Window_SecondChance.RefreshBar(failTimer);
+        Window_SecondChance.RefreshBar(failTimer/failTimerMax);
         Window_SecondChance.SetCorrect(0);
 
         // The first prompt is always X; later prompts are random.

@@ -74,10 +74,11 @@ public class Window_CinematicBars : MonoBehaviour {
     private void Show_Instance(float timer, float maxSize, State state) {
         gameObject.SetActive(true);
 
-        // For Hide the maxSize argument is ignored and the last stored size is negated. Example:
-        // shown at 150 over 1s, then hidden over 0.5s gives -150/0.5 = -300 units per second.
+        // For Hide the maxSize argument is ignored and the last stored size is negated, also on a
+        // second Hide. Example: shown at 150 over 1s, then hidden over 0.5s gives -150/0.5 = -300
+        // units per second.
         if (state == State.Hide)
-            maxSize = -this.maxSize;
+            maxSize = -Mathf.Abs(this.maxSize);
 
         this.timer = timer;
         this.maxSize = maxSize;

@@ -17,6 +17,7 @@ public class Window_Combo : MonoBehaviour {
     private GameObject knownCombos;
     public Transform pfWindow_Combo_Item;
     private MyUtils.DelVoid singleOnChangeInput;
+    private MyUtils.DelVoid singleOnChangeLanguage;
     private BitmapFontLabel bitmapFontLabelComboName;
 
     private void Awake() {
@@ -26,11 +27,11 @@ public class Window_Combo : MonoBehaviour {
         instance = this;
         transform.localPosition = Vector3.zero;
 
-        MyUtils.DelVoid onChangeLanguage = delegate {
+        singleOnChangeLanguage = delegate {
             transform.Find("KnownCombos").Find("_0").Find("Label").GetComponent<Text>().text = Localization.GetString(Localization.Key.KnownCombos);
         };
-        onChangeLanguage();
-        Localization.onChangeLanguage += onChangeLanguage;
+        singleOnChangeLanguage();
+        Localization.onChangeLanguage += OnChangeLanguage;
 
         // Puts the flash animations on their last frame so they sit idle until a combo plays them.
         transform.Find("Button_1").Find("Flash").GetComponent<ImageAnimator>().GoToLastFrame();
@@ -63,9 +64,8 @@ public class Window_Combo : MonoBehaviour {
 
             knownComboTransform.Find("Text").GetComponent<Text>().text = GameState.ComboInfo.GetComboText(combo);
             Text comboText = knownComboTransform.Find("Text").GetComponent<Text>();
-            // Each row adds a handler that is never removed, so the handler list grows every time
-            // Awake runs.
-            Localization.onChangeLanguage += delegate {
+            // Each row adds its relabel to the window's handler, which OnDestroy unsubscribes.
+            singleOnChangeLanguage += delegate {
                 comboText.text = GameState.ComboInfo.GetComboText(combo);
             };
 
@@ -109,6 +109,14 @@ public class Window_Combo : MonoBehaviour {
 
     private void OnChangeInput() {
         if (singleOnChangeInput != null) singleOnChangeInput();
+    }
+
+    private void OnChangeLanguage() {
+        singleOnChangeLanguage();
+    }
+
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= OnChangeLanguage;
     }
 
     private void Start() {
@@ -295,7 +303,7 @@ public class Window_Combo : MonoBehaviour {
                 // pushed 5 units outward. A missing letter skips its side.
                 if (leftmostLetter != null) {
                     Vector3 posLeft = transform.Find("Flash_LeftUp").position;
-                    posLeft.x = leftmostLetter.position.x + leftmostLetter.GetComponent<SpriteRenderer>().bounds.size.x / 2;
+                    posLeft.x = leftmostLetter.position.x - leftmostLetter.GetComponent<SpriteRenderer>().bounds.size.x / 2;
                     posLeft.y = leftmostLetter.position.y - leftmostLetter.GetComponent<SpriteRenderer>().bounds.size.y / 2;
                     transform.Find("Flash_LeftUp").position = posLeft + new Vector3(-5, 0f);
                     transform.Find("Flash_LeftDown").position = posLeft + new Vector3(-5, 0f);

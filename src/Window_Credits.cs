@@ -8,10 +8,11 @@ using UnityEngine.UI;
 public class Window_Credits : MonoBehaviour, IMainMenuWindow {
 
     CursorMenu cursorMenu;
+    MyUtils.DelVoid onChangeLanguage;
     
     private void Awake() {
         transform.GetComponent<RectTransform>().anchoredPosition = Vector3.zero;
-        MyUtils.DelVoid onChangeLanguage = delegate {
+        onChangeLanguage = delegate {
             transform.Find("Label_Developer").GetComponent<Text>().text = Localization.GetString(Localization.Key.Developer);
             transform.Find("Label_CheckOut").GetComponent<Text>().text = Localization.GetString(Localization.Key.CheckOutSteamDiscussions);
             transform.Find("Label_ThankYou").GetComponent<Text>().text = Localization.GetString(Localization.Key.ThankYouForSupport);
@@ -29,6 +30,10 @@ public class Window_Credits : MonoBehaviour, IMainMenuWindow {
         cursorMenu.AddCursorAction(4, 3, 0, -1, -1, SetBackgroundVisibility("Art", false), SetBackgroundVisibility("Art", true), Click_Art);
         cursorMenu.SetupDirections();
         cursorMenu.SelectFirstAction();
+    }
+
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= onChangeLanguage;
     }
 
     private void Update() {

@@ -7,19 +7,20 @@ public class Window_HeroIntro : MonoBehaviour {
     public static Window_HeroIntro instance;
 
     public Transform pfWindow_HeroIntro_SkillItem;
+    private MyUtils.DelVoid OnChangeLanguage;
 
     private void Awake() {
         instance = this;
         // Snaps the window to its parent's origin regardless of where it was placed in the scene.
         transform.localPosition = Vector3.zero;
 
-        MyUtils.DelVoid OnChangeLanguage = () => {
+        OnChangeLanguage = () => {
             // The prompt is uppercased after lookup, so it stays uppercase in every language.
             transform.Find("SkipIntro").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Menu_Continue).ToUpper();
         };
 
-        // Sets the text immediately, then again on each language change. The handler is never
-        // unsubscribed.
+        // Sets the text immediately, then again on each language change until OnDestroy
+        // unsubscribes it.
         OnChangeLanguage();
         Localization.onChangeLanguage += OnChangeLanguage;
 
@@ -34,6 +35,10 @@ public class Window_HeroIntro : MonoBehaviour {
 
     private void Start() {
         InputHandler.onChangeInput += OnChangeInput;
+    }
+
+    private void OnDestroy() {
+        Localization.onChangeLanguage -= OnChangeLanguage;
     }
 
     public static void Hide() {

@@ -11,6 +11,7 @@ public class Window_OvermapBuilding : MonoBehaviour {
 	}
 	
 	private Dir activeDir;
+	private MyUtils.DelVoid setLocalization;
 	
 	
 	private void Awake() {
@@ -21,7 +22,7 @@ public class Window_OvermapBuilding : MonoBehaviour {
 		transform.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 		
 		
-		MyUtils.DelVoid setLocalization = delegate() {
+		setLocalization = delegate() {
 			transform.Find("BtnUp").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Building_Trebuchet).ToUpper();
 			transform.Find("BtnLeft").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Building_Safehouse).ToUpper();
 			transform.Find("BtnRight").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Building_Mine).ToUpper();
@@ -46,6 +47,10 @@ public class Window_OvermapBuilding : MonoBehaviour {
 	
 	private void Start () {
 		InputHandler.onChangeInput += OnChangeInput;
+	}
+	
+	private void OnDestroy() {
+		Localization.onChangeLanguage -= setLocalization;
 	}
 	
 	private void Update() {

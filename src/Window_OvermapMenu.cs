@@ -8,6 +8,7 @@ public class Window_OvermapMenu : MonoBehaviour {
 	private static Window_OvermapMenu instance;
 	
 	private CursorMenu cursorMenu;
+	private MyUtils.DelVoid setLocalization;
 	
 	public Window_Options window_Options;
 	
@@ -17,7 +18,7 @@ public class Window_OvermapMenu : MonoBehaviour {
 		transform.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 		
 		
-		MyUtils.DelVoid setLocalization = delegate() {
+		setLocalization = delegate() {
 			transform.Find("Label_Menu").GetComponent<Text>().text 				= Localization.GetString(Localization.Key.Menu).ToUpper();
 			transform.Find("Resume").Find("Text").GetComponent<Text>().text   	= Localization.GetString(Localization.Key.Resume).ToUpper();
 			transform.Find("Save").Find("Text").GetComponent<Text>().text  		= Localization.GetString(Localization.Key.Save).ToUpper();
@@ -50,6 +51,10 @@ public class Window_OvermapMenu : MonoBehaviour {
 		});
 		
 		Hide_Instance();
+	}
+	
+	private void OnDestroy() {
+		Localization.onChangeLanguage -= setLocalization;
 	}
 	
 	private MyUtils.DelVoid SetBackgroundVisibility(string transformName, bool visibility) {

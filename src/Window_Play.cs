@@ -6,11 +6,12 @@ using System;
 public class Window_Play : MonoBehaviour, IMainMenuWindow {
 	
 	CursorMenu cursorMenu;
+	MyUtils.DelVoid setLocalization;
 
 	private void Awake() {
 		transform.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 		
-		MyUtils.DelVoid setLocalization = delegate() {
+		setLocalization = delegate() {
 			transform.Find("Continue").Find("Text").GetComponent<Text>().text  = Localization.GetString(Localization.Key.Menu_Continue).ToUpper();
 			transform.Find("NewGame").Find("Text").GetComponent<Text>().text   = Localization.GetString(Localization.Key.Menu_NewGame).ToUpper();
 			transform.Find("LoadGame").Find("Text").GetComponent<Text>().text  = Localization.GetString(Localization.Key.Menu_LoadGame).ToUpper();
@@ -35,6 +36,10 @@ public class Window_Play : MonoBehaviour, IMainMenuWindow {
 		}
 		cursorMenu.SetupDirections();
 		cursorMenu.SelectFirstAction();
+	}
+	
+	private void OnDestroy() {
+		Localization.onChangeLanguage -= setLocalization;
 	}
 	
 	// Update is called once per frame
