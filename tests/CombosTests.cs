@@ -1,6 +1,7 @@
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -154,6 +155,28 @@ public class CombosTests {
 		Assert.DoesNotContain("Window_HeroIntro", screens[1]);
 		Assert.DoesNotContain("Window_CinematicBars", screens[1]);
 		Assert.Contains("Window_HeroInfoList/Container", screens[1]);
+	}
+
+	[Fact]
+	public void TheIntroWindowsHideTheBarsOnASecondHideAndLeaveNoLanguageHandler() {
+		int handlers = Localization.onChangeLanguage?.GetInvocationList().Length ?? 0;
+		GameObject intro = SceneUI.Panel(null, "Window_HeroIntro");
+		SceneUI.Label(SceneUI.Panel(intro.transform, "SkipIntro").transform, "Text");
+		intro.AddComponent<Window_HeroIntro>();
+		GameObject bars = SceneUI.Panel(null, "Window_CinematicBars");
+		SceneUI.Panel(bars.transform, "Top");
+		SceneUI.Panel(bars.transform, "Bot");
+		bars.AddComponent<Window_CinematicBars>();
+		Window_CinematicBars.Show(.3f, Window_CinematicBars.State.Show);
+		for (int i = 0; i < 30; i++) EngineHost.RunFrame();
+		Window_CinematicBars.Show(.3f, Window_CinematicBars.State.Hide);
+		Window_CinematicBars.Show(.3f, Window_CinematicBars.State.Hide);
+		for (int i = 0; i < 30; i++) EngineHost.RunFrame();
+		Assert.False(Window_CinematicBars.IsVisible_Static());
+		Object.Destroy(intro);
+		Object.Destroy(bars);
+		EngineHost.RunFrame();
+		Assert.Equal(handlers, Localization.onChangeLanguage?.GetInvocationList().Length ?? 0);
 	}
 
 	// Straight right into Bryce's squads: the knight falls and the second chance starts.

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -62,6 +63,18 @@ public class NewGameTests {
 		Assert.DoesNotContain("Window_InfoDialog", screens[1]);
 		Assert.Contains("NewGameSettings/BtnNewGame", screens[1]);
 		Assert.Contains("Loader.Load(Overmap)", output);
+	}
+
+	[Fact]
+	public void SteppingBackFromAnUnusableSetWrapsToTheLastUsable() {
+		SpriteHolder holder = new GameObject("SpriteHolder").AddComponent<SpriteHolder>();
+		holder.heroTexture_Weapons = holder.heroTexture_WeaponsEnemy = Texture2D.Blank("Weapons", 2048, 1024);
+		holder.heroTexture_Body = holder.heroTexture_BodyEnemy = holder.heroTexture_Helmet = Texture2D.Blank("Body", 2048, 768);
+		GameSettings.Global_Init();
+		GameSettings.UseDefaults();
+		// Weapon 8 is a friendly one; the enemy's are 0 to 7.
+		Assert.Equal(7, GameSettings.GetPrevIndex(GameSettings.SpriteType.Weapon, 8, true));
+		Object.Destroy(holder.gameObject);
 	}
 
 	[Fact]

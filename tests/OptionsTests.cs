@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The cloud copy of the options: its field order, and older copies with fewer fields.
+/// The cloud copy of the options: its field order, and older copies with fewer fields; the input hub's Init.
 /// </summary>
 public class OptionsTests {
 
@@ -26,5 +26,12 @@ public class OptionsTests {
 		Options.LoadSaveString(string.Join("|:|", fields, 0, 31));
 		Assert.Equal(Localization.Language.English, Options.language);
 		Assert.False(Options.IsNewGamePlusUnlocked());
+	}
+
+	[Fact]
+	public void InitAgainHooksTheFrameStepsOnce() {
+		int hooks = Dont_Destroy_Creator.updateFunc.GetInvocationList().Length;
+		InputHandler.Init();
+		Assert.Equal(hooks, Dont_Destroy_Creator.updateFunc.GetInvocationList().Length);
 	}
 }
