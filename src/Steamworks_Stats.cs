@@ -13,9 +13,9 @@ public class Steamworks_Stats : MonoBehaviour {
     public enum Leaderboard { MostKillsSingleBattle, MostKillsSingleCombo, MostKillsWithoutTakingDamage, FastestTimeNewGamePlus }
     /// <summary>
     /// OnUserStatsReceived and OnUserStatsStored act only on callbacks whose game ID equals this
-    /// value.
+    /// value, the running game's.
     /// </summary>
-    private const ulong appID = 0;
+    private static ulong appID { get { return (ulong)new CGameID(SteamUtils.GetAppID()); } }
     public static int stat_unitsKilled = 0;
     public static int stat_battlesWon = 0;
     public static int stat_battlesLost = 0;
@@ -43,6 +43,7 @@ public class Steamworks_Stats : MonoBehaviour {
     /// Held in a field so the stats callback stays registered for the component's lifetime.
     /// </summary>
     protected Callback<UserStatsReceived_t> m_UserStatsReceived;
+    private static Callback<UserStatsStored_t> m_UserStatsStored;
     private CallResult<LeaderboardFindResult_t> LeaderboardFindResult;
 
 
@@ -169,7 +170,7 @@ public class Steamworks_Stats : MonoBehaviour {
         SteamUserStats.SetStat("battlesLost", stat_battlesLost);
         SteamUserStats.SetStat("regionsTaken", stat_regionsTaken);
         SteamUserStats.SetStat("combosUsed", stat_combosUsed);
-        Callback<UserStatsStored_t> m_UserStatsStored = Callback<UserStatsStored_t>.Create(OnUserStatsStored);
+        if (m_UserStatsStored == null) m_UserStatsStored = Callback<UserStatsStored_t>.Create(OnUserStatsStored);
         // StoreStats also uploads achievements set since the last store.
         SteamUserStats.StoreStats();
     }

@@ -36,9 +36,12 @@ public class SteamTwitchTests {
 		Assert.Contains("mostKillsSingleBatte=7\n", boards);
 		Assert.Contains("mostKillsSingleCombo=4\n", boards);
 		Assert.Contains("mostKillsWithoutTakingDamage=4\n", boards);
-		// The same battle after a restart (the saves and their cloud copies as before it) counts on from the stored stats.
+		// The same battle after a restart (the saves and their cloud copies as before it) counts on from the stored stats,
+		// with Steam's callbacks carrying the running game's id (never 0).
 		foreach (KeyValuePair<string, string> save in saves) File.WriteAllText(save.Key, save.Value);
+		Environment.SetEnvironmentVariable("STEAM_APPID", "7");
 		GameRun.Run(script.ToString(), gameData);
+		Environment.SetEnvironmentVariable("STEAM_APPID", null);
 		string stats = File.ReadAllText(Path.Combine(gameData, "steam", "userstats", "stats.txt"));
 		Assert.Contains("unitsKilled=14\n", stats);
 		Assert.Contains("combosUsed=4\n", stats);
