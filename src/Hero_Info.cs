@@ -536,7 +536,6 @@ public static string GetRandomHeroNameUnique() {
         this.damageInfo = Damage_Info.Load(content[9]);
         this.actionInfoList = MyUtils.Load_List(content[10], Hero_ActionInfo.Load, "#HEROACTIONINFOLIST#");
         this.Name = content[12];
-        this.squadMaxUnitAmount = int.Parse(content[13]);
         this.level = int.Parse(content[14]);
         this.levelHealth = int.Parse(content[15]);
         this.levelDefense = int.Parse(content[16]);
@@ -595,6 +594,8 @@ public static string GetRandomHeroNameUnique() {
 
         // Recomputes stats from the levels, overwriting the loaded health, angle and timer values.
         SetupAll();
+        // Read after SetupAll, whose squad size has no overmapHero linked yet, so the saved one stays.
+        this.squadMaxUnitAmount = int.Parse(content[13]);
 
         // Deferred until every object is loaded, so the index into Overmap.heroList finds its
         // target.

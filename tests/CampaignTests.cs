@@ -123,6 +123,12 @@ public class CampaignTests {
 	}
 
 	[Fact]
+	public void ALoadedKnightKeepsItsSquadSize() {
+		Hero_Info knight = Hero_Info.GetMiniHeroInfo(Hero_Info.Preset_Hero.VillageKnight, 2, true);
+		Assert.Equal(40, Hero_Info.Load(knight.Save()).squadMaxUnitAmount);
+	}
+
+	[Fact]
 	public void ABattlesStartSavesTheCampaign() {
 		string gameData = GameRun.NewDataFolder();
 		GameRun.Run(NewCampaign + "hold UpArrow 60\nhold LeftArrow 70\npress Space\nframes 1\npress Space\nframes 60\n", gameData);
