@@ -389,10 +389,10 @@ public static class Overmap {
 				}
 			}
 
-			// Max minus min, so the last matching row and column are left out of the crop. For
-			// example, x from 10 to 20 gives a width of 10, not 11.
-			int areaWidth = areaMaxX - areaMinX;
-			int areaHeight = areaMaxY - areaMinY;
+			// Max minus min plus one, so the last matching row and column are in the crop. For
+			// example, x from 10 to 20 gives a width of 11.
+			int areaWidth = areaMaxX - areaMinX + 1;
+			int areaHeight = areaMaxY - areaMinY + 1;
 
 			texRegionLines.Apply();
 			texRegionLines_Red.Apply();

@@ -382,6 +382,9 @@ public class OvermapHandler : MonoBehaviour {
 	}
 	
 	void Update() {
+		if (instance != this) {
+			return;
+		}
 		foreach (OvermapHandler_Node ohn in overmapHandlerNodeList) {
 			ohn.MyUpdate();
 		}

@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -51,5 +54,19 @@ public class OvermapTests {
 		Assert.Contains("Window_NodeInfo/Title [Text] HIDEOUT", screens[1]);
 		Assert.Contains("Window_PlayerUpgrades_2/Gold [Text] Gold: 850", screens[2]);
 		Assert.DoesNotContain("Window_PlayerUpgrades_2", screens[3]);
+	}
+
+	[Fact]
+	public void AnOvermapHandlerBeforeTheOvermapsInitWaitsWithoutErrors() {
+		TextWriter stdout = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		GameObject go = new GameObject("OvermapHandler");
+		go.AddComponent<OvermapHandler>();
+		EngineHost.RunFrame();
+		EngineHost.RunFrame();
+		UnityEngine.Object.Destroy(go);
+		Console.SetOut(stdout);
+		Assert.DoesNotContain("OvermapHandler.Update", log.ToString());
 	}
 }
