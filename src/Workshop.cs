@@ -185,6 +185,7 @@ public static class Workshop
 
 				foreach (string line in lines) {
 					string[] lineContent = line.Split(new string[] { "=" }, StringSplitOptions.None);
+					if (lineContent.Length < 2) {continue;}
 
 					string rootFolder = folder.Name;
 					// Drops the 4-character ".ini" extension, for example "Sword.ini" becomes
@@ -237,13 +238,16 @@ public static class Workshop
 		ClearDuplicates();
 
 		//Now, Steamworks stuff
-		m_ItemInstalled = Callback<ItemInstalled_t>.Create(OnItemInstalled);
-		OnSteamUGCQueryCompletedCallResult = CallResult<SteamUGCQueryCompleted_t>.Create(OnSteamUGCQueryCompleted);
-		OnSteamUGCRequestUGCDetailsResultCallResult = CallResult<SteamUGCRequestUGCDetailsResult_t>.Create(OnSteamUGCRequestUGCDetailsResult);
-		OnCreateItemResultCallResult = CallResult<CreateItemResult_t>.Create(OnCreateItemResult);
-		OnSubmitItemUpdateResultCallResult = CallResult<SubmitItemUpdateResult_t>.Create(OnSubmitItemUpdateResult);
-		OnRemoteStorageSubscribePublishedFileResultCallResult = CallResult<RemoteStorageSubscribePublishedFileResult_t>.Create(OnRemoteStorageSubscribePublishedFileResult);
-		OnRemoteStorageUnsubscribePublishedFileResultCallResult = CallResult<RemoteStorageUnsubscribePublishedFileResult_t>.Create(OnRemoteStorageUnsubscribePublishedFileResult);
+		// Registered once, so later loads neither add registrations nor drop pending results.
+		if (m_ItemInstalled == null) {
+			m_ItemInstalled = Callback<ItemInstalled_t>.Create(OnItemInstalled);
+			OnSteamUGCQueryCompletedCallResult = CallResult<SteamUGCQueryCompleted_t>.Create(OnSteamUGCQueryCompleted);
+			OnSteamUGCRequestUGCDetailsResultCallResult = CallResult<SteamUGCRequestUGCDetailsResult_t>.Create(OnSteamUGCRequestUGCDetailsResult);
+			OnCreateItemResultCallResult = CallResult<CreateItemResult_t>.Create(OnCreateItemResult);
+			OnSubmitItemUpdateResultCallResult = CallResult<SubmitItemUpdateResult_t>.Create(OnSubmitItemUpdateResult);
+			OnRemoteStorageSubscribePublishedFileResultCallResult = CallResult<RemoteStorageSubscribePublishedFileResult_t>.Create(OnRemoteStorageSubscribePublishedFileResult);
+			OnRemoteStorageUnsubscribePublishedFileResultCallResult = CallResult<RemoteStorageUnsubscribePublishedFileResult_t>.Create(OnRemoteStorageUnsubscribePublishedFileResult);
+		}
 
 		if (checkWorkshop) {
 			Workshop_Downloaded_Check();
@@ -293,6 +297,7 @@ public static class Workshop
 
 			foreach (string line in lines) {
 				string[] lineContent = line.Split(new string[] { "=" }, StringSplitOptions.None);
+				if (lineContent.Length < 2) {continue;}
 
 				switch (lineContent[0]) {
 					case "Type":
@@ -331,6 +336,7 @@ public static class Workshop
 
 			foreach (string line in lines) {
 				string[] lineContent = line.Split(new string[] { "=" }, StringSplitOptions.None);
+				if (lineContent.Length < 2) {continue;}
 				switch (lineContent[0]) {
 					case "Type":
 						switch (lineContent[1]) {
@@ -389,7 +395,10 @@ public static class Workshop
 			}
 		}
 
-		// Passes false so the reload does not call back into this method and recurse.
+		// Passes false so the reload does not call back into this method and recurse; the lists are
+		// emptied first, so entries of deleted folders go.
+		workshopKnights.Clear();
+		workshopIndividualSprites.Clear();
 		LoadAll(false);
 	}
 
@@ -428,8 +437,8 @@ public static class Workshop
     	if (pCallback.m_bUserNeedsToAcceptWorkshopLegalAgreement) {
     		TryUploadFailure.Invoke("User needs to accept Workshop Legal Agreement");
     	} else {
-	    	switch (pCallback.m_eResult) {
-	    		default:
+	    	switch (bIOFailure ? EResult.k_EResultFail : pCallback.m_eResult) {
+	    		case EResult.k_EResultOK:
 
 			    	//We have to create a directory with an arbitrary name, then we move all the files we want to upload to that Directory.
 			    	m_UGCUpdateHandle = SteamUGC.StartItemUpdate(STEAM_APP_ID, m_PublishedFileId);
@@ -483,6 +492,9 @@ public static class Workshop
 				case EResult.k_EResultNotLoggedOn:
 					TryUploadFailure.Invoke("This user is not currently logged into Steam.");
 					break;
+				default:
+					TryUploadFailure.Invoke("Upload failure " + pCallback.m_eResult);
+					break;
 			}
 		}
 	}
@@ -503,9 +515,8 @@ public static class Workshop
 		ulong SizeOnDisk;
 		string Folder;
 		uint punTimeStamp;
-		// Looks up install info for the id last stored in m_PublishedFileId, not the id carried by
-		// this callback, and on success resyncs every item.
-		bool success = SteamUGC.GetItemInstallInfo(m_PublishedFileId, out SizeOnDisk, out Folder, 1024, out punTimeStamp);
+		// Looks up install info for the id carried by this callback, and on success resyncs every item.
+		bool success = SteamUGC.GetItemInstallInfo(pCallback.m_nPublishedFileId, out SizeOnDisk, out Folder, 1024, out punTimeStamp);
 		if (success) {
 			Workshop_Downloaded_Check();
 		}

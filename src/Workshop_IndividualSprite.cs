@@ -37,6 +37,7 @@ public class Workshop_IndividualSprite : Workshop_Base {
         string[] lj = File.ReadAllLines(Workshop.WORKSHOP_LOC + "/" + parent + "/" + name + ".ini");
         foreach (string line in lj) {
             string[] split = line.Split(new string[] { "=" }, StringSplitOptions.None);
+            if (split.Length < 2) continue;
             switch (split[0]) {
 
                 case "Type":

@@ -31,6 +31,7 @@ public class Workshop_Knight : Workshop_Base {
         foreach (string line in lj) {
             // Only split[1] is read, so any text after a second "=" in a value is dropped.
             string[] split = line.Split(new string[] { "=" }, StringSplitOptions.None);
+            if (split.Length < 2) continue;
             switch (split[0]) {
 
                 // Unknown keys fall through and are ignored, as are lines without "=".

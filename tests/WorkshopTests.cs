@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using Steamworks;
 using UnityEngine;
@@ -149,10 +150,32 @@ public class WorkshopTests {
 		Assert.Contains("Weapon: Fire Sword (_" + id + "|Sword, downloaded " + id + ")", Run(OpenWorkshop + "screen\n", player, ugc));
 
 		InSteam(player, ugc, delegate { SteamUGC.UnsubscribeItem(new PublishedFileId_t(id)); });
-		Run("frames 5\n", player, ugc);
-		Assert.False(Directory.Exists(Path.Combine(player, "Workshop", "_" + id)));
 		string screen = GameRun.Screens(Run(OpenWorkshop + "screen\n", player, ugc))[0];
+		Assert.False(Directory.Exists(Path.Combine(player, "Workshop", "_" + id)));
 		Assert.Contains("Workshop/Label_Items [Text] ITEMS (0)", screen);
+	}
+
+	[Fact]
+	public void AnItemInstalledWhileTheGameRunsIsSyncedAndAFailedCreationIsReported() {
+		string ugc = GameRun.NewDataFolder(), content = GameRun.NewDataFolder(), player = GameRun.NewDataFolder();
+		WriteItem(content, "Pack", "Sword", SwordIni);
+		ulong id = Publish(ugc, Path.Combine(content, "Workshop", "Pack"));
+		// The new-game lists that a sync refreshes, empty without the art that the boot scene brings.
+		foreach (string list in new string[] { "weapon", "body", "helmet", "secondary" }) {
+			typeof(GameSettings).GetField("global_" + list + "SpriteArr", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new GameSettings.SpriteStruct[0]);
+		}
+		Workshop.WORKSHOP_LOC = player + "/Workshop/";
+		InSteam(player, ugc, delegate {
+			Workshop.LoadAll(true);
+			SteamUGC.SubscribeItem(new PublishedFileId_t(id));
+		});
+		Assert.True(Directory.Exists(Path.Combine(player, "Workshop", "_" + id)));
+		// Steam stopped: the upload's creation fails.
+		string message = null;
+		Workshop.Try_Upload_Workshop_Pack("_" + id, "Pack", delegate (string m) { message = "uploaded " + m; }, delegate (string m) { message = m; });
+		Workshop.OnCreateItemResult(new CreateItemResult_t { m_eResult = EResult.k_EResultFail }, false);
+		Assert.Equal("Upload failure k_EResultFail", message);
+		Assert.False(Directory.Exists(Path.Combine(player, "Workshop", "_0")));
 	}
 
 	[Fact]
