@@ -59,11 +59,12 @@ public class OvermapHandler : MonoBehaviour {
 
 
 	/// <summary>
-	/// If Overmap has not run its init yet, nothing here is set up, instance stays unassigned, and
-	/// the static helpers below must not be called.
+	/// If Overmap has not run its init yet, nothing here is set up, the component disables itself so
+	/// Update does not run, instance stays unassigned, and the static helpers below must not be called.
 	/// </summary>
 	void Awake() {
 		if (!Overmap.AlreadyRanInit()) {
+			enabled = false;
 			return;
 		}
 
@@ -382,9 +383,6 @@ public class OvermapHandler : MonoBehaviour {
 	}
 	
 	void Update() {
-		if (instance != this) {
-			return;
-		}
 		foreach (OvermapHandler_Node ohn in overmapHandlerNodeList) {
 			ohn.MyUpdate();
 		}
