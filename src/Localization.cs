@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 
 /// <summary>
@@ -51,7 +49,7 @@ public static class Localization {
 		Workshop_NoPreview, Workshop_WrongSize, Workshop_NoSprite, Workshop_Created, Workshop_Uploading, Workshop_Uploaded, Workshop_UploadFailed,
 	}
 
-	// Relabel callbacks, run after every ChangeLanguage. Some subscribers never unsubscribe.
+	// Relabel callbacks, run after every ChangeLanguage; each window unsubscribes its own when destroyed.
 	public static MyUtils.DelVoid onChangeLanguage;
 
 	private static Language language;
@@ -87,25 +85,7 @@ public static class Localization {
 		language = newLanguage;
 		Debug.Log("Localization.ChangeLanguage: " + language);
 
-		if (onChangeLanguage == null) return;
-		foreach (MyUtils.DelVoid handler in onChangeLanguage.GetInvocationList()) {
-			// Handlers of windows destroyed by a scene load are dropped instead of run.
-			if (IsDestroyed(handler.Target)) {
-				onChangeLanguage -= handler;
-				continue;
-			}
-			handler();
-		}
-	}
-
-	// True for a destroyed engine object, or a closure that captured one.
-	private static bool IsDestroyed(object target) {
-		if (target is UnityEngine.Object o) return o == null;
-		if (target == null || !target.GetType().IsDefined(typeof(CompilerGeneratedAttribute), false)) return false;
-		foreach (FieldInfo field in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
-			if (field.GetValue(target) is UnityEngine.Object captured && captured == null) return true;
-		}
-		return false;
+		if (onChangeLanguage != null) onChangeLanguage();
 	}
 
 	private static Dictionary<Key, string> Load(Language lang) {

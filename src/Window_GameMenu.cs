@@ -10,6 +10,7 @@ public class Window_GameMenu : MonoBehaviour {
 	private static Window_GameMenu instance;
 
 	private CursorMenu cursorMenu;
+	private MyUtils.DelVoid setLocalization;
 	private float timeScaleBefore;
 	private bool activeControlsBefore;
 	private int hideFrame = -1;
@@ -17,7 +18,7 @@ public class Window_GameMenu : MonoBehaviour {
 	private void Awake() {
 		instance = this;
 
-		MyUtils.DelVoid setLocalization = delegate () {
+		setLocalization = delegate () {
 			transform.Find("Label_Menu").GetComponent<Text>().text = Localization.GetString(Localization.Key.Menu).ToUpper();
 			transform.Find("Resume").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Resume).ToUpper();
 			transform.Find("Retreat").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Retreat).ToUpper();
@@ -34,6 +35,10 @@ public class Window_GameMenu : MonoBehaviour {
 
 		transform.Find("ControlledDisconnectedMessage").gameObject.SetActive(false);
 		gameObject.SetActive(false);
+	}
+
+	private void OnDestroy() {
+		Localization.onChangeLanguage -= setLocalization;
 	}
 
 	private MyUtils.DelVoid SetBackgroundVisibility(string transformName, bool visibility) {

@@ -8,9 +8,10 @@ using UnityEngine.UI;
 public class Window_GameMode : MonoBehaviour, IMainMenuWindow {
 
 	CursorMenu cursorMenu;
+	MyUtils.DelVoid setLocalization;
 
 	private void Awake() {
-		MyUtils.DelVoid setLocalization = delegate () {
+		setLocalization = delegate () {
 			transform.Find("Campaign").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Menu_Campaign).ToUpper();
 			transform.Find("NewGamePlus").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Menu_NewGamePlus).ToUpper();
 		};
@@ -22,6 +23,10 @@ public class Window_GameMode : MonoBehaviour, IMainMenuWindow {
 		cursorMenu.AddCursorAction(1, 0, 0, -1, -1, SetBackgroundVisibility("NewGamePlus", false), SetBackgroundVisibility("NewGamePlus", true), () => Click_GameMode(GameState.GameMode.NewGamePlus));
 		cursorMenu.SetupDirections();
 		cursorMenu.SelectFirstAction();
+	}
+
+	private void OnDestroy() {
+		Localization.onChangeLanguage -= setLocalization;
 	}
 
 	private void Update() {

@@ -7,9 +7,10 @@ using UnityEngine.UI;
 public class Window_Main : MonoBehaviour, IMainMenuWindow {
 
 	CursorMenu cursorMenu;
+	MyUtils.DelVoid setLocalization;
 
 	private void Awake() {
-		MyUtils.DelVoid setLocalization = delegate () {
+		setLocalization = delegate () {
 			transform.Find("Play").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Menu_Play).ToUpper();
 			transform.Find("Options").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Menu_Options).ToUpper();
 			transform.Find("Credits").Find("Text").GetComponent<Text>().text = Localization.GetString(Localization.Key.Menu_Credits).ToUpper();
@@ -23,6 +24,10 @@ public class Window_Main : MonoBehaviour, IMainMenuWindow {
 		cursorMenu.AddCursorAction(2, 1, 0, -1, -1, SetBackgroundVisibility("Credits", false), SetBackgroundVisibility("Credits", true), delegate { MainMenuHandler.ActiveWindow_Static(MainMenuHandler.WindowType.Credits); });
 		cursorMenu.SetupDirections();
 		cursorMenu.SelectFirstAction();
+	}
+
+	private void OnDestroy() {
+		Localization.onChangeLanguage -= setLocalization;
 	}
 
 	private void Update() {

@@ -16,6 +16,7 @@ public class Window_Options : MonoBehaviour, IMainMenuWindow {
 	public Transform pfOptionRow;
 
 	private CursorMenu cursorMenu;
+	private MyUtils.DelVoid setLocalization;
 	private MyUtils.DelVoid backFunc;
 	private List<Row> rowList;
 	private Row selectedRow;
@@ -48,7 +49,7 @@ public class Window_Options : MonoBehaviour, IMainMenuWindow {
 			AddRow(field.Name, () => waitingForKey == keyField ? "..." : Options.GetKeyString((KeyCode)keyField.GetValue(null)), () => waitingForKey = keyField);
 		}
 		AddRow("Twitch_ChannelName", () => typingTwitch ? twitchName + "_" : Options.Twitch_ChannelName, () => { twitchName = Options.Twitch_ChannelName; typingTwitch = true; });
-		MyUtils.DelVoid setLocalization = delegate () {
+		setLocalization = delegate () {
 			foreach (Row row in rowList) {
 				row.transform.Find("Text").GetComponent<Text>().text = Localization.GetString(MyUtils.GetEnumFromString<Localization.Key>("Options_" + row.name)).ToUpper();
 			}
@@ -67,6 +68,10 @@ public class Window_Options : MonoBehaviour, IMainMenuWindow {
 		cursorMenu.SetupDirections();
 		cursorMenu.SelectFirstAction();
 		RefreshAll();
+	}
+
+	private void OnDestroy() {
+		Localization.onChangeLanguage -= setLocalization;
 	}
 
 	private void AddVolumeRow(string name, Options.AudioType audioType) {
