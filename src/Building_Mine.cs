@@ -23,7 +23,7 @@ public class Building_Mine : Building {
 		CapturePoint capturePoint = CapturePoint.instanceList.Find(point => point.IsEnemy());
 		if (capturePoint == null) return;
 		// The cart starts beside the mine, outside its collider.
-		Transform cart = (Transform)Instantiate(GameHandler.pfEnemy_Cart, GetPosition() + new Vector3(0, -size), Quaternion.identity);
+		Transform cart = Instantiate(GameHandler.pfEnemy_Cart, GetPosition() + new Vector3(0, -size), Quaternion.identity);
 		cart.GetComponent<Enemy_Cart>().DeliverToCapturePoint(capturePoint, this);
 		Debug.Log("Mine sent a cart");
 	}

@@ -56,7 +56,7 @@ public class Combo_Bolt {
         speed = maxSpeed;
         distanceTravelled = 0f;
 
-        transform = ((Transform)GameObject.Instantiate(SpriteHolder.instance.t_pfCombo_Bolt)).transform;
+        transform = GameObject.Instantiate(SpriteHolder.instance.t_pfCombo_Bolt).transform;
         transform.position = Player.instance.GetPosition() + this.dir * 10f;
 
         float ca = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;

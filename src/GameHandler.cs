@@ -467,7 +467,7 @@ public class GameHandler : MonoBehaviour {
             else overmapNode.SetupNodeMap(OvermapNode.NodeMap.Wilderness_Large);
         }
 
-        Transform mapInstanceTrans = (Transform)Instantiate(overmapNode.mapPrefab);
+        Transform mapInstanceTrans = Instantiate(overmapNode.mapPrefab);
         Transform wallContainer = transform.Find("WallContainer");
         Transform mapAreasTrans = transform.Find("MapAreas");
 
@@ -537,7 +537,7 @@ public class GameHandler : MonoBehaviour {
         for (int i = 1; i < 10; i++) {
             Transform convoy = specials.Find("Convoy_" + i);
             if (convoy != null) {
-                Building_Convoy convoyBuilding = ((Transform)Instantiate(pfBuilding_Convoy, convoy.position, Quaternion.identity)).GetComponent<Building_Convoy>();
+                Building_Convoy convoyBuilding = Instantiate(pfBuilding_Convoy, convoy.position, Quaternion.identity).GetComponent<Building_Convoy>();
 
                 bool isAttacking = overmapNode.IsAttacking();
                 convoyBuilding.Setup(isAttacking);
@@ -589,7 +589,7 @@ public class GameHandler : MonoBehaviour {
                 switch (buildingTrans.name) {
                 case "Tent":
                     if (overmapNode.type == OvermapNode.Type.Outpost || overmapNode.type == OvermapNode.Type.Castle) {
-                        Transform buildingTent = (Transform)Instantiate(SpriteHolder.instance.t_pfBuilding_Tent, buildingTrans.position, Quaternion.identity);
+                        Transform buildingTent = Instantiate(SpriteHolder.instance.t_pfBuilding_Tent, buildingTrans.position, Quaternion.identity);
                         buildingTent.GetComponent<Building_Tent>().Setup(overmapNode.IsEnemy());
 
                         Building_Tent tentBuilding = buildingTent.GetComponent<Building_Tent>();
@@ -599,12 +599,12 @@ public class GameHandler : MonoBehaviour {
                     break;
                 case "Tower":
                     if (overmapNode.type == OvermapNode.Type.Outpost || overmapNode.type == OvermapNode.Type.Castle) {
-                        Transform buildingTower = (Transform)Instantiate(SpriteHolder.instance.t_pfBuilding_Tower, buildingTrans.position, Quaternion.identity);
+                        Transform buildingTower = Instantiate(SpriteHolder.instance.t_pfBuilding_Tower, buildingTrans.position, Quaternion.identity);
                         buildingTower.GetComponent<Building_Tower>().Setup(overmapNode.IsEnemy());
                     }
                     break;
                 case "Flag":
-                    Transform buildingFlag = (Transform)Instantiate(SpriteHolder.instance.t_pfBuilding_Flag, buildingTrans.position, Quaternion.identity);
+                    Transform buildingFlag = Instantiate(SpriteHolder.instance.t_pfBuilding_Flag, buildingTrans.position, Quaternion.identity);
                     buildingFlag.GetComponent<Building_Flag>().Setup(overmapNode.IsEnemy());
                     break;
                 }
@@ -1490,7 +1490,7 @@ public class GameHandler : MonoBehaviour {
     public Hero SpawnHero(Overmap_Hero overmapHero) {
         Vector3 spawnPos = Headquarters.GetHeroSpawnPosition(overmapHero);
         Transform heroTemplate = pfHero;
-        Transform heroTransform = ((Transform)Instantiate(heroTemplate)).transform;
+        Transform heroTransform = Instantiate(heroTemplate).transform;
 
         heroTransform.position = spawnPos;
 
@@ -1538,7 +1538,7 @@ public class GameHandler : MonoBehaviour {
     public Hero SpawnHero(Hero_Info heroInfo) {
         Vector3 spawnPos = Headquarters.GetHeroSpawnPosition(heroInfo);
         Transform heroTemplate = pfHero;
-        Transform heroTransform = ((Transform)Instantiate(heroTemplate)).transform;
+        Transform heroTransform = Instantiate(heroTemplate).transform;
 
         heroTransform.position = spawnPos;
 
@@ -1584,7 +1584,7 @@ public class GameHandler : MonoBehaviour {
     public Unit SpawnUnit(Unit.Type type, Vector3 pos, Unit.BehaviourType behaviourType) {
         pos.z = 0;
         Transform unitTemplate = Unit.GetPrefab(type);
-        Transform unitTransform = ((Transform)Instantiate(unitTemplate)).transform;
+        Transform unitTransform = Instantiate(unitTemplate).transform;
         Unit unitComponent = unitTransform.GetComponent<Unit>();
         unitComponent.SetBehaviourType(behaviourType);
         unitTransform.position = pos;
@@ -1681,7 +1681,7 @@ public class GameHandler : MonoBehaviour {
     }
 
     private static GameObject DeadBody_CreatePooledObject(int index = -1) {
-        GameObject spawnedObject = ((Transform)Instantiate(SpriteHolder.instance.t_pfEnemy_Minion_DeadBody)).gameObject;
+        GameObject spawnedObject = Instantiate(SpriteHolder.instance.t_pfEnemy_Minion_DeadBody).gameObject;
         spawnedObject.name = "Pooled_DeadBody_" + index;
         spawnedObject.SetActive(false);
         return spawnedObject;

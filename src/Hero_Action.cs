@@ -110,7 +110,7 @@ public class Hero_Action {
 	/// A trap on pos stuns the first foe that steps within TRAP_RADIUS, for TRAP_TIME seconds.
 	/// </summary>
 	private void ThrowTrap(Vector3 pos) {
-		Transform trap = (Transform)Object.Instantiate(GameHandler.pfObject_Trap, pos, Quaternion.identity);
+		Transform trap = Object.Instantiate(GameHandler.pfObject_Trap, pos, Quaternion.identity);
 		Hero owner = hero;
 		float trapTimer = TRAP_TIME;
 		FunctionUpdater.NewFunc(() => {
