@@ -47,7 +47,7 @@ public class Friendly_Minion : Friendly {
 	public override void SetLevel(int level) {
 		base.SetLevel(level);
 		// Speed grows 5.25 per level, e.g. level 2 gives 35 + 10.5 = 45.5.
-		SetBaseSpeed(35f + 5.25f * (float)level);
+		SetBaseSpeed(35f + 5.25f * level);
 		SetBaseFrameRateMod(1f + 0.3f * level);
 		// Level 2 or higher adds one more on top, so level 2 gives 3 + 2 + 1 = 6 health.
 		this.health = 3 + level;
@@ -58,7 +58,7 @@ public class Friendly_Minion : Friendly {
 	private void ResetAttackTimer() {
 		// The upper bound shrinks with level: level 1 gives 0.4 to 1.45, level 2 gives 0.4 to 0.9.
 		// From level 3 it drops below 0.4 and the range is inverted.
-		attackTimer = Random.Range(0.4f, 2f - (float)level * 0.55f);
+		attackTimer = Random.Range(0.4f, 2f - level * 0.55f);
 	}
 
 	protected override void ArrivedAtForceMoveTo(string str) {

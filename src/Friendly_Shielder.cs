@@ -58,7 +58,7 @@ public class Friendly_Shielder : Friendly {
 	public override void SetLevel(int level) {
 		base.SetLevel(level);
 		// Speed grows 5.6 per level, e.g. level 1 gives 28 + 5.6 = 33.6.
-		SetBaseSpeed(28f + 5.6f * (float)level);
+		SetBaseSpeed(28f + 5.6f * level);
 		SetBaseFrameRateMod(1f + 0.2f * level);
 		this.health = 4 + level;
 		// Level 1 or higher adds one bonus health, e.g. level 1 gives 4 + 1 + 1 = 6.
@@ -73,7 +73,7 @@ public class Friendly_Shielder : Friendly {
 	private void ResetAttackTimer() {
 		// Level 1 gives 0.4 to 1.5, level 2 gives 0.4 to 1.0. From level 4 the upper bound falls
 		// below 0.4.
-		attackTimer = Random.Range(0.4f, 2f - (float)level * 0.5f);
+		attackTimer = Random.Range(0.4f, 2f - level * 0.5f);
 	}
 
 	protected override void ArrivedAtForceMoveTo(string str) {
