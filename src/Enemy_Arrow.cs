@@ -192,7 +192,7 @@ public class Enemy_Arrow : Enemy {
                         unitAnimation.MovementDir(unitWalker.GetLastMoveDir(), UnitAnimType.Arrow_Walk);
                     } else {
                         // Close to target, can attack
-                        RaycastHit2D raycastHit2D = Physics2D.Raycast((Vector2)GetPosition(), (Vector2)toTargetDir, toTarget.magnitude, GameHandler.layerMaskObstacles);
+                        RaycastHit2D raycastHit2D = Physics2D.Raycast(GetPosition(), toTargetDir, toTarget.magnitude, GameHandler.layerMaskObstacles);
                         // The shot counts as clear when nothing blocks it or the first hit is the
                         // target itself.
                         if (raycastHit2D.collider == null || raycastHit2D.collider.transform == target.GetTransform()) {
@@ -271,7 +271,7 @@ public class Enemy_Arrow : Enemy {
                     if(Vector3.Distance(target.GetPosition(), transform.position) > target.GetSize() + 180f) {
                         CancelAttack();
                     } else {
-                        RaycastHit2D raycastHit2D = Physics2D.Raycast((Vector2)GetPosition(), (Vector2)(target.GetPosition() - GetPosition()), Vector3.Distance(target.GetPosition(), GetPosition()), GameHandler.layerMaskObstacles);
+                        RaycastHit2D raycastHit2D = Physics2D.Raycast(GetPosition(), target.GetPosition() - GetPosition(), Vector3.Distance(target.GetPosition(), GetPosition()), GameHandler.layerMaskObstacles);
                         if (raycastHit2D.collider == null || raycastHit2D.collider.transform == target.GetTransform()) {
                             Vector3 toTarget = target.GetPosition() - transform.position;
                             Vector3 toTargetDir = toTarget.normalized;
