@@ -1602,10 +1602,10 @@ public class GameHandler : MonoBehaviour {
         if (unitComponent.IsEnemy() && Combo_SuperSelf.IsActive()) {
             unitComponent.onStart += () => {
                 // Remove health boosts
-                ((unitComponent as Enemy)).SetHealthButtonsAsAny(true);
+                (unitComponent as Enemy).SetHealthButtonsAsAny(true);
                 unitComponent.ChangeLayerToEffectsCamera(true);
                 unitComponent.ChangeHealthButtonsLayerToEffectsCamera(true);
-                ((unitComponent as Enemy)).SetHealthButtonsToNMaximum(2);
+                (unitComponent as Enemy).SetHealthButtonsToNMaximum(2);
             };
         }
 

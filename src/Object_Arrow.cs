@@ -58,30 +58,30 @@ public class Object_Arrow : MonoBehaviour, ICounterable, ITargetableObject {
 			default:
 			case 0: // No prediction
 				speed = 120f;
-				aimVector = target.GetPosition() - (from).GetPosition();
+				aimVector = target.GetPosition() - from.GetPosition();
 				break;
 			case 1:
 				speed = 125f;
-				float distanceToTarget = Vector3.Distance(target.GetPosition(), (from).GetPosition());
+				float distanceToTarget = Vector3.Distance(target.GetPosition(), from.GetPosition());
 				// Leads for only half the real flight time, e.g. 250 units at speed 125 gives 1s
 				// of flight but 0.5s of lead.
 				float timeTakenToReachTarget = distanceToTarget / speed / 2f;
 				Vector3 position = target.GetPosition() + target.GetMoveVector() * target.GetMoveSpeed() * timeTakenToReachTarget;
-				aimVector = position - (from).GetPosition();
+				aimVector = position - from.GetPosition();
 				break;
 			case 2:
 				speed = 130f;
-				distanceToTarget = Vector3.Distance(target.GetPosition(), (from).GetPosition());
+				distanceToTarget = Vector3.Distance(target.GetPosition(), from.GetPosition());
 				timeTakenToReachTarget = distanceToTarget / speed / 2f;
 				position = target.GetPosition() + target.GetMoveVector() * target.GetMoveSpeed() * timeTakenToReachTarget;
-				aimVector = position - (from).GetPosition();
+				aimVector = position - from.GetPosition();
 				break;
 		}
 		
 		// Shots at buildings ignore the lead and scatter up to 7 units on each axis around the
 		// centre, so the level only changes speed.
 		if (target is Building) {
-			aimVector = target.GetPosition() + new Vector3(Random.Range(-7f, 7f), Random.Range(-7f, 7f)) - (from).GetPosition();
+			aimVector = target.GetPosition() + new Vector3(Random.Range(-7f, 7f), Random.Range(-7f, 7f)) - from.GetPosition();
 		}
 		
 		// Normalized so speed alone sets distance per second; a target at the shooter's position
@@ -90,7 +90,7 @@ public class Object_Arrow : MonoBehaviour, ICounterable, ITargetableObject {
 		
 		// Starts 5 units out along the aim so it does not begin inside the shooter's own hit
 		// radius.
-		transform.position = (from).GetPosition() + aimVector * 5f;
+		transform.position = from.GetPosition() + aimVector * 5f;
 		
 		this.aimVector = aimVector;
 		float angle = Mathf.Atan2(aimVector.y, aimVector.x) * Mathf.Rad2Deg;
