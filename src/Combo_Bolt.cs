@@ -59,8 +59,8 @@ public class Combo_Bolt {
         transform = GameObject.Instantiate(SpriteHolder.instance.t_pfCombo_Bolt).transform;
         transform.position = Player.instance.GetPosition() + this.dir * 10f;
 
-        float ca = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
-        transform.localEulerAngles = new Vector3(0f, 0f, ca);
+        float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
+        transform.localEulerAngles = new Vector3(0f, 0f, angle);
         scale = new Vector3(1f, 1f) * boltSize;
         transform.localScale = scale;
     }

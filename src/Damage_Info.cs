@@ -38,7 +38,7 @@ public class Damage_Info {
 	/// "1#DAMAGEINFO#1#DAMAGEINFO#1#DAMAGEINFO#1#DAMAGEINFO#1#DAMAGEINFO#1".
 	/// </summary>
 	public string Save() {
-		string[] lj = {
+		string[] save = {
 			"" + player,
 			"" + hero,
 			"" + minion,
@@ -46,7 +46,7 @@ public class Damage_Info {
 			"" + shielder,
 			"" + building
 		};
-		return string.Join ("#DAMAGEINFO#", lj);
+		return string.Join ("#DAMAGEINFO#", save);
 	}
 
 	public static Damage_Info Load(string save) {

@@ -385,22 +385,22 @@ public class Enemy_Shielder : Enemy {
                 {
                     // Charge speed is 90 units per second; a wall shortens the step to one unit
                     // short of the hit, never below zero.
-                    float test = Time.deltaTime * 90.0f;
+                    float moveDistance = Time.deltaTime * 90.0f;
 
-                    RaycastHit2D raycast = TestRaycast(skillCharge_Direction, test);
+                    RaycastHit2D raycast = TestRaycast(skillCharge_Direction, moveDistance);
                     if (raycast.collider == null)
                     {
                         //No obstacle
                     }
                     else
                     {
-                        test = raycast.distance - 1f;
-                        if (test < 0) test = 0f;
+                        moveDistance = raycast.distance - 1f;
+                        if (moveDistance < 0) moveDistance = 0f;
                     }
 
                     // Everything in a 90 degree cone reaching 15 past this step is knocked back
                     // and stunned, and this repeats every frame of the charge.
-                    List<ITargetable> targetList = GetUnitsInsideFovArea(GetPosition(), skillCharge_Direction, 90f, test + 15f, false);
+                    List<ITargetable> targetList = GetUnitsInsideFovArea(GetPosition(), skillCharge_Direction, 90f, moveDistance + 15f, false);
                     // This loop variable shadows the target field; the field itself is unchanged.
                     foreach (ITargetable target in targetList)
                     {
@@ -409,9 +409,9 @@ public class Enemy_Shielder : Enemy {
                     }
 
                     // Position is set directly rather than walked so the charge ignores pathing.
-                    TeleportTo(GetPosition() + skillCharge_Direction * test);
+                    TeleportTo(GetPosition() + skillCharge_Direction * moveDistance);
 
-                    skillCharge_DistanceTravelled += test;
+                    skillCharge_DistanceTravelled += moveDistance;
                 }
                 break;
             case State.Skill_Charge_Stop:

@@ -511,13 +511,13 @@ public class GameHandler : MonoBehaviour {
             float width = mapAreas.maxX - mapAreas.minX;
             float height = mapAreas.maxY - mapAreas.minY;
 
-            float hw = height / 2f;
-            float wh = width / 2f;
+            float halfHeight = height / 2f;
+            float halfWidth = width / 2f;
 
             transform.Find("CameraMapRender").position = new Vector3(mapAreas.minX + (width / 2f), mapAreas.minY + (height / 2f), -10);
             // Uses the larger half extent so the whole map fits. An 800 by 600 map gives an
             // orthographic size of 400.
-            transform.Find("CameraMapRender").GetComponent<Camera>().orthographicSize = wh > hw ? wh : hw;
+            transform.Find("CameraMapRender").GetComponent<Camera>().orthographicSize = halfWidth > halfHeight ? halfWidth : halfHeight;
         }
 
 
@@ -559,16 +559,16 @@ public class GameHandler : MonoBehaviour {
         // are removed.
         if (overmapNode.type == OvermapNode.Type.Village) {
             if (houses != null) {
-                foreach (Transform hitTrans in houses) {
-                    switch (hitTrans.name) {
+                foreach (Transform houseTrans in houses) {
+                    switch (houseTrans.name) {
                     case "House_1":
-                        Instantiate(pfBuilding_House_1, hitTrans.position, Quaternion.identity);
+                        Instantiate(pfBuilding_House_1, houseTrans.position, Quaternion.identity);
                         break;
                     case "House_2":
-                        Instantiate(pfBuilding_House_2, hitTrans.position, Quaternion.identity);
+                        Instantiate(pfBuilding_House_2, houseTrans.position, Quaternion.identity);
                         break;
                     case "House_3":
-                        Instantiate(pfBuilding_House_3, hitTrans.position, Quaternion.identity);
+                        Instantiate(pfBuilding_House_3, houseTrans.position, Quaternion.identity);
                         break;
                     }
                 }
@@ -1672,12 +1672,12 @@ public class GameHandler : MonoBehaviour {
 
         // When every pooled body is active, the pool grows by one. The larger size is kept for the
         // rest of the run.
-        GameObject tmpGameObject = DeadBody_CreatePooledObject(deadBody_poolAmount);
+        GameObject pooledObject = DeadBody_CreatePooledObject(deadBody_poolAmount);
         List<GameObject> poolList = new List<GameObject>(deadBody_poolArr);
-        poolList.Add(tmpGameObject);
+        poolList.Add(pooledObject);
         deadBody_poolAmount++;
         deadBody_poolArr = poolList.ToArray();
-        return tmpGameObject;
+        return pooledObject;
     }
 
     private static GameObject DeadBody_CreatePooledObject(int index = -1) {
@@ -1771,9 +1771,9 @@ public class GameHandler : MonoBehaviour {
                     // Friendly units are split evenly across at least one squad, and the rest is
                     // passed on separately. For example, 25 across 3 squads gives 8 each with 1
                     // left over.
-                    int m_Squads = Mathf.Max(1, headquarters.squadList.Count);
-                    int m_PerSquad = squadUnitMax / m_Squads;
-                    headquarters.SetMaxUnitsPerSquad(m_PerSquad, squadUnitMax - (m_Squads * m_PerSquad));
+                    int squadCount = Mathf.Max(1, headquarters.squadList.Count);
+                    int perSquad = squadUnitMax / squadCount;
+                    headquarters.SetMaxUnitsPerSquad(perSquad, squadUnitMax - (squadCount * perSquad));
                 } else {
                     headquarters.CalculateMaxUnitsPerHeroSquad(squadUnitMax);
                 }
