@@ -539,8 +539,7 @@ public class GameHandler : MonoBehaviour {
             if (convoy != null) {
                 Building_Convoy convoyBuilding = Instantiate(pfBuilding_Convoy, convoy.position, Quaternion.identity).GetComponent<Building_Convoy>();
 
-                bool isAttacking = overmapNode.IsAttacking();
-                convoyBuilding.Setup(isAttacking);
+                convoyBuilding.Setup(overmapNode.IsAttacking());
 
                 Destroy(convoy.gameObject);
             }
@@ -726,8 +725,7 @@ public class GameHandler : MonoBehaviour {
         case myNameSpace.Event_Trigger.UnitDied_ByHero:
             // This event's payload is an object array, and index 1 holds the hero who got the
             // kill.
-            Hero hero1 = (Hero)((object[])obj)[1];
-            hero1.AddKill();
+            ((Hero)((object[])obj)[1]).AddKill();
             break;
         case myNameSpace.Event_Trigger.Building_DamagedToDeath:
             TestMapOver();
@@ -1271,8 +1269,7 @@ public class GameHandler : MonoBehaviour {
     private void HandleEnemyHeroIntros() {
         if (!Hero_Intro.IsActive() && !Window_Combo.IsActive() && !Combo_SuperSelf.IsActive() && !Combo_SuperSlash.IsActive() && !IsMapOver()) {
             Camera mainCamera = Camera.main;
-            Transform cameraTrans = mainCamera.transform;
-            Vector3 cameraPosition = cameraTrans.position;
+            Vector3 cameraPosition = mainCamera.transform.position;
             float cameraHalfWidth = mainCamera.orthographicSize * mainCamera.aspect;
             foreach (Hero enemyHero in Hero.instanceList) {
                 if (!enemyHero.IsEnemy()) continue;
@@ -1489,8 +1486,7 @@ public class GameHandler : MonoBehaviour {
     /// </summary>
     public Hero SpawnHero(Overmap_Hero overmapHero) {
         Vector3 spawnPos = Headquarters.GetHeroSpawnPosition(overmapHero);
-        Transform heroTemplate = pfHero;
-        Transform heroTransform = Instantiate(heroTemplate).transform;
+        Transform heroTransform = Instantiate(pfHero).transform;
 
         heroTransform.position = spawnPos;
 
@@ -1520,8 +1516,7 @@ public class GameHandler : MonoBehaviour {
             squadList.Add(squad);
             squad.SetMoveTo(spawnPos);
 
-            Headquarters headquartersFollower = Headquarters.GetHeadquarters(overmapHero.IsEnemy());
-            headquartersFollower.AddSquad(squad);
+            Headquarters.GetHeadquarters(overmapHero.IsEnemy()).AddSquad(squad);
 
             hero.SetFollowerSquad(squad);
             squad.SetFollowable(hero);
@@ -1537,8 +1532,7 @@ public class GameHandler : MonoBehaviour {
     /// </summary>
     public Hero SpawnHero(Hero_Info heroInfo) {
         Vector3 spawnPos = Headquarters.GetHeroSpawnPosition(heroInfo);
-        Transform heroTemplate = pfHero;
-        Transform heroTransform = Instantiate(heroTemplate).transform;
+        Transform heroTransform = Instantiate(pfHero).transform;
 
         heroTransform.position = spawnPos;
 
@@ -1566,8 +1560,7 @@ public class GameHandler : MonoBehaviour {
             squadList.Add(squad);
             squad.SetMoveTo(spawnPos);
 
-            Headquarters headquartersFollower = Headquarters.GetHeadquarters(heroInfo.IsEnemy());
-            headquartersFollower.AddSquad(squad);
+            Headquarters.GetHeadquarters(heroInfo.IsEnemy()).AddSquad(squad);
 
             hero.SetFollowerSquad(squad);
             squad.SetFollowable(hero);
@@ -1583,8 +1576,7 @@ public class GameHandler : MonoBehaviour {
     /// </summary>
     public Unit SpawnUnit(Unit.Type type, Vector3 pos, Unit.BehaviourType behaviourType) {
         pos.z = 0;
-        Transform unitTemplate = Unit.GetPrefab(type);
-        Transform unitTransform = Instantiate(unitTemplate).transform;
+        Transform unitTransform = Instantiate(Unit.GetPrefab(type)).transform;
         Unit unitComponent = unitTransform.GetComponent<Unit>();
         unitComponent.SetBehaviourType(behaviourType);
         unitTransform.position = pos;
@@ -1652,8 +1644,7 @@ public class GameHandler : MonoBehaviour {
     private static void DeadBody_PoolObjects() {
         List<GameObject> poolList = new List<GameObject>();
         for(int i = 0; i < deadBody_poolAmount; i++) {
-            GameObject tmpGameObject = DeadBody_CreatePooledObject(i);
-            poolList.Add(tmpGameObject);
+            poolList.Add(DeadBody_CreatePooledObject(i));
         }
         deadBody_poolArr = poolList.ToArray();
     }
