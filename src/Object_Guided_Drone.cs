@@ -169,8 +169,7 @@ public class Object_Guided_Drone : MonoBehaviour, ICounterable, ITargetableObjec
 	
 	
 	public static void Spawn(Unit from, ITargetable target) {
-		Transform bolt = Instantiate(GameHandler.pfObject_Guided_Drone).transform;
-		bolt.GetComponent<Object_Guided_Drone>().Setup(from, target);
+		Instantiate(GameHandler.pfObject_Guided_Drone).GetComponent<Object_Guided_Drone>().Setup(from, target);
 	}
 
 }

@@ -186,8 +186,7 @@ public class Object_MiniTurretProjectile : MonoBehaviour, ICounterable, ITargeta
 	
 	
 	public static void Spawn(Building_MiniTurret from, ITargetable target, bool leadTarget) {
-		Transform bolt = Instantiate(GameHandler.pfObject_MiniTurretProjectile).transform;
-		bolt.GetComponent<Object_MiniTurretProjectile>().Setup(from, target, leadTarget);
+		Instantiate(GameHandler.pfObject_MiniTurretProjectile).GetComponent<Object_MiniTurretProjectile>().Setup(from, target, leadTarget);
 	}
 
 }

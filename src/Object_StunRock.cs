@@ -20,8 +20,7 @@ public class Object_StunRock : MonoBehaviour {
 	private Vector3 targetPosition;
 
 	public static void Spawn(Unit from, ITargetable target) {
-		Transform rockTransform = Instantiate(GameHandler.pfObject_StunRock);
-		rockTransform.GetComponent<Object_StunRock>().Setup(from, target);
+		Instantiate(GameHandler.pfObject_StunRock).GetComponent<Object_StunRock>().Setup(from, target);
 	}
 
 	private void Setup(Unit from, ITargetable target) {
