@@ -119,7 +119,7 @@ public class Emiter_DebrisFlying {
         gameObject.transform.position = position;
         // The holder object is destroyed with the last piece.
         gameObject.transform.localScale = Vector3.one;
-        Emiter_DebrisFlying emiter_DebrisFlying = new Emiter_DebrisFlying(gameObject.transform, dir);
+        new Emiter_DebrisFlying(gameObject.transform, dir);
     }
 
     public void Update() {

@@ -44,8 +44,7 @@ public class EnemySquadAI {
                     switch (behaviour) {
                         case Behaviour.Patrol:
                             // A patrol takes a new random point each time it arrives.
-                            EnemyAI.SquadAIOrder squadAIOrder = enemyAI.SquadRequestOrder(this);
-                            ActivateSquadAIOrder(squadAIOrder);
+                            ActivateSquadAIOrder(enemyAI.SquadRequestOrder(this));
                             break;
                         case Behaviour.Defend:
                             // Check if Capture Point is being taken and needs defending

@@ -482,9 +482,7 @@ public class Enemy_Shielder : Enemy {
                         StopMoving();
                         state = State.Skill_Charge;
 
-                        Vector3 skillDir = dirToTarget.normalized;
-
-                        skillCharge_Direction = skillDir;
+                        skillCharge_Direction = dirToTarget.normalized;
 
                         unitAnimation.PlayAnim(myNameSpace.UnitAnimType.Shielder_Skill_Charge, skillCharge_Direction, 0.9f);
                         return true;
