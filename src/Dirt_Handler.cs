@@ -1,6 +1,6 @@
 /// <summary>
-/// The battle's dust effects, stepped each frame by GameHandler. Nothing in the game's files kicks
-/// up dust, so there is nothing to step.
+/// The battle's dust effects, stepped each frame by GameHandler. Nothing in a battle kicks up dust,
+/// so there is nothing to step.
 /// </summary>
 public static class Dirt_Handler {
 
