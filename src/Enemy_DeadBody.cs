@@ -49,9 +49,9 @@ public class Enemy_DeadBody : MonoBehaviour {
         unitAnimation.PlayAnimForced(UnitAnimType.Minion_Victory, new Vector3(0, -1));
 
 
-        Vector3 dfPosition = transform.position;
-        dfPosition.z = 0;
-        Vector3 newDir = (dfPosition - Player.instance.GetPosition());
+        Vector3 bodyPosition = transform.position;
+        bodyPosition.z = 0;
+        Vector3 newDir = (bodyPosition - Player.instance.GetPosition());
         newDir.Normalize();
         if (useRandomDir) {
             newDir = MyUtils.GetRandomDir();

@@ -852,10 +852,10 @@ public class GameHandler : MonoBehaviour {
             MapResults.friendlyWin = !hasFailed;
 
             bool armyDepleted = mapArmiesFighting.IsArmyDepleted(isEnemy);
-            bool units0 = isEnemy ? Unit.enemyList.Count <= 0 : Unit.friendlyList.Count <= 0;
+            bool allUnitsDead = isEnemy ? Unit.enemyList.Count <= 0 : Unit.friendlyList.Count <= 0;
             // A side counts as wiped out only when it has no living units and all of its heroes
             // are dead.
-            units0 = units0 && Hero.AreAllHeroesDead(isEnemy);
+            allUnitsDead = allUnitsDead && Hero.AreAllHeroesDead(isEnemy);
             bool isDefending = overmapNode.IsDefending(isEnemy);
 
             // Map win/loss conditions
@@ -863,7 +863,7 @@ public class GameHandler : MonoBehaviour {
             case OvermapNode.Type.Village:
             // Village
                 if (isDefending) {
-                    if (units0) {
+                    if (allUnitsDead) {
                         bool winTrigger = true;
                         foreach (CapturePoint point in CapturePoint.instanceList) {
                             if (point.IsEnemy() == isEnemy) {
@@ -907,7 +907,7 @@ public class GameHandler : MonoBehaviour {
                 } else {
                     // Attackers fail only when they are wiped out and also have no soldiers left
                     // in reserve.
-                    if (units0 && armyDepleted) {
+                    if (allUnitsDead && armyDepleted) {
                         // Defenders Win!
                         if (overmapNode.IsAttacking()) {
                             // Player lost
@@ -930,7 +930,7 @@ public class GameHandler : MonoBehaviour {
                 if (isDefending) {
                     // Unlike villages, outpost defenders must also run out of reserve soldiers,
                     // and they must hold no capture point.
-                    if (armyDepleted && units0) {
+                    if (armyDepleted && allUnitsDead) {
                         bool lossTrigger = true;
                         foreach (CapturePoint point in CapturePoint.instanceList) {
                             if (point.IsEnemy() == isEnemy) {
@@ -971,7 +971,7 @@ public class GameHandler : MonoBehaviour {
                         }
                     }
                 } else {
-                    if (units0 && armyDepleted) {
+                    if (allUnitsDead && armyDepleted) {
                         // Defenders Win!
                         if (overmapNode.IsAttacking()) {
                             // Player lost
@@ -992,7 +992,7 @@ public class GameHandler : MonoBehaviour {
                 break;
             case OvermapNode.Type.Castle:
             // Castle
-                if (units0 && armyDepleted) {
+                if (allUnitsDead && armyDepleted) {
                     if (isDefending) {
                         // Players are defenders
                         if (GameState_CastleSiege.IsSiegeOver()) {
@@ -1058,7 +1058,7 @@ public class GameHandler : MonoBehaviour {
                 break;
             case OvermapNode.Type.Wilderness:
             // Wilderness
-                if (units0 && armyDepleted) {
+                if (allUnitsDead && armyDepleted) {
                     Debug.Log("Wilderness end!");
                     // hasSucceeded is true while the enemy side is being tested. An enemy wipe out
                     // therefore counts as a player win.
@@ -1084,7 +1084,7 @@ public class GameHandler : MonoBehaviour {
                 }
                 break;
             case OvermapNode.Type.Convoy:
-                if (units0 && armyDepleted) {
+                if (allUnitsDead && armyDepleted) {
                     if (isDefending) {
                         // Attackers are the players
                         if (Building_Convoy.AllConvoysDead()) {
@@ -1381,12 +1381,12 @@ public class GameHandler : MonoBehaviour {
     private void TeleportCamera() {
         // Aims ahead of the player by half the move step. During the SuperSelf combo the lead is
         // cut to 16 percent.
-        Vector3 getCameraCenterPosition = Player.instance.GetPosition() + Player.instance.GetMoveVector() * (Player.instance.GetMoveSpeed() * (Combo_SuperSelf.IsActive() ? 0.16f : 1f)) * .50f;
+        Vector3 cameraCenterPosition = Player.instance.GetPosition() + Player.instance.GetMoveVector() * (Player.instance.GetMoveSpeed() * (Combo_SuperSelf.IsActive() ? 0.16f : 1f)) * .50f;
         Vector3 newposition;
         if (GetCameraFollowPosition != null) {
             newposition = GameHandler.GetCameraFollowPosition();
         } else {
-            newposition = getCameraCenterPosition;
+            newposition = cameraCenterPosition;
         }
         newposition.z = mainCameraTrans.position.z;
         mainCameraTrans.position = newposition;
@@ -1399,15 +1399,15 @@ public class GameHandler : MonoBehaviour {
     private void HandleCamera() {
         if (STOP_CAMERA) return;
 
-        Vector3 getCameraCenterPosition = Player.instance.GetPosition() + Player.instance.GetMoveVector() * (Player.instance.GetMoveSpeed() * (Combo_SuperSelf.IsActive() ? 0.16f : 1f)) * .50f;
-        if (GameState_Tutorial.active) getCameraCenterPosition.y += 30;
+        Vector3 cameraCenterPosition = Player.instance.GetPosition() + Player.instance.GetMoveVector() * (Player.instance.GetMoveSpeed() * (Combo_SuperSelf.IsActive() ? 0.16f : 1f)) * .50f;
+        if (GameState_Tutorial.active) cameraCenterPosition.y += 30;
 
         Vector3 followPosition;
         if (GetCameraFollowPosition != null) {
             followPosition = GameHandler.GetCameraFollowPosition();
             
         } else {
-            followPosition = getCameraCenterPosition;
+            followPosition = cameraCenterPosition;
             Vector3 secondaryMovementVector = InputHandler.GetSecondaryMovementVector();
             // With no override, the second stick can push the view up to 150 units.
             followPosition += secondaryMovementVector * 150f;
@@ -1434,33 +1434,33 @@ public class GameHandler : MonoBehaviour {
 
         // Zoom covers 10 times the remaining gap per second, limited by the capped frame time. For
         // example, a gap of 20 at 0.016 seconds changes the size by 3.2.
-        float sizecalcdelta = (mainCameraOrthoTarget - Camera.main.orthographicSize) * 10f * moveDeltaTime;
-        Camera.main.orthographicSize += sizecalcdelta;
+        float orthoSizeDelta = (mainCameraOrthoTarget - Camera.main.orthographicSize) * 10f * moveDeltaTime;
+        Camera.main.orthographicSize += orthoSizeDelta;
         // Overshot threshold
-        if (sizecalcdelta > 0 && Camera.main.orthographicSize > mainCameraOrthoTarget) Camera.main.orthographicSize = mainCameraOrthoTarget;
-        if (sizecalcdelta < 0 && Camera.main.orthographicSize < mainCameraOrthoTarget) Camera.main.orthographicSize = mainCameraOrthoTarget;
+        if (orthoSizeDelta > 0 && Camera.main.orthographicSize > mainCameraOrthoTarget) Camera.main.orthographicSize = mainCameraOrthoTarget;
+        if (orthoSizeDelta < 0 && Camera.main.orthographicSize < mainCameraOrthoTarget) Camera.main.orthographicSize = mainCameraOrthoTarget;
 
         // The effects camera always uses the same size as the main camera, so the two layers stay
         // lined up.
         effectsCamera.orthographicSize = Camera.main.orthographicSize;
 
         if (distanceFromFollowPosition > 0) {
-            Vector3 sizecalcpost = mainCameraTrans.position + cameraMoveVector * maxMoveSpeed * moveDeltaTime;
+            Vector3 newCameraPosition = mainCameraTrans.position + cameraMoveVector * maxMoveSpeed * moveDeltaTime;
 
             // Overshot threshold
-            float newdistancecalc = Vector3.Distance(followPosition, mainCameraTrans.position);
-            if (newdistancecalc > distanceFromFollowPosition) mainCameraTrans.position = followPosition;
+            float newDistance = Vector3.Distance(followPosition, mainCameraTrans.position);
+            if (newDistance > distanceFromFollowPosition) mainCameraTrans.position = followPosition;
 
             // The clamp uses the zoom after this frame's change, so zooming out near an edge
             // pushes the camera inward.
-            if (sizecalcpost.y < overmapNode.mapAreasMin.y + Camera.main.orthographicSize) sizecalcpost.y = overmapNode.mapAreasMin.y + Camera.main.orthographicSize;
-            if (sizecalcpost.y > overmapNode.mapAreasMax.y - Camera.main.orthographicSize) sizecalcpost.y = overmapNode.mapAreasMax.y - Camera.main.orthographicSize;
+            if (newCameraPosition.y < overmapNode.mapAreasMin.y + Camera.main.orthographicSize) newCameraPosition.y = overmapNode.mapAreasMin.y + Camera.main.orthographicSize;
+            if (newCameraPosition.y > overmapNode.mapAreasMax.y - Camera.main.orthographicSize) newCameraPosition.y = overmapNode.mapAreasMax.y - Camera.main.orthographicSize;
 
             float width = Camera.main.orthographicSize * Camera.main.aspect;
-            if (sizecalcpost.x < overmapNode.mapAreasMin.x + width) sizecalcpost.x = overmapNode.mapAreasMin.x + width;
-            if (sizecalcpost.x > overmapNode.mapAreasMax.x - width) sizecalcpost.x = overmapNode.mapAreasMax.x - width;
+            if (newCameraPosition.x < overmapNode.mapAreasMin.x + width) newCameraPosition.x = overmapNode.mapAreasMin.x + width;
+            if (newCameraPosition.x > overmapNode.mapAreasMax.x - width) newCameraPosition.x = overmapNode.mapAreasMax.x - width;
 
-            mainCameraTrans.position = sizecalcpost;
+            mainCameraTrans.position = newCameraPosition;
         }
     }
 
