@@ -473,41 +473,41 @@ public static class Options {
         MusicVol = int.Parse(load[6]);
         SoundVol = int.Parse(load[7]);
 
-        K_Attack_X = (KeyCode)(int)Enum.Parse(typeof(KeyCode), load[8]);
-        K_Attack_Y = (KeyCode)(int)Enum.Parse(typeof(KeyCode), load[9]);
-        K_Counter = (KeyCode)(int)Enum.Parse(typeof(KeyCode), load[10]);
-        K_Dash = (KeyCode)(int)Enum.Parse(typeof(KeyCode), load[11]);
-        K_ComboWindow = (KeyCode)(int)Enum.Parse(typeof(KeyCode), load[12]);
+        K_Attack_X = (KeyCode)Enum.Parse(typeof(KeyCode), load[8]);
+        K_Attack_Y = (KeyCode)Enum.Parse(typeof(KeyCode), load[9]);
+        K_Counter = (KeyCode)Enum.Parse(typeof(KeyCode), load[10]);
+        K_Dash = (KeyCode)Enum.Parse(typeof(KeyCode), load[11]);
+        K_ComboWindow = (KeyCode)Enum.Parse(typeof(KeyCode), load[12]);
 
-        K_Menu_Select = (KeyCode)(int)Enum.Parse(typeof(KeyCode), load[13]);
-        K_Menu_Back = (KeyCode)(int)Enum.Parse(typeof(KeyCode), load[14]);
-        K_Menu_Next = (KeyCode)(int)Enum.Parse(typeof(KeyCode), load[15]);
-        K_Menu_Prev = (KeyCode)(int)Enum.Parse(typeof(KeyCode), load[16]);
+        K_Menu_Select = (KeyCode)Enum.Parse(typeof(KeyCode), load[13]);
+        K_Menu_Back = (KeyCode)Enum.Parse(typeof(KeyCode), load[14]);
+        K_Menu_Next = (KeyCode)Enum.Parse(typeof(KeyCode), load[15]);
+        K_Menu_Prev = (KeyCode)Enum.Parse(typeof(KeyCode), load[16]);
 
-        K_StartButton = (KeyCode)(int)Enum.Parse(typeof(KeyCode), load[17]);
-        K_SelectButton = (KeyCode)(int)Enum.Parse(typeof(KeyCode), load[18]);
-        K_RunOvermapSim = (KeyCode)(int)Enum.Parse(typeof(KeyCode), load[19]);
+        K_StartButton = (KeyCode)Enum.Parse(typeof(KeyCode), load[17]);
+        K_SelectButton = (KeyCode)Enum.Parse(typeof(KeyCode), load[18]);
+        K_RunOvermapSim = (KeyCode)Enum.Parse(typeof(KeyCode), load[19]);
 
-        K_Menu_Action_1 = (KeyCode)(int)Enum.Parse(typeof(KeyCode), load[20]);
-        K_Menu_Action_2 = (KeyCode)(int)Enum.Parse(typeof(KeyCode), load[21]);
+        K_Menu_Action_1 = (KeyCode)Enum.Parse(typeof(KeyCode), load[20]);
+        K_Menu_Action_2 = (KeyCode)Enum.Parse(typeof(KeyCode), load[21]);
 
-        K_Move_Up = (KeyCode)(int)Enum.Parse(typeof(KeyCode), load[22]);
-        K_Move_Down = (KeyCode)(int)Enum.Parse(typeof(KeyCode), load[23]);
-        K_Move_Left = (KeyCode)(int)Enum.Parse(typeof(KeyCode), load[24]);
-        K_Move_Right = (KeyCode)(int)Enum.Parse(typeof(KeyCode), load[25]);
+        K_Move_Up = (KeyCode)Enum.Parse(typeof(KeyCode), load[22]);
+        K_Move_Down = (KeyCode)Enum.Parse(typeof(KeyCode), load[23]);
+        K_Move_Left = (KeyCode)Enum.Parse(typeof(KeyCode), load[24]);
+        K_Move_Right = (KeyCode)Enum.Parse(typeof(KeyCode), load[25]);
 
         //Secondary
-        K_MoveSecondary_Up = (KeyCode)(int)Enum.Parse(typeof(KeyCode), load[26]);
-        K_MoveSecondary_Down = (KeyCode)(int)Enum.Parse(typeof(KeyCode), load[27]);
-        K_MoveSecondary_Left = (KeyCode)(int)Enum.Parse(typeof(KeyCode), load[28]);
-        K_MoveSecondary_Right = (KeyCode)(int)Enum.Parse(typeof(KeyCode), load[29]);
+        K_MoveSecondary_Up = (KeyCode)Enum.Parse(typeof(KeyCode), load[26]);
+        K_MoveSecondary_Down = (KeyCode)Enum.Parse(typeof(KeyCode), load[27]);
+        K_MoveSecondary_Left = (KeyCode)Enum.Parse(typeof(KeyCode), load[28]);
+        K_MoveSecondary_Right = (KeyCode)Enum.Parse(typeof(KeyCode), load[29]);
 
         RunInBackground = bool.Parse(load[30]);
 
         // Cloud saves written before language existed have only 31 fields; padding with English
         // lets them load.
         MyUtils.StringArrPushIfIndex(31, ref load, Localization.Language.English.ToString()); //Language
-        language = (Localization.Language)(int)Enum.Parse(typeof(Localization.Language), load[31]);
+        language = (Localization.Language)Enum.Parse(typeof(Localization.Language), load[31]);
 
         // Pads older saves with only 32 fields so NG+ reads as locked.
         MyUtils.StringArrPushIfIndex(32, ref load, false.ToString()); //NG+ Unlocked
