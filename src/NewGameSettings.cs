@@ -874,7 +874,7 @@ public class NewGameSettings : MonoBehaviour
     /// </summary>
     private Transform CreateSpriteStructDisplay(GameSettings.SpriteStruct spriteStruct, Transform container, float positionX, float positionY)
     {
-        Transform newSpriteStruct = (Transform)Instantiate(NewGameSettings_SpriteStructSingle);
+        Transform newSpriteStruct = Instantiate(NewGameSettings_SpriteStructSingle);
         newSpriteStruct.SetParent(container, false);
         newSpriteStruct.GetComponent<RectTransform>().anchoredPosition = new Vector2(positionX, positionY);
         return newSpriteStruct;

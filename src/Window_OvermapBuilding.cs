@@ -75,7 +75,7 @@ public class Window_OvermapBuilding : MonoBehaviour {
 			// Builds at the overmap player's current position; the false argument's meaning is
 			// defined by TryBuild. On success overmap controls are handed back before the window
 			// closes.
-			if (Overmap_Building.TryBuild(buildingType, (Vector2) Overmap.overmapPlayer.GetPosition(), false, out errorCode)) {
+			if (Overmap_Building.TryBuild(buildingType, Overmap.overmapPlayer.GetPosition(), false, out errorCode)) {
 				OvermapControls.isEnabled = true;
 				Hide_Instance();
 			} else {
