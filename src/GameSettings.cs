@@ -617,8 +617,7 @@ public static class GameSettings {
 	/// Returns -1 when the index is not currently usable.
 	/// </summary>
 	public static int GetCurrentIndexInPossibleIndexes(SpriteType spriteType, int index, bool isEnemy) {
-		List<int> possibleIndexes = GetPossibleIndexes(spriteType, isEnemy);
-		return possibleIndexes.IndexOf(index);
+		return GetPossibleIndexes(spriteType, isEnemy).IndexOf(index);
 	}
 
 	/// <summary>

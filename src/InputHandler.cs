@@ -243,8 +243,7 @@ public static class InputHandler {
         // all removed from it.
         if (playerSelectController.controllers.joystickCount == 0) {
             // Assign all Joysticks to the Select player so anything that has focus can use them
-            var joysticks = Rewired.ReInput.controllers.Joysticks;
-            foreach (Rewired.Joystick joystick in joysticks) {
+            foreach (Rewired.Joystick joystick in Rewired.ReInput.controllers.Joysticks) {
                 Debug.Log("Assigning controller to playerSelectController: " + joystick.name);
                 playerSelectController.controllers.AddController(joystick, true);
             }

@@ -454,8 +454,7 @@ public static class Options {
 
             string.Empty + b_NewGamePlusUnlocked
         };
-        string saveString = string.Join("|:|", save); // | :| arbitrary separation string
-        return saveString;
+        return string.Join("|:|", save); // | :| arbitrary separation string
     }
 
     /// <summary>
@@ -523,9 +522,7 @@ public static class Options {
 
     #region Cloud
     public static void Cloud_Save () {
-        string options = GetSaveString();
-
-        Debug.Log("Cloud Save: " + (Steamworks_Cloud.Save("options", options) ? "Success" : "Failed"));
+        Debug.Log("Cloud Save: " + (Steamworks_Cloud.Save("options", GetSaveString()) ? "Success" : "Failed"));
     }
 
     public static void Cloud_Load () {

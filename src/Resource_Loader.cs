@@ -36,8 +36,7 @@ public static class Resource_Loader {
         if (!loaded.ContainsKey(what))
             loaded[what] = Resources.Load(what);
 
-        GameObject cast = (GameObject)loaded[what];
-        return cast.transform;
+        return ((GameObject)loaded[what]).transform;
     }
 
     /// <summary>

@@ -124,8 +124,7 @@ public class Window_Combo : MonoBehaviour {
     }
 
     private void Update() {
-        Vector3 inputDirection = Vector3.zero;
-        inputDirection = InputHandler.GetMovementVectorNormalized();
+        Vector3 inputDirection = InputHandler.GetMovementVectorNormalized();
         float angle = Mathf.Atan2(inputDirection.y, inputDirection.x) * Mathf.Rad2Deg;
         directionArrow.localEulerAngles = new Vector3(0, 0, angle);
 

@@ -65,8 +65,7 @@ public class Window_HeroIntro : MonoBehaviour {
         float gymDialogueWidth = 0f;
         foreach (char dialogueChar in hero.heroInfo.GetName()) {
             CharacterInfo charInfo;
-            bool foundChar = dialogueFont.GetCharacterInfo(dialogueChar, out charInfo, 40);
-            if (foundChar) {
+            if (dialogueFont.GetCharacterInfo(dialogueChar, out charInfo, 40)) {
                 gymDialogueWidth += charInfo.vert.width;
             }
         }
