@@ -255,44 +255,44 @@ public static class GameSettings {
 	public static void Global_Init() {
 		Debug.Log("GameSettings.Global_Init();");
 		// Set Weapon default
-		List<SpriteStruct> nWeaponSpriteStructList = new List<SpriteStruct>();
+		List<SpriteStruct> spriteStructList = new List<SpriteStruct>();
 		for (int i = 0; i < 8; i++) {
-			nWeaponSpriteStructList.Add(new SpriteStruct("d_Weapon_" + i + "_E", "Default Enemy Weapon " + (i + 1), SpriteType.Weapon, false, true));
+			spriteStructList.Add(new SpriteStruct("d_Weapon_" + i + "_E", "Default Enemy Weapon " + (i + 1), SpriteType.Weapon, false, true));
 		}
 		for (int i = 0; i < 8; i++) {
-			nWeaponSpriteStructList.Add(new SpriteStruct("d_Weapon_" + i + "_F", "Default Friendly Weapon " + (i + 1), SpriteType.Weapon, true, false));
+			spriteStructList.Add(new SpriteStruct("d_Weapon_" + i + "_F", "Default Friendly Weapon " + (i + 1), SpriteType.Weapon, true, false));
 		}
-		global_weaponSpriteArr = nWeaponSpriteStructList.ToArray();
+		global_weaponSpriteArr = spriteStructList.ToArray();
 
 		// Set Body default
-		nWeaponSpriteStructList = new List<SpriteStruct>();
+		spriteStructList = new List<SpriteStruct>();
 		for (int i = 0; i < 8; i++) {
-			nWeaponSpriteStructList.Add(new SpriteStruct("d_Body_Down_" + i + "_E", "Default Enemy Armor " + (i + 1), SpriteType.Body_Down, false, true));
+			spriteStructList.Add(new SpriteStruct("d_Body_Down_" + i + "_E", "Default Enemy Armor " + (i + 1), SpriteType.Body_Down, false, true));
 		}
 		for (int i = 0; i < 8; i++) {
-			nWeaponSpriteStructList.Add(new SpriteStruct("d_Body_Down_" + i + "_F", "Default Friendly Armor " + (i + 1), SpriteType.Body_Down, true, false));
+			spriteStructList.Add(new SpriteStruct("d_Body_Down_" + i + "_F", "Default Friendly Armor " + (i + 1), SpriteType.Body_Down, true, false));
 		}
-		global_bodySpriteArr = nWeaponSpriteStructList.ToArray();
+		global_bodySpriteArr = spriteStructList.ToArray();
 
 		// Set Helmet default
-		nWeaponSpriteStructList = new List<SpriteStruct>();
+		spriteStructList = new List<SpriteStruct>();
 		for (int i = 0; i < 8; i++) {
-			nWeaponSpriteStructList.Add(new SpriteStruct("d_Helmet_Down_" + i + "_E", "Default Enemy Helmet " + (i + 1), SpriteType.Helmet_Down, false, true));
+			spriteStructList.Add(new SpriteStruct("d_Helmet_Down_" + i + "_E", "Default Enemy Helmet " + (i + 1), SpriteType.Helmet_Down, false, true));
 		}
 		for (int i = 0; i < 8; i++) {
-			nWeaponSpriteStructList.Add(new SpriteStruct("d_Helmet_Down_" + i + "_F", "Default Friendly Helmet " + (i + 1), SpriteType.Helmet_Down, true, false));
+			spriteStructList.Add(new SpriteStruct("d_Helmet_Down_" + i + "_F", "Default Friendly Helmet " + (i + 1), SpriteType.Helmet_Down, true, false));
 		}
-		global_helmetSpriteArr = nWeaponSpriteStructList.ToArray();
+		global_helmetSpriteArr = spriteStructList.ToArray();
 
 		// Set Secondary default
-		nWeaponSpriteStructList = new List<SpriteStruct>();
+		spriteStructList = new List<SpriteStruct>();
 		for (int i = 0; i < 5; i++) {
-			nWeaponSpriteStructList.Add(new SpriteStruct("d_Secondary_" + i + "_E", "Default Enemy Secondary " + (i + 1), SpriteType.Secondary, false, true));
+			spriteStructList.Add(new SpriteStruct("d_Secondary_" + i + "_E", "Default Enemy Secondary " + (i + 1), SpriteType.Secondary, false, true));
 		}
 		for (int i = 0; i < 5; i++) {
-			nWeaponSpriteStructList.Add(new SpriteStruct("d_Secondary_" + i + "_F", "Default Friendly Secondary " + (i + 1), SpriteType.Secondary, true, false));
+			spriteStructList.Add(new SpriteStruct("d_Secondary_" + i + "_F", "Default Friendly Secondary " + (i + 1), SpriteType.Secondary, true, false));
 		}
-		global_secondarySpriteArr = nWeaponSpriteStructList.ToArray();
+		global_secondarySpriteArr = spriteStructList.ToArray();
 	}
 
 	private static void Global_ClearWorkshop() {
