@@ -729,13 +729,13 @@ public static class GameSettings {
 
 	/// <summary>
 	/// Default names have the form "d_&lt;SpriteType&gt;_&lt;index&gt;_&lt;E|F&gt;"; e.g.
-	/// "d_Body_Down_3_E" gives tempName "Body_Down_3", type Body_Down, index 3, isEnemy true.
+	/// "d_Body_Down_3_E" gives typeAndIndex "Body_Down_3", type Body_Down, index 3, isEnemy true.
 	/// </summary>
 	private static bool GetNameInfo(string name, out SpriteType spriteType, out int index, out bool isEnemy) {
 		if (name[0] == 'd') {
-			string tempName = name.Substring(2);
+			string typeAndIndex = name.Substring(2);
 			isEnemy = name[name.Length - 1] == 'E';
-			tempName = tempName.Substring(0, tempName.Length - 2);
+			typeAndIndex = typeAndIndex.Substring(0, typeAndIndex.Length - 2);
 			// Body_Down and Helmet_Down are tried before their Up and Right forms; the check is a
 			// prefix match, so the order decides which type a name resolves to.
 			SpriteType[] spriteTypeArr = {
@@ -744,13 +744,13 @@ public static class GameSettings {
 					SpriteType.Helmet_Down, SpriteType.Helmet_Up, SpriteType.Helmet_Right,
 					SpriteType.Secondary
 				};
-			foreach (SpriteType o in spriteTypeArr) {
-				string spriteTypeStr = "" + o;
-				if (tempName.Length >= spriteTypeStr.Length && tempName.Substring(0, spriteTypeStr.Length) == spriteTypeStr) {
+			foreach (SpriteType type in spriteTypeArr) {
+				string spriteTypeStr = "" + type;
+				if (typeAndIndex.Length >= spriteTypeStr.Length && typeAndIndex.Substring(0, spriteTypeStr.Length) == spriteTypeStr) {
 					// The +1 skips the underscore between the type name and the index, so
 					// "Weapon_7" parses as 7.
-					index = int.Parse(tempName.Substring(spriteTypeStr.Length + 1));
-					spriteType = o;
+					index = int.Parse(typeAndIndex.Substring(spriteTypeStr.Length + 1));
+					spriteType = type;
 					return true;
 				}
 			}
@@ -765,20 +765,20 @@ public static class GameSettings {
 
 	private static Color[] GetDefaultColorArr(string name) {
 		if (name[0] == 'd') {
-			string tempName = name.Substring(2);
+			string typeAndIndex = name.Substring(2);
 			bool isEnemy = name[name.Length - 1] == 'E';
-			tempName = tempName.Substring(0, tempName.Length - 2);
+			typeAndIndex = typeAndIndex.Substring(0, typeAndIndex.Length - 2);
 			SpriteType[] spriteTypeArr = {
 				SpriteType.Weapon,
 				SpriteType.Body_Down, SpriteType.Body_Up, SpriteType.Body_Right,
 				SpriteType.Helmet_Down, SpriteType.Helmet_Up, SpriteType.Helmet_Right,
 				SpriteType.Secondary
 			};
-			foreach (SpriteType o in spriteTypeArr) {
-				string spriteTypeStr = "" + o;
-				if (tempName.Length >= spriteTypeStr.Length && tempName.Substring(0, spriteTypeStr.Length) == spriteTypeStr) {
-					int index = int.Parse(tempName.Substring(spriteTypeStr.Length + 1));
-					return GetDefaultColorArr(o, index, isEnemy);
+			foreach (SpriteType type in spriteTypeArr) {
+				string spriteTypeStr = "" + type;
+				if (typeAndIndex.Length >= spriteTypeStr.Length && typeAndIndex.Substring(0, spriteTypeStr.Length) == spriteTypeStr) {
+					int index = int.Parse(typeAndIndex.Substring(spriteTypeStr.Length + 1));
+					return GetDefaultColorArr(type, index, isEnemy);
 				}
 			}
 		} else {
