@@ -61,12 +61,12 @@ public class Window_HeroIntro : MonoBehaviour {
 
         transform.Find("Name").Find("Text").GetComponent<Text>().text = hero.heroInfo.GetName();
 
-        Font dialogueFont = transform.Find("Name").Find("Text").GetComponent<Text>().font;
-        float gymDialogueWidth = 0f;
-        foreach (char dialogueChar in hero.heroInfo.GetName()) {
+        Font nameFont = transform.Find("Name").Find("Text").GetComponent<Text>().font;
+        float nameWidth = 0f;
+        foreach (char nameChar in hero.heroInfo.GetName()) {
             CharacterInfo charInfo;
-            if (dialogueFont.GetCharacterInfo(dialogueChar, out charInfo, 40)) {
-                gymDialogueWidth += charInfo.vert.width;
+            if (nameFont.GetCharacterInfo(nameChar, out charInfo, 40)) {
+                nameWidth += charInfo.vert.width;
             }
         }
 
