@@ -229,7 +229,7 @@ public class Window_Combo : MonoBehaviour {
         if (gamepadButtons.Count >= 4) {
             knownCombos.SetActive(false);
             Player.Combo? comboTypeComplete;
-            bool combo = TryComboComplete(out comboTypeComplete);
+            bool comboCompleted = TryComboComplete(out comboTypeComplete);
             // Called even when no combo matched, so Player receives null for a failed attempt.
             Player.ComboCompleted(comboTypeComplete);
             ComboClear();
@@ -240,7 +240,7 @@ public class Window_Combo : MonoBehaviour {
             
             comboActive = false;
             directionArrow.gameObject.SetActive(false);
-            if (combo) {
+            if (comboCompleted) {
                 transform.Find("Button_1").gameObject.SetActive(false);
                 transform.Find("Button_2").gameObject.SetActive(false);
                 transform.Find("Button_3").gameObject.SetActive(false);
