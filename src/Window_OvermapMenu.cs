@@ -31,8 +31,8 @@ public class Window_OvermapMenu : MonoBehaviour {
 		Localization.onChangeLanguage += setLocalization;
 		
 		cursorMenu = new CursorMenu();
-		// Arguments appear to be index, up-neighbour, down-neighbour and two unused sides; the
-		// indices wrap so 0 and 3 link to each other.
+		// Arguments are the index and its up and down neighbours, with -1 for no left or right
+		// move; the indices wrap so 0 and 3 link to each other.
 		cursorMenu.AddCursorAction(0, 3, 1, -1, -1, SetBackgroundVisibility("Resume", false), SetBackgroundVisibility("Resume", true), Click_Resume);
 		cursorMenu.AddCursorAction(1, 0, 2, -1, -1, SetBackgroundVisibility("Save", false), SetBackgroundVisibility("Save", true), Click_Save);
 		cursorMenu.AddCursorAction(2, 1, 3, -1, -1, SetBackgroundVisibility("Options", false), SetBackgroundVisibility("Options", true), Click_Options);
