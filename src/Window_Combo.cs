@@ -79,19 +79,19 @@ public class Window_Combo : MonoBehaviour {
             Player.GamepadButton[] buttons = GameState.ComboInfo.GetComboButtons(combo);
             // Assumes every combo has at least four buttons. A shorter array throws here.
             for (int g = 0; g < 4; g++) {
-                InputHandler.ButtonAction inputButtonIndex;
+                InputHandler.ButtonAction buttonAction;
                 Image buttonImage = knownComboTransform.Find("Button_" + (g+1)).GetComponent<Image>();
                 switch (buttons[g]) {
                     default:
-                    case Player.GamepadButton.X: inputButtonIndex = InputHandler.ButtonAction.Attack_X; break;
-                    case Player.GamepadButton.Y: inputButtonIndex = InputHandler.ButtonAction.Attack_Y; break;
-                    case Player.GamepadButton.A: inputButtonIndex = InputHandler.ButtonAction.Dash; break;
-                    case Player.GamepadButton.B: inputButtonIndex = InputHandler.ButtonAction.Counter; break;
+                    case Player.GamepadButton.X: buttonAction = InputHandler.ButtonAction.Attack_X; break;
+                    case Player.GamepadButton.Y: buttonAction = InputHandler.ButtonAction.Attack_Y; break;
+                    case Player.GamepadButton.A: buttonAction = InputHandler.ButtonAction.Dash; break;
+                    case Player.GamepadButton.B: buttonAction = InputHandler.ButtonAction.Counter; break;
                 }
                 // The sprites are not set here. They are filled in on the next input change or
                 // Show, through OnChangeInput.
                 singleOnChangeInput += () => {
-                    buttonImage.sprite = InputHandler.GetSprite(inputButtonIndex);
+                    buttonImage.sprite = InputHandler.GetSprite(buttonAction);
                 };
             }
 
@@ -212,15 +212,15 @@ public class Window_Combo : MonoBehaviour {
         // Icons are placed left to right, 40 units apart, by input order.
         buttonGO.transform.localPosition = new Vector3(gamepadButtons.Count * 40, 0, 0);
         Image buttonImage = buttonGO.AddComponent<Image>();
-        InputHandler.ButtonAction inputButtonIndex;
+        InputHandler.ButtonAction buttonAction;
         switch (button) {
             default:
-            case Player.GamepadButton.X: inputButtonIndex = InputHandler.ButtonAction.Attack_X; break;
-            case Player.GamepadButton.Y: inputButtonIndex = InputHandler.ButtonAction.Attack_Y; break;
-            case Player.GamepadButton.A: inputButtonIndex = InputHandler.ButtonAction.Dash; break;
-            case Player.GamepadButton.B: inputButtonIndex = InputHandler.ButtonAction.Counter; break;
+            case Player.GamepadButton.X: buttonAction = InputHandler.ButtonAction.Attack_X; break;
+            case Player.GamepadButton.Y: buttonAction = InputHandler.ButtonAction.Attack_Y; break;
+            case Player.GamepadButton.A: buttonAction = InputHandler.ButtonAction.Dash; break;
+            case Player.GamepadButton.B: buttonAction = InputHandler.ButtonAction.Counter; break;
         }
-        buttonImage.sprite = InputHandler.GetSprite(inputButtonIndex);
+        buttonImage.sprite = InputHandler.GetSprite(buttonAction);
 
         Sound_Manager.PlaySound(myNameSpace.Sound.ComboButton, Player.instance.GetPosition());
         
