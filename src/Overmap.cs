@@ -233,16 +233,16 @@ public static class Overmap {
 			regionList[i].SetRoamerAreas(Overmap_MapAreas.areasDic["Region_" + i + "_RoamPositions"]);
 		}
 
-		roamerList = (List<Overmap_Roamer>)MyUtils.Load_List<Overmap_Roamer>(content[0], Overmap_Roamer.Load, "#OVERMAPROAMERLIST#");
-		convoyList = (List<Overmap_Convoy>)MyUtils.Load_List<Overmap_Convoy>(content[4], Overmap_Convoy.Load, "#OVERMAPCONVOYLIST#");
-		heroList = (List<Overmap_Hero>)MyUtils.Load_List<Overmap_Hero>(content[5], Overmap_Hero.Load, "#OVERMAPHEROLIST#");
+		roamerList = MyUtils.Load_List<Overmap_Roamer>(content[0], Overmap_Roamer.Load, "#OVERMAPROAMERLIST#");
+		convoyList = MyUtils.Load_List<Overmap_Convoy>(content[4], Overmap_Convoy.Load, "#OVERMAPCONVOYLIST#");
+		heroList = MyUtils.Load_List<Overmap_Hero>(content[5], Overmap_Hero.Load, "#OVERMAPHEROLIST#");
 		
 		// Buildings and rocks were appended after the map name, so saves without them get an empty
 		// slot here and load empty lists.
 		MyUtils.StringArrPushIfIndex(8, ref content, string.Empty);
-		buildingList = (List<Overmap_Building>)MyUtils.Load_List<Overmap_Building>(content[8], Overmap_Building.Load, "#OVERMAPBUILDINGLIST#");
+		buildingList = MyUtils.Load_List<Overmap_Building>(content[8], Overmap_Building.Load, "#OVERMAPBUILDINGLIST#");
 		MyUtils.StringArrPushIfIndex(9, ref content, string.Empty);
-		rockList = (List<Overmap_Rock>)MyUtils.Load_List<Overmap_Rock>(content[9], Overmap_Rock.Load, "#OVERMAPROCKLIST#");
+		rockList = MyUtils.Load_List<Overmap_Rock>(content[9], Overmap_Rock.Load, "#OVERMAPROCKLIST#");
 
 		// The player hero index is resolved later through SaveLoad.LinkReferences, after the other
 		// load steps have run, not right away. Until then overmapPlayer still holds its old value.
@@ -250,7 +250,7 @@ public static class Overmap {
 			overmapPlayer = MyUtils.Load_Index<Overmap_Hero>(heroList, content[1]);
 		};
 
-		nodeList = (List<OvermapNode>)MyUtils.Load_List<OvermapNode>(content[3], OvermapNode.Load, "#OVERMAPNODELIST#");
+		nodeList = MyUtils.Load_List<OvermapNode>(content[3], OvermapNode.Load, "#OVERMAPNODELIST#");
 		temporaryNodeList = new List<OvermapNode>();
 
 		overmapNodePlayerHideout = MyUtils.Load_Index<OvermapNode>(nodeList, content[6]);
@@ -443,7 +443,7 @@ public static class Overmap {
 
 			nodeList.Add(overmapNode);
 			
-			Region region = Region.GetRegionWithPosition((Vector3)overmapNode.position);
+			Region region = Region.GetRegionWithPosition(overmapNode.position);
 			overmapNode.region = region;
 			overmapNode.Init();
 			if (overmapNode.type == OvermapNode.Type.Castle) {
@@ -820,7 +820,7 @@ public static class Overmap {
 
 
 	public static Overmap_Building SpawnBuilding(Vector2 position, bool isEnemy, Overmap_Building.Type buildingType) {
-		Overmap_Building building = new Overmap_Building((Vector3)position, isEnemy, buildingType);
+		Overmap_Building building = new Overmap_Building(position, isEnemy, buildingType);
 		buildingList.Add(building);
 		Event_Speaker.Broadcast(Event_Trigger.Overmap_BuildingSpawned, building);
 		return building;
@@ -1157,7 +1157,7 @@ public static class Overmap {
 		
 		int thing;
 		if (save[0] == 'N' && int.TryParse(save.Substring(1), out thing) && thing != -1) {
-			return nodeList[thing] as IOvermapBattleable;
+			return nodeList[thing];
 		} else if (save[0] == 'R' && int.TryParse(save.Substring(1), out thing) && thing != -1) {
 			return roamerList[thing];
 		} else if (save[0] == 'C' && int.TryParse(save.Substring(1), out thing) && thing != -1) {
