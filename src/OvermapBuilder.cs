@@ -44,10 +44,10 @@ public class OvermapBuilder : MonoBehaviour {
         switch (overmapMap) {
         default:
         case Overmap.Map.Large:
-            mapWallTransform = (Transform)Instantiate(SpriteHolder.instance.t_pfOvermap_Map_Large_Walls);
+            mapWallTransform = Instantiate(SpriteHolder.instance.t_pfOvermap_Map_Large_Walls);
             break;
         case Overmap.Map.Alpha:
-            mapWallTransform = (Transform)Instantiate(SpriteHolder.instance.t_pfOvermap_Map_Walls);
+            mapWallTransform = Instantiate(SpriteHolder.instance.t_pfOvermap_Map_Walls);
             break;
         }
     }

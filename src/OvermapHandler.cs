@@ -121,12 +121,12 @@ public class OvermapHandler : MonoBehaviour {
 			case Overmap.Map.Alpha:
 			// Any map value other than Large falls through to the Alpha prefab.
 			default:
-				mapContainer = (Transform)Instantiate(SpriteHolder.instance.t_pfOvermap_Map);
+				mapContainer = Instantiate(SpriteHolder.instance.t_pfOvermap_Map);
 				mapContainer.parent = transform;
 				mapContainer.localPosition = Vector3.zero;
 				break;
 			case Overmap.Map.Large:
-				mapContainer = (Transform)Instantiate(SpriteHolder.instance.t_pfOvermap_Map_Large);
+				mapContainer = Instantiate(SpriteHolder.instance.t_pfOvermap_Map_Large);
 				mapContainer.parent = transform;
 				mapContainer.localPosition = Vector3.zero;
 				break;
