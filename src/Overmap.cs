@@ -1155,17 +1155,17 @@ public static class Overmap {
 	public static IOvermapBattleable Load_Index_IOvermapBattleable(string save) {
 		if (save == "0") return null;
 		
-		int thing;
-		if (save[0] == 'N' && int.TryParse(save.Substring(1), out thing) && thing != -1) {
-			return nodeList[thing];
-		} else if (save[0] == 'R' && int.TryParse(save.Substring(1), out thing) && thing != -1) {
-			return roamerList[thing];
-		} else if (save[0] == 'C' && int.TryParse(save.Substring(1), out thing) && thing != -1) {
-			return convoyList[thing];
-		} else if (save[0] == 'H' && int.TryParse(save.Substring(1), out thing) && thing != -1) {
-			return heroList[thing];
-		} else if (save[0] == 'B' && int.TryParse(save.Substring(1), out thing) && thing != -1) {
-			return buildingList[thing];
+		int index;
+		if (save[0] == 'N' && int.TryParse(save.Substring(1), out index) && index != -1) {
+			return nodeList[index];
+		} else if (save[0] == 'R' && int.TryParse(save.Substring(1), out index) && index != -1) {
+			return roamerList[index];
+		} else if (save[0] == 'C' && int.TryParse(save.Substring(1), out index) && index != -1) {
+			return convoyList[index];
+		} else if (save[0] == 'H' && int.TryParse(save.Substring(1), out index) && index != -1) {
+			return heroList[index];
+		} else if (save[0] == 'B' && int.TryParse(save.Substring(1), out index) && index != -1) {
+			return buildingList[index];
 		}
 		return null;
 	}
