@@ -28,18 +28,18 @@ public static class Steamworks_Cloud {
     }
     //get all Cloud files
     public static List<string> GetAllCloudFiles() {
-        List<string> l = new List<string>();
+        List<string> files = new List<string>();
         // Returns an empty list, not null, when Steam is not initialized.
         if (!SteamManager.Initialized) {
-            return l;
+            return files;
         }
-        int i = SteamRemoteStorage.GetFileCount();
-        for (int k = 0; k < i; k++) {
+        int fileCount = SteamRemoteStorage.GetFileCount();
+        for (int k = 0; k < fileCount; k++) {
             int size = 0;
-            string a = SteamRemoteStorage.GetFileNameAndSize(k, out size);
-            l.Add(a);
+            string name = SteamRemoteStorage.GetFileNameAndSize(k, out size);
+            files.Add(name);
         }
-        return l;
+        return files;
     }
 
     /// <summary>
@@ -50,11 +50,11 @@ public static class Steamworks_Cloud {
         if (!SteamManager.Initialized) {
             return "-1";
         }
-        int i = SteamRemoteStorage.GetFileCount();
-        for (int k = 0; k < i; k++) {
+        int fileCount = SteamRemoteStorage.GetFileCount();
+        for (int k = 0; k < fileCount; k++) {
             int size = 0;
-            string a = SteamRemoteStorage.GetFileNameAndSize(k, out size);
-            if (a == fileName) {
+            string name = SteamRemoteStorage.GetFileNameAndSize(k, out size);
+            if (name == fileName) {
                 byte[] data = new byte[size];
                 SteamRemoteStorage.FileRead(fileName, data, size);
                 // Bytes are read as ASCII, so only ASCII text round-trips.
@@ -72,11 +72,11 @@ public static class Steamworks_Cloud {
         if (!SteamManager.Initialized) {
             return null;
         }
-        int i = SteamRemoteStorage.GetFileCount();
-        for (int k = 0; k < i; k++) {
+        int fileCount = SteamRemoteStorage.GetFileCount();
+        for (int k = 0; k < fileCount; k++) {
             int size = 0;
-            string a = SteamRemoteStorage.GetFileNameAndSize(k, out size);
-            if (a == fileName) {
+            string name = SteamRemoteStorage.GetFileNameAndSize(k, out size);
+            if (name == fileName) {
                 byte[] data = new byte[size];
                 SteamRemoteStorage.FileRead(fileName, data, size);
                 return data;
