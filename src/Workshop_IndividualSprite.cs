@@ -34,8 +34,8 @@ public class Workshop_IndividualSprite : Workshop_Base {
         }
 
         // parsing
-        string[] lj = File.ReadAllLines(Workshop.WORKSHOP_LOC + "/" + parent + "/" + name + ".ini");
-        foreach (string line in lj) {
+        string[] lines = File.ReadAllLines(Workshop.WORKSHOP_LOC + "/" + parent + "/" + name + ".ini");
+        foreach (string line in lines) {
             string[] split = line.Split(new string[] { "=" }, StringSplitOptions.None);
             if (split.Length < 2) continue;
             switch (split[0]) {
@@ -48,15 +48,15 @@ public class Workshop_IndividualSprite : Workshop_Base {
                     spriteName = split[1];
 
                     // filter uneccesary characters
-                    string lp = "abcdefghijklmnopqrstuvxywzABCDEFGHIJKLMNOPQRSTUVXYWZ 0123456789.-";
-                    string nn = string.Empty;
+                    string allowedChars = "abcdefghijklmnopqrstuvxywzABCDEFGHIJKLMNOPQRSTUVXYWZ 0123456789.-";
+                    string filteredName = string.Empty;
                     // Same filter as knight names, but the cap here is 20 chars.
                     foreach (char ch in spriteName) {
-                        if (lp.IndexOf(ch) != -1) {
-                            nn += ch;
+                        if (allowedChars.IndexOf(ch) != -1) {
+                            filteredName += ch;
                         }
                     }
-                    spriteName = nn;
+                    spriteName = filteredName;
                     if (spriteName.Length > 20) {
                         spriteName = spriteName.Substring(0, 20);
                     }

@@ -27,8 +27,8 @@ public class Workshop_Knight : Workshop_Base {
         }
 
         // parsing
-        string[] lj = File.ReadAllLines(Workshop.WORKSHOP_LOC + "/" + parent + "/" + name + ".ini");
-        foreach (string line in lj) {
+        string[] lines = File.ReadAllLines(Workshop.WORKSHOP_LOC + "/" + parent + "/" + name + ".ini");
+        foreach (string line in lines) {
             // Only split[1] is read, so any text after a second "=" in a value is dropped.
             string[] split = line.Split(new string[] { "=" }, StringSplitOptions.None);
             if (split.Length < 2) continue;
@@ -42,16 +42,16 @@ public class Workshop_Knight : Workshop_Base {
                     knightName = split[1];
 
                     // filter uneccesary characters
-                    string lp = "abcdefghijklmnopqrstuvxywzABCDEFGHIJKLMNOPQRSTUVXYWZ 0123456789.-";
-                    string nn = string.Empty;
+                    string allowedChars = "abcdefghijklmnopqrstuvxywzABCDEFGHIJKLMNOPQRSTUVXYWZ 0123456789.-";
+                    string filteredName = string.Empty;
                     // Keeps only ASCII letters, digits, space, '.' and '-', then caps the result
                     // at 15 chars. For example, "Sir_Lance!" becomes "SirLance".
                     foreach (char ch in knightName) {
-                        if (lp.IndexOf(ch) != -1) {
-                            nn += ch;
+                        if (allowedChars.IndexOf(ch) != -1) {
+                            filteredName += ch;
                         }
                     }
-                    knightName = nn;
+                    knightName = filteredName;
                     if (knightName.Length > 15) {
                         knightName = knightName.Substring(0, 15);
                     }
