@@ -171,8 +171,8 @@ public class Hero_Info {
 
     public void PrintInfo() {
         string str = string.Empty;
-        foreach (Hero_ActionInfo heroInfo in actionInfoList) {
-            str += heroInfo.type + "; ";
+        foreach (Hero_ActionInfo actionInfo in actionInfoList) {
+            str += actionInfo.type + "; ";
         }
         Debug.Log(Name+": "+"L"+level+",H"+levelHealth+",D"+levelDefense+",S"+levelSpeed+",A"+levelAttack+";\t" + str);
     }
@@ -207,14 +207,14 @@ public class Hero_Info {
     }
 
     public void SetupDefense(int level) {
-        foreach (Hero_ActionInfo hero in actionInfoList) {
-            hero.SetupDefense(level);
+        foreach (Hero_ActionInfo actionInfo in actionInfoList) {
+            actionInfo.SetupDefense(level);
         }
     }
 
     public void SetupAttack(int level) {
-        foreach (Hero_ActionInfo hero in actionInfoList) {
-            hero.SetupAttack(level);
+        foreach (Hero_ActionInfo actionInfo in actionInfoList) {
+            actionInfo.SetupAttack(level);
         }
     }
 
@@ -278,9 +278,9 @@ public class Hero_Info {
     }
 
     public void AddHeroActionInfo(Hero_ActionInfo.Type type) {
-        Hero_ActionInfo heroInfo = Hero_ActionInfo.Spawn(type);
-        if(heroInfo != null)
-            actionInfoList.Add(heroInfo);
+        Hero_ActionInfo actionInfo = Hero_ActionInfo.Spawn(type);
+        if(actionInfo != null)
+            actionInfoList.Add(actionInfo);
     }
 
     public List<Hero_Action> GetPassiveHeroActionList(Hero hero) {
@@ -342,8 +342,8 @@ public class Hero_Info {
 
         List<Hero_ActionInfo.Type> allActionsList = Hero_ActionInfo.GetAllTypesList(IsEnemy(), level);
         //remove existing actions
-        foreach (Hero_ActionInfo heroInfo in actionInfoList) {
-            allActionsList.Remove(heroInfo.type);
+        foreach (Hero_ActionInfo actionInfo in actionInfoList) {
+            allActionsList.Remove(actionInfo.type);
         }
         
         // Keeps one slot beyond actionAmount, so a level 0 knight holds two actions. If
