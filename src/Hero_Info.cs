@@ -85,8 +85,7 @@ public class Hero_Info {
                     Name = twitchUsername;
                 }
             } else {
-                string generateName = GetRandomHeroNameUnique();
-                Name = generateName;
+                Name = GetRandomHeroNameUnique();
             }
             
         }

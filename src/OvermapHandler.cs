@@ -434,8 +434,7 @@ public class OvermapHandler : MonoBehaviour {
 		}else {
 			cameraPoTarget= playerPosition;
 
-			Vector3 v3 = InputHandler.GetSecondaryMovementVector();
-			cameraPoTarget += v3 * 150f;
+			cameraPoTarget += InputHandler.GetSecondaryMovementVector() * 150f;
 		}
 		
 		// The camera keeps its own depth so that it stays in front of the sprites.

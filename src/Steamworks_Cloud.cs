@@ -58,8 +58,7 @@ public static class Steamworks_Cloud {
                 byte[] data = new byte[size];
                 SteamRemoteStorage.FileRead(fileName, data, size);
                 // Bytes are read as ASCII, so only ASCII text round-trips.
-                string returnStr = Encoding.ASCII.GetString(data);
-                return returnStr;
+                return Encoding.ASCII.GetString(data);
             }
         }
         return "-1";

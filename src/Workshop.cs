@@ -204,8 +204,7 @@ public static class Workshop
 									// A constructor that throws means the entry is silently
 									// skipped; nothing is added to the list.
 									try {
-										Workshop_Knight workshop_knight1 = new Workshop_Knight(folder.Name, info[i].Name.Substring(0, info[i].Name.Length - 4));
-										workshopKnights.Add(workshop_knight1);
+										workshopKnights.Add(new Workshop_Knight(folder.Name, info[i].Name.Substring(0, info[i].Name.Length - 4)));
 									} catch {}
 									//We found null variables, avoid creating this object.
 									break; //Case Knight
@@ -216,8 +215,7 @@ public static class Workshop
 									if (IsAlreadyLoaded(rootFolder, fileName)) {break;}
 									Debug.Log("Loading Workshop " + lineContent[1] + ": " + rootFolder + "; " + info[i].Name);
 									try {
-										Workshop_IndividualSprite workshop_individualSprite1 = new Workshop_IndividualSprite(folder.Name, info[i].Name.Substring(0, info[i].Name.Length - 4));
-										workshopIndividualSprites.Add(workshop_individualSprite1);
+										workshopIndividualSprites.Add(new Workshop_IndividualSprite(folder.Name, info[i].Name.Substring(0, info[i].Name.Length - 4)));
 									} catch {}
 									//We found null variables, avoid creating this object.
 									break; //Case Weapons, Secondaries, Helmets, Armors
