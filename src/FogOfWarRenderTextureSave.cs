@@ -3,7 +3,6 @@
 /// </summary>
 public static class FogOfWarRenderTextureSave {
 
-	// The build has no fog-of-war texture (Overmap and OvermapHandler expose none), so there is nothing to copy.
 	public static void Save() {
 	}
 
