@@ -312,7 +312,7 @@ public static class Overmap {
 	/// Offline tool that writes per-region border line PNGs into the working directory. It adds new
 	/// Region objects to regionList as a side effect, so it must not run on a live map.
 	/// </summary>
-	private static void SaveMapAlphaPNGs() {
+	private static void SaveMapLargePNGs() {
 		Map map = Map.Large;
 
 		Texture2D texBorderLines;
