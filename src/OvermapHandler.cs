@@ -391,8 +391,8 @@ public class OvermapHandler : MonoBehaviour {
 			ohr.MyUpdate();
 		}
 
-		foreach(OvermapHandler_Building ohr in overmapHandlerBuildingList) {
-			ohr.MyUpdate();
+		foreach(OvermapHandler_Building ohb in overmapHandlerBuildingList) {
+			ohb.MyUpdate();
 		}
 
 		foreach (OvermapHandler_Convoy ohc in overmapHandlerConvoyList) {
@@ -590,10 +590,10 @@ public class OvermapHandler : MonoBehaviour {
 		// longer listed are destroyed.
 		if(Overmap.buildingList.IndexOf(overmapBuilding) != -1) return;
 		
-		foreach(OvermapHandler_Building ohr in instance.overmapHandlerBuildingList) {
-			if(ohr.overmapBuilding == overmapBuilding) {
-				ohr.DestroySelf();
-				instance.overmapHandlerBuildingList.Remove(ohr);
+		foreach(OvermapHandler_Building ohb in instance.overmapHandlerBuildingList) {
+			if(ohb.overmapBuilding == overmapBuilding) {
+				ohb.DestroySelf();
+				instance.overmapHandlerBuildingList.Remove(ohb);
 				break;
 			}
 		}
