@@ -255,44 +255,44 @@ public static class GameSettings {
 	public static void Global_Init() {
 		Debug.Log("GameSettings.Global_Init();");
 		// Set Weapon default
-		List<SpriteStruct> nWeaponSpriteStructList = new List<SpriteStruct>();
+		List<SpriteStruct> spriteStructList = new List<SpriteStruct>();
 		for (int i = 0; i < 8; i++) {
-			nWeaponSpriteStructList.Add(new SpriteStruct("d_Weapon_" + i + "_E", "Default Enemy Weapon " + (i + 1), SpriteType.Weapon, false, true));
+			spriteStructList.Add(new SpriteStruct("d_Weapon_" + i + "_E", "Default Enemy Weapon " + (i + 1), SpriteType.Weapon, false, true));
 		}
 		for (int i = 0; i < 8; i++) {
-			nWeaponSpriteStructList.Add(new SpriteStruct("d_Weapon_" + i + "_F", "Default Friendly Weapon " + (i + 1), SpriteType.Weapon, true, false));
+			spriteStructList.Add(new SpriteStruct("d_Weapon_" + i + "_F", "Default Friendly Weapon " + (i + 1), SpriteType.Weapon, true, false));
 		}
-		global_weaponSpriteArr = nWeaponSpriteStructList.ToArray();
+		global_weaponSpriteArr = spriteStructList.ToArray();
 
 		// Set Body default
-		nWeaponSpriteStructList = new List<SpriteStruct>();
+		spriteStructList = new List<SpriteStruct>();
 		for (int i = 0; i < 8; i++) {
-			nWeaponSpriteStructList.Add(new SpriteStruct("d_Body_Down_" + i + "_E", "Default Enemy Armor " + (i + 1), SpriteType.Body_Down, false, true));
+			spriteStructList.Add(new SpriteStruct("d_Body_Down_" + i + "_E", "Default Enemy Armor " + (i + 1), SpriteType.Body_Down, false, true));
 		}
 		for (int i = 0; i < 8; i++) {
-			nWeaponSpriteStructList.Add(new SpriteStruct("d_Body_Down_" + i + "_F", "Default Friendly Armor " + (i + 1), SpriteType.Body_Down, true, false));
+			spriteStructList.Add(new SpriteStruct("d_Body_Down_" + i + "_F", "Default Friendly Armor " + (i + 1), SpriteType.Body_Down, true, false));
 		}
-		global_bodySpriteArr = nWeaponSpriteStructList.ToArray();
+		global_bodySpriteArr = spriteStructList.ToArray();
 
 		// Set Helmet default
-		nWeaponSpriteStructList = new List<SpriteStruct>();
+		spriteStructList = new List<SpriteStruct>();
 		for (int i = 0; i < 8; i++) {
-			nWeaponSpriteStructList.Add(new SpriteStruct("d_Helmet_Down_" + i + "_E", "Default Enemy Helmet " + (i + 1), SpriteType.Helmet_Down, false, true));
+			spriteStructList.Add(new SpriteStruct("d_Helmet_Down_" + i + "_E", "Default Enemy Helmet " + (i + 1), SpriteType.Helmet_Down, false, true));
 		}
 		for (int i = 0; i < 8; i++) {
-			nWeaponSpriteStructList.Add(new SpriteStruct("d_Helmet_Down_" + i + "_F", "Default Friendly Helmet " + (i + 1), SpriteType.Helmet_Down, true, false));
+			spriteStructList.Add(new SpriteStruct("d_Helmet_Down_" + i + "_F", "Default Friendly Helmet " + (i + 1), SpriteType.Helmet_Down, true, false));
 		}
-		global_helmetSpriteArr = nWeaponSpriteStructList.ToArray();
+		global_helmetSpriteArr = spriteStructList.ToArray();
 
 		// Set Secondary default
-		nWeaponSpriteStructList = new List<SpriteStruct>();
+		spriteStructList = new List<SpriteStruct>();
 		for (int i = 0; i < 5; i++) {
-			nWeaponSpriteStructList.Add(new SpriteStruct("d_Secondary_" + i + "_E", "Default Enemy Secondary " + (i + 1), SpriteType.Secondary, false, true));
+			spriteStructList.Add(new SpriteStruct("d_Secondary_" + i + "_E", "Default Enemy Secondary " + (i + 1), SpriteType.Secondary, false, true));
 		}
 		for (int i = 0; i < 5; i++) {
-			nWeaponSpriteStructList.Add(new SpriteStruct("d_Secondary_" + i + "_F", "Default Friendly Secondary " + (i + 1), SpriteType.Secondary, true, false));
+			spriteStructList.Add(new SpriteStruct("d_Secondary_" + i + "_F", "Default Friendly Secondary " + (i + 1), SpriteType.Secondary, true, false));
 		}
-		global_secondarySpriteArr = nWeaponSpriteStructList.ToArray();
+		global_secondarySpriteArr = spriteStructList.ToArray();
 	}
 
 	private static void Global_ClearWorkshop() {
@@ -617,8 +617,7 @@ public static class GameSettings {
 	/// Returns -1 when the index is not currently usable.
 	/// </summary>
 	public static int GetCurrentIndexInPossibleIndexes(SpriteType spriteType, int index, bool isEnemy) {
-		List<int> possibleIndexes = GetPossibleIndexes(spriteType, isEnemy);
-		return possibleIndexes.IndexOf(index);
+		return GetPossibleIndexes(spriteType, isEnemy).IndexOf(index);
 	}
 
 	/// <summary>
@@ -730,13 +729,13 @@ public static class GameSettings {
 
 	/// <summary>
 	/// Default names have the form "d_&lt;SpriteType&gt;_&lt;index&gt;_&lt;E|F&gt;"; e.g.
-	/// "d_Body_Down_3_E" gives tempName "Body_Down_3", type Body_Down, index 3, isEnemy true.
+	/// "d_Body_Down_3_E" gives typeAndIndex "Body_Down_3", type Body_Down, index 3, isEnemy true.
 	/// </summary>
 	private static bool GetNameInfo(string name, out SpriteType spriteType, out int index, out bool isEnemy) {
 		if (name[0] == 'd') {
-			string tempName = name.Substring(2);
+			string typeAndIndex = name.Substring(2);
 			isEnemy = name[name.Length - 1] == 'E';
-			tempName = tempName.Substring(0, tempName.Length - 2);
+			typeAndIndex = typeAndIndex.Substring(0, typeAndIndex.Length - 2);
 			// Body_Down and Helmet_Down are tried before their Up and Right forms; the check is a
 			// prefix match, so the order decides which type a name resolves to.
 			SpriteType[] spriteTypeArr = {
@@ -745,13 +744,13 @@ public static class GameSettings {
 					SpriteType.Helmet_Down, SpriteType.Helmet_Up, SpriteType.Helmet_Right,
 					SpriteType.Secondary
 				};
-			foreach (SpriteType o in spriteTypeArr) {
-				string spriteTypeStr = "" + o;
-				if (tempName.Length >= spriteTypeStr.Length && tempName.Substring(0, spriteTypeStr.Length) == spriteTypeStr) {
+			foreach (SpriteType type in spriteTypeArr) {
+				string spriteTypeStr = "" + type;
+				if (typeAndIndex.Length >= spriteTypeStr.Length && typeAndIndex.Substring(0, spriteTypeStr.Length) == spriteTypeStr) {
 					// The +1 skips the underscore between the type name and the index, so
 					// "Weapon_7" parses as 7.
-					index = int.Parse(tempName.Substring(spriteTypeStr.Length + 1));
-					spriteType = o;
+					index = int.Parse(typeAndIndex.Substring(spriteTypeStr.Length + 1));
+					spriteType = type;
 					return true;
 				}
 			}
@@ -766,20 +765,20 @@ public static class GameSettings {
 
 	private static Color[] GetDefaultColorArr(string name) {
 		if (name[0] == 'd') {
-			string tempName = name.Substring(2);
+			string typeAndIndex = name.Substring(2);
 			bool isEnemy = name[name.Length - 1] == 'E';
-			tempName = tempName.Substring(0, tempName.Length - 2);
+			typeAndIndex = typeAndIndex.Substring(0, typeAndIndex.Length - 2);
 			SpriteType[] spriteTypeArr = {
 				SpriteType.Weapon,
 				SpriteType.Body_Down, SpriteType.Body_Up, SpriteType.Body_Right,
 				SpriteType.Helmet_Down, SpriteType.Helmet_Up, SpriteType.Helmet_Right,
 				SpriteType.Secondary
 			};
-			foreach (SpriteType o in spriteTypeArr) {
-				string spriteTypeStr = "" + o;
-				if (tempName.Length >= spriteTypeStr.Length && tempName.Substring(0, spriteTypeStr.Length) == spriteTypeStr) {
-					int index = int.Parse(tempName.Substring(spriteTypeStr.Length + 1));
-					return GetDefaultColorArr(o, index, isEnemy);
+			foreach (SpriteType type in spriteTypeArr) {
+				string spriteTypeStr = "" + type;
+				if (typeAndIndex.Length >= spriteTypeStr.Length && typeAndIndex.Substring(0, spriteTypeStr.Length) == spriteTypeStr) {
+					int index = int.Parse(typeAndIndex.Substring(spriteTypeStr.Length + 1));
+					return GetDefaultColorArr(type, index, isEnemy);
 				}
 			}
 		} else {

@@ -121,12 +121,12 @@ public class OvermapHandler : MonoBehaviour {
 			case Overmap.Map.Alpha:
 			// Any map value other than Large falls through to the Alpha prefab.
 			default:
-				mapContainer = (Transform)Instantiate(SpriteHolder.instance.t_pfOvermap_Map);
+				mapContainer = Instantiate(SpriteHolder.instance.t_pfOvermap_Map);
 				mapContainer.parent = transform;
 				mapContainer.localPosition = Vector3.zero;
 				break;
 			case Overmap.Map.Large:
-				mapContainer = (Transform)Instantiate(SpriteHolder.instance.t_pfOvermap_Map_Large);
+				mapContainer = Instantiate(SpriteHolder.instance.t_pfOvermap_Map_Large);
 				mapContainer.parent = transform;
 				mapContainer.localPosition = Vector3.zero;
 				break;
@@ -391,8 +391,8 @@ public class OvermapHandler : MonoBehaviour {
 			ohr.MyUpdate();
 		}
 
-		foreach(OvermapHandler_Building ohr in overmapHandlerBuildingList) {
-			ohr.MyUpdate();
+		foreach(OvermapHandler_Building ohb in overmapHandlerBuildingList) {
+			ohb.MyUpdate();
 		}
 
 		foreach (OvermapHandler_Convoy ohc in overmapHandlerConvoyList) {
@@ -434,8 +434,7 @@ public class OvermapHandler : MonoBehaviour {
 		}else {
 			cameraPoTarget= playerPosition;
 
-			Vector3 v3 = InputHandler.GetSecondaryMovementVector();
-			cameraPoTarget += v3 * 150f;
+			cameraPoTarget += InputHandler.GetSecondaryMovementVector() * 150f;
 		}
 		
 		// The camera keeps its own depth so that it stays in front of the sprites.
@@ -591,10 +590,10 @@ public class OvermapHandler : MonoBehaviour {
 		// longer listed are destroyed.
 		if(Overmap.buildingList.IndexOf(overmapBuilding) != -1) return;
 		
-		foreach(OvermapHandler_Building ohr in instance.overmapHandlerBuildingList) {
-			if(ohr.overmapBuilding == overmapBuilding) {
-				ohr.DestroySelf();
-				instance.overmapHandlerBuildingList.Remove(ohr);
+		foreach(OvermapHandler_Building ohb in instance.overmapHandlerBuildingList) {
+			if(ohb.overmapBuilding == overmapBuilding) {
+				ohb.DestroySelf();
+				instance.overmapHandlerBuildingList.Remove(ohb);
 				break;
 			}
 		}
