@@ -587,26 +587,26 @@ public static class Workshop
     }
 
 	private static void CopyFile(string sourcePath, string targetPath, string newFileNameNoExt = "") {
-		var sor = new FileInfo(sourcePath);
+		var sourceFile = new FileInfo(sourcePath);
 		if (newFileNameNoExt == string.Empty) {
 			// Assumes a 3-character extension after the dot when deriving the name.
-			newFileNameNoExt = sor.Name.Substring(0, sor.Name.Length - 4);
+			newFileNameNoExt = sourceFile.Name.Substring(0, sourceFile.Name.Length - 4);
 		}
-		sor.CopyTo(targetPath + "/" + newFileNameNoExt + sor.Extension, true);
+		sourceFile.CopyTo(targetPath + "/" + newFileNameNoExt + sourceFile.Extension, true);
 	}
 
 	private static string CopyFile_DontOverwrite(string sourcePath, string targetPath, string newFileName = "") {
-		var sor = new FileInfo(sourcePath);
+		var sourceFile = new FileInfo(sourcePath);
 		if (newFileName == string.Empty) {
-			newFileName = sor.Name;
+			newFileName = sourceFile.Name;
 		}
 		var i = 2;
 		while (new FileInfo(targetPath + "/" + newFileName).Exists) {
 			// Numbering restarts from the original name each time, so "a.png" becomes "a2.png",
 			// then "a3.png", until a free name is found.
-			newFileName = sor.Name.Substring(0, sor.Name.Length - 4) + i++ + sor.Extension;
+			newFileName = sourceFile.Name.Substring(0, sourceFile.Name.Length - 4) + i++ + sourceFile.Extension;
 		}
-		sor.CopyTo(targetPath + "/" + newFileName, true);
+		sourceFile.CopyTo(targetPath + "/" + newFileName, true);
 		// Returns the chosen name without its 4-character extension.
 		return newFileName.Substring(0, newFileName.Length - 4);
 	}
