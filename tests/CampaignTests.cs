@@ -66,6 +66,8 @@ public class CampaignTests {
 		// A campaign with a recruit saved, a second one saved, then the first loaded and saved again.
 		string gameData = GameRun.NewDataFolder(), save = "press Escape\npress DownArrow\npress Space\nframes 1\npress Z\n";
 		string first = Regex.Match(GameRun.Run(NewCampaign + "hold DownArrow 20\npress Space\nframes 1\npress DownArrow\npress Space\nframes 1\npress Z\n" + save, gameData), "Saved: (\\w+)").Groups[1].Value;
+		// A save is named after the second its campaign began: the second campaign begins in a later one.
+		System.Threading.Thread.Sleep(1000);
 		GameRun.Run("frames 5\npress Space\npress DownArrow\npress Space\nframes 2\npress Space\nframes 3\n" + save, gameData);
 		GameRun.Run("frames 5\npress Space\npress DownArrow\npress DownArrow\npress Space\nframes 1\npress DownArrow\npress Space\nframes 3\n" + save, gameData);
 		string output = GameRun.Run("frames 5\npress Space\npress DownArrow\npress DownArrow\npress Space\nframes 1\nscreen\npress Z\npress UpArrow\npress UpArrow\npress Space\nframes 3\n", gameData);
